@@ -1,0 +1,14 @@
+using GalaSoft.MvvmLight;
+
+namespace GALRANIA.Core.Common.Base
+{
+    /// <summary>
+    /// Models get property change notification from ObservableObject.
+    /// </summary>
+    public class BaseModel : ObservableObject
+    {
+        public BaseModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,137 @@
+using AutoMapper;
+using GALRANIA.Core.DAL.DALUtils;
+using GALRANIA.Core.DAL.Interfaces;
+using GALRANIA.Core.DAL.Repository;
+using GALRANIA.Core.Dtos;
+using GALRANIA.Core.Entities;
+using GALRANIA.Core.Common.HelperClasses;
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace GALRANIA.Core.DAL
+{
+    public class FlightDal : Repository<Flight>, IFlightRepository
+    {
+        private readonly IMapper _mapper;
+        private readonly IRoutePointRepository routePointRepository;
+        private readonly IAtcRepository atcRepository;
+        private readonly ICrewRepository crewRepository;
+
+        public FlightDal(IRoutePointRepository routePointRepository, IAtcRepository atcRepository, ICrewRepository crewRepository, IMapper mapper)
+        {
+            this.atcRepository = atcRepository;
+            this.crewRepository = crewRepository;
+            this.routePointRepository = routePointRepository;
+            _mapper = mapper;
+        }
+
+        public async Task InsertOrUpdateFlight(Flight flight)
+        {
+            try
+            {
+                // Child records are saved before the flight itself; a null flight skips them but
+                // still reaches InsertOrUpdateAsync.
+                if (flight != null)
+                {
+                    if (flight.AtcData != null)
+                    {
+                        await atcRepository.InsertOrUpdateAtc(flight.AtcData);
+                    }
+                    
+                    if (flight.RoutePoints != null)
+                    {
+                        // Route points and crew are tied to the flight through flight.Id, so Id
+                        // must be set before saving.
+                        await routePointRepository.SaveRoutesDb(flight.Id, flight.RoutePoints);
+                    }
+
+                    if (flight.Crews != null)
+                    {
+                        await crewRepository.SaveCrewDb(flight.Id, flight.Crews);
+                    }
+                }
+
+                await InsertOrUpdateAsync(flight, true);
+            }
+            catch (Exception ex)
+            {
+                Utils.TrackErrorWithAdditionalParam(ex);
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Gets the flight data from database.
+        /// </summary>
+        /// <param name="id"></param>
+        /// <returns>The FlightDto.</returns>
+        public async Task<FlightDto1> GetFilghtDb(int id)
+        {
+            // The result comes through a TaskCompletionSource filled by the callback in
+            // AsyncRunner.
+            var tcs = new TaskCompletionSource<FlightDto1>();
+
+         
+            #region Flights with childs
+
+            var flightDto = System.Linq.Enumerable.FirstOrDefault(await this.GetWithPredicateMap<Flight, FlightDto1>(_mapper, flight => flight.Id == id));
+
+            if(flightDto != null)
+            {
+                AsyncRunner(flightDto, (result, exception) =>
+                {
+                    if (exception != null)
+                    {
+                        Utils.TrackErrorWithAdditionalParam(exception);
+                        // This throw happens inside the continuation, so the TaskCompletionSource
+                        // is never set and the awaiting caller does not receive the error.
+                        throw new Exception(exception.InnerException?.Message ?? exception.Message);
+                    }
+
+                    tcs.TrySetResult(result);
+                });
+            }
+            else
+            {
+                // An unknown id returns an empty FlightDto1 rather than null.
+                tcs.TrySetResult(new FlightDto1());
+            }
+
+            #endregion
+
+            return await tcs.Task;
+
+            void AsyncRunner(FlightDto1 fdt, System.Action<FlightDto1, Exception> callback)
+            {
+                #region Func
+                Func<System.Threading.Tasks.Task<FlightDto1>> asyncFunc = async () =>
+                {
+                    // Children are loaded by FlightId, which matches the id stamped on them when
+                    // the flight was saved.
+                    fdt.RoutePoints = await this.GetWithPredicateMap<RoutePoint, RoutePointDto>(_mapper, routePoint => routePoint.FlightId == id).ConfigureAwait(false);
+                    fdt.Crews = await this.GetWithPredicateMap<Crew, CrewDto>(_mapper, crew => crew.FlightId == id).ConfigureAwait(false);
+                    var data = await this.GetWithPredicateMap<Atc, AtcDto>(_mapper, atc => atc.FlightId == id).ConfigureAwait(false);
+                    // Only the first ATC record for the flight is kept.
+                    fdt.AtcData = data.FirstOrDefault();
+                    return fdt;
+                };
+                #endregion
+
+                #region Task Wait
+
+                System.Threading.Tasks.Task.Run(asyncFunc).ContinueWith(
+                    task =>
+                    {
+                        // task.Result throws if asyncFunc faulted, so the callback is reached only
+                        // on success.
+                        callback(task.Result, task.Exception);
+                    },
+                    TaskScheduler.Current);
+
+                #endregion
+
+            }
+        }
+    }
+}
