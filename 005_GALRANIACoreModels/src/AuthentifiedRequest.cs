@@ -11,5 +11,7 @@ namespace GALRANIA.Core.Models
         protected AuthentifiedRequest()
         {
         }
+
+        public string SessionID { get; set; }
     }
 }

@@ -23,5 +23,8 @@ namespace GALRANIA.Core.Models
 
         /// <remarks/>
         public byte[] ByteArray { get; set; }
+
+        /// <remarks/>
+        public Responce Response { get; set; }
     }
 }

@@ -45,6 +45,6 @@ namespace GALRANIA.Core.Models.ResponseModels
         /// Status of the call, read from the Response element.
         /// </summary>
         [XmlElement(ElementName = "Response", Namespace = "http://brarafen.com/")]
-        public Response Response { get; set; }
+        public Responce Response { get; set; }
     }
 }
