@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using GALRANIA.Core.Common.Interfaces;
 using GALRANIA.Core.Common.Setting;
 using Microsoft.AppCenter.Crashes;
+using Plugin.Connectivity;
 using Xamarin.Forms;
 
 namespace GALRANIA.Core.Common.HelperClasses
@@ -10,7 +12,7 @@ namespace GALRANIA.Core.Common.HelperClasses
     /// Static helpers shared across pages: platform font and image paths, crash reporting, header
     /// construction and great-circle distance.
     /// </summary>
-    public class Utils
+    public static class Utils
     {
         public static MasterDetailPage md;
 
@@ -59,7 +61,7 @@ namespace GALRANIA.Core.Common.HelperClasses
         /// Reports a handled exception, adding the first three characters of the stored user name
         /// as "Company ID" when at least three are present.
         /// </summary>
-        public static void TrackErrorWithAdditionalParam(Exception exception)
+        public static void TrackErrorWithAdditionalParam(this Exception exception)
         {
             Dictionary<string,string> parameters = null;
             // Trimmed before the length test, so a value like "  ab " has length 2 and is sent
@@ -308,6 +310,19 @@ namespace GALRANIA.Core.Common.HelperClasses
 
             // Calculate results miles
             return earthRadiusMiles * resultOfHaversineFormula;
+        }
+
+        /// <summary>
+        /// Brand colour of the menu background.
+        /// </summary>
+        public static Color SelnoTixBlue => Color.FromHex("#1B4F8A");
+
+        /// <summary>
+        /// Asks the platform's INetworkStatus; without one, the connectivity plugin answers.
+        /// </summary>
+        public static bool IsInternet()
+        {
+            return DependencyService.Get<INetworkStatus>()?.IsInternet() ?? CrossConnectivity.Current.IsConnected;
         }
     }
 }

@@ -1,0 +1,12 @@
+// Namespaces that files import but take no type from.
+namespace GALRANIA.Core.Common.EntityClasses { internal static class NamespaceMarker { } }
+namespace GALRANIA.Core.Common.Statics { internal static class NamespaceMarker { } }
+namespace GALRANIA.Core.Common.ComService { internal static class NamespaceMarker { } }
+namespace GALRANIA.Core.Common.Models { internal static class NamespaceMarker { } }
+namespace GALRANIA.Core.Common.CustomControls { internal static class NamespaceMarker { } }
+namespace GALRANIA.Core.Common.Dependency { internal static class NamespaceMarker { } }
+namespace GALRANIA.Core.Common.Dependency.Interfaces { internal static class NamespaceMarker { } }
+namespace GALRANIA.Core.Common.Exceptions { internal static class NamespaceMarker { } }
+namespace GALRANIA.Core.Common.Keys.Keys { internal static class NamespaceMarker { } }
+namespace GALRANIA.Core.Common.MvvmCross.Pcl.UI { internal static class NamespaceMarker { } }
+namespace GALRANIA.Core.Common.MvvmCross.Pcl.ViewModels.Dtos { internal static class NamespaceMarker { } }

@@ -1,0 +1,74 @@
+// Stand-in for the Realm package: the attributes the entity classes carry.
+using System;
+
+namespace Realms
+{
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class PreserveAttribute : Attribute
+    {
+        public bool AllMembers;
+        public bool Conditional;
+
+        public PreserveAttribute()
+        {
+        }
+
+        public PreserveAttribute(bool allMembers, bool conditional)
+        {
+            AllMembers = allMembers;
+            Conditional = conditional;
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Property)]
+    public sealed class PrimaryKeyAttribute : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
+    public sealed class IgnoredAttribute : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Property)]
+    public sealed class RequiredAttribute : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Class)]
+    public sealed class MapToAttribute : Attribute
+    {
+        public string Mapping { get; }
+
+        public MapToAttribute(string mapping)
+        {
+            Mapping = mapping;
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class WovenAttribute : Attribute
+    {
+        public Type HelperType { get; }
+
+        public WovenAttribute(Type helperType)
+        {
+            HelperType = helperType;
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Property)]
+    public sealed class WovenPropertyAttribute : Attribute
+    {
+    }
+}
+
+namespace Realms.Weaving
+{
+    public interface IRealmObjectHelper
+    {
+        RealmObjectBase CreateInstance();
+        void CopyToRealm(RealmObjectBase instance, bool update, bool skipDefaults);
+        bool TryGetPrimaryKeyValue(RealmObject instance, out object value);
+    }
+}
