@@ -36,6 +36,7 @@ namespace GALRANIA.Core.Services
             using var client = new HttpClient { Timeout = CommonConstants.RequestTimeout };
             try
             {
+                HttpRequestMessage NewRequest() {
                 var request = new HttpRequestMessage(HttpMethod.Get, url);
                 if (httpHeaders != null)
                 {
@@ -44,11 +45,11 @@ namespace GALRANIA.Core.Services
                         request.Headers.TryAddWithoutValidation(key, value);
                     }
                 }
-                // The retry wrapper calls SendAsync again with the same request object on each
-                // retry.
+                return request; }
+                // A request can be sent only once, so each retry sends a new one.
                 var response = cancellationToken != null
-                    ? await QueryCurrencyServiceWithRetryPolicyAsync(async () => await client.SendAsync(request, cancellationToken.Value))
-                    : await QueryCurrencyServiceWithRetryPolicyAsync(async () => await client.SendAsync(request));
+                    ? await QueryCurrencyServiceWithRetryPolicyAsync(async () => await client.SendAsync(NewRequest(), cancellationToken.Value))
+                    : await QueryCurrencyServiceWithRetryPolicyAsync(async () => await client.SendAsync(NewRequest()));
 
                 if (!response.IsSuccessStatusCode)
                 {
@@ -113,6 +114,7 @@ namespace GALRANIA.Core.Services
         private static async Task<T> MakeWebRequest<T>(string url, object body, Dictionary<string, string> httpHeaders, CancellationToken? cancellationToken = null)
         {
             using var client = new HttpClient { Timeout = CommonConstants.RequestTimeout };
+            HttpRequestMessage NewRequest() {
             var request = new HttpRequestMessage(HttpMethod.Post, url)
             {
                 Content = new StringContent(body.ToString(), Encoding.UTF8, "application/soap+xml")
@@ -124,11 +126,13 @@ namespace GALRANIA.Core.Services
                     request.Headers.TryAddWithoutValidation(key, value);
                 }
             }
+            return request; }
             try
             {
+                // A request can be sent only once, so each retry sends a new one.
                 var response = cancellationToken != null
-                    ? await QueryCurrencyServiceWithRetryPolicyAsync(async () => await client.SendAsync(request, cancellationToken.Value))
-                    : await QueryCurrencyServiceWithRetryPolicyAsync(async () => await client.SendAsync(request));
+                    ? await QueryCurrencyServiceWithRetryPolicyAsync(async () => await client.SendAsync(NewRequest(), cancellationToken.Value))
+                    : await QueryCurrencyServiceWithRetryPolicyAsync(async () => await client.SendAsync(NewRequest()));
 
                 // An HTTP error status comes back as default, not as a SOAP fault model, so the
                 // fault text is lost here.

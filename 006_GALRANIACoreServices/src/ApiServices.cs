@@ -56,17 +56,14 @@ namespace GALRANIA.Core.Services
 
         public async Task<bool> FetchUrlAsync(CancellationToken? cancellationToken = null)
         {
-            // The three values are appended after the resource text, separated by spaces, and are
-            // not substituted into placeholders. FetchUrlService.FetchUrl formats the same
-            // resource as a format string instead.
-            var requestXmltData = string.Format(Resource.data_fetch_url_request + "{0} {1} {2}", ServiceConstants.ApiKey, ServiceConstants.AppName, ServiceConstants.AppVersion);
+            // The three values fill the placeholders of the resource, as in FetchUrlService.FetchUrl.
+            var requestXmltData = string.Format(Resource.data_fetch_url_request, ServiceConstants.ApiKey, ServiceConstants.AppName, ServiceConstants.AppVersion);
 
-            // The payload is deserialized directly as BaseResponseModel, and the envelope is then
-            // parsed a second time from result.Message. This works only if the Message property of
-            // that model maps to the raw reply.
-            var result = await _apiManager.PostDataAsync<BaseResponseModel>(ServiceConstants.SoapUrl, requestXmltData, null, cancellationToken) as BaseResponseModel;
+            // The resolver speaks SOAP 1.1, so the call goes through FetchUrlService, which keeps
+            // the raw reply in result.Message; the envelope is parsed from it below.
+            var result = await FetchUrlService.GetDataFromWebService(requestXmltData);
             if (result == null ||
-                result.Equals(null))
+                result.Code != WebApiErrorCode.Success)
             {
                 ToastUtils.ShowTemporayMessage(ToastType.Error,result?.Message??string.Empty );
                 return false;

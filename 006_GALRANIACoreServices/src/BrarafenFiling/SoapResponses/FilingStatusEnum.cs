@@ -35,5 +35,12 @@ namespace GALRANIA.Core.Services.BrarafenFiling.SoapResponses
         FlightDesuspension = 11,
         [XmlEnum("SlotRequirementCancellation")]
         SlotRequirementCancellation = 12,
+        /// <summary>
+        /// Set by the app after a delay or cancellation it filed; the service does not send these.
+        /// </summary>
+        [XmlEnum("Delayed")]
+        Delayed = 13,
+        [XmlEnum("CANCEL_FILED")]
+        CANCEL_FILED = 14,
     }
 }
