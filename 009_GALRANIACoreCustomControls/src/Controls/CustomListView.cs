@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace GALRANIA.Core.CustomControls.Controls
+{
+    /// <summary>
+    /// List view of the flight list (pull to refresh, row taps).
+    /// </summary>
+    public class CustomListView : ListView
+    {
+    }
+}
