@@ -42,7 +42,7 @@ namespace Server
 
     public class Store
     {
-        static readonly JsonSerializerOptions Json = new() { IncludeFields = true, PropertyNameCaseInsensitive = true };
+        static readonly JsonSerializerOptions Json = new() { IncludeFields = true, PropertyNameCaseInsensitive = true, ReadCommentHandling = JsonCommentHandling.Skip };
         public static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
         public readonly DateTime Start = DateTime.UtcNow;
         public Accounts Accounts;
