@@ -196,8 +196,8 @@ namespace Realms
             lock (_store)
             {
                 var rows = Table(obj.GetType());
-                var json = key == null ? JObject.FromObject(obj, Serializer) : null;
-                var index = rows.FindIndex(r => key != null ? r.Key == key : JToken.DeepEquals(r.Value, json));
+                var json = key == null ? JObject.FromObject(obj, Serializer).ToString(Formatting.None) : null;
+                var index = rows.FindIndex(r => key != null ? r.Key == key : r.Value.ToString(Formatting.None) == json);
                 if (index >= 0)
                     rows.RemoveAt(index);
                 SaveOutsideWrite();
