@@ -8,7 +8,10 @@ using GALRANIA.Core.Common.Setting;
 using GALRANIA.Core.Models;
 using GALRANIA.Core.Models.RequestModels;
 using GALRANIA.Core.Models.ResponseModels;
+using GALRANIA.Core.Services;
+using GALRANIA.Core.Services.HelperClasses;
 using Plugin.Connectivity;
+using Server;
 using Xunit;
 
 namespace BraraFen.Tests.Services
@@ -143,6 +146,36 @@ namespace BraraFen.Tests.Services
             Assert.Equal(known[0].Runways.Count, airport.Runways.Runway.Count);
             Assert.Null(unknown.Body.GetAirportResponse.GetAirportResult);
             Assert.Equal(known.Select(a => a.Icao), list.Body.GetAirportListResponse.GetAirportListResult.Airports.Airport.Select(a => a.ICAO));
+        }
+
+        [Fact]
+        public async Task A_refused_connection_is_tried_again()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var request = new WebServiceLoginRootWrapper
+            {
+                Body = new WebServiceLoginBodyWrapper
+                {
+                    LoginData = new LoginRequestModel
+                    {
+                        PartnerUser = CommonConstants.PartnerUserName,
+                        PartnerPassword = CommonConstants.PartnerPassword,
+                        CustomerUser = backEnd.Pilot.User,
+                        CustomerPassword = backEnd.Pilot.Password
+                    }
+                }
+            }.SerializeForWebService();
+
+            // Nothing listens yet; the server comes up before the first retry (after 3 s).
+            var call = new ApiManager().PostDataAsync<LoginResponseEnvelope>($"http://127.0.0.1:{port}{BackEnd.ApiPath}", request, null);
+            await Task.Delay(500);
+            using var late = BackEnd.Start(port);
+
+            var result = await call as LoginResponseEnvelope;
+            Assert.NotNull(late.Store.SessionUser(result?.Body?.GetUserFilteredSessionIDResponse?.GetUserFilteredSessionIDResult));
         }
     }
 }
