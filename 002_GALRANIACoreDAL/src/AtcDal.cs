@@ -10,6 +10,8 @@ namespace GALRANIA.Core.DAL
     {
         public async Task InsertOrUpdateAtc(Atc atc)
         {
+            // Atc has no primary key, so the flight's stored row is removed first; it would be added again otherwise.
+            await RemoveWhere(stored => stored.FlightId == atc.FlightId);
             // This passes true as the second argument, the same as the other single-entity saves.
             await InsertOrUpdateAsync(atc, true);
         }

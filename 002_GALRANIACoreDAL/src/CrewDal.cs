@@ -27,6 +27,8 @@ namespace GALRANIA.Core.DAL
                     return;
                 }
 
+                // Crew have no primary key, so the flight's stored crew are removed before saving.
+                await RemoveWhere(stored => stored.FlightId == flightId);
                 foreach (var crew in crews)
                 {
                     // Every crew member is stamped with the flight id before saving, which is what

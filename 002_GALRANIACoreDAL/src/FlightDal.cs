@@ -84,9 +84,9 @@ namespace GALRANIA.Core.DAL
                     if (exception != null)
                     {
                         Utils.TrackErrorWithAdditionalParam(exception);
-                        // This throw happens inside the continuation, so the TaskCompletionSource
-                        // is never set and the awaiting caller does not receive the error.
-                        throw new Exception(exception.InnerException?.Message ?? exception.Message);
+                        // The error completes the TaskCompletionSource, so the awaiting caller receives it.
+                        tcs.TrySetException(new Exception(exception.InnerException?.Message ?? exception.Message));
+                        return;
                     }
 
                     tcs.TrySetResult(result);
@@ -123,9 +123,8 @@ namespace GALRANIA.Core.DAL
                 System.Threading.Tasks.Task.Run(asyncFunc).ContinueWith(
                     task =>
                     {
-                        // task.Result throws if asyncFunc faulted, so the callback is reached only
-                        // on success.
-                        callback(task.Result, task.Exception);
+                        // A faulted asyncFunc reaches the callback with its exception and no result.
+                        callback(task.IsFaulted ? null : task.Result, task.Exception);
                     },
                     TaskScheduler.Current);
 

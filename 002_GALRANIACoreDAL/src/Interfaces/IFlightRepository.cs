@@ -1,0 +1,13 @@
+using GALRANIA.Core.Dtos;
+using GALRANIA.Core.Entities;
+using System.Threading.Tasks;
+
+namespace GALRANIA.Core.DAL.Interfaces
+{
+    public interface IFlightRepository
+    {
+        Task InsertOrUpdateFlight(Flight flight);
+
+        Task<FlightDto1> GetFilghtDb(int id);
+    }
+}
