@@ -1,7 +1,6 @@
 using AutoMapper;
 using GALRANIA.Core.Dtos;
 using GALRANIA.Core.Entities;
-using System;
 
 namespace GALRANIA.Core.DAL.Profiles
 {
@@ -12,7 +11,6 @@ namespace GALRANIA.Core.DAL.Profiles
     {
         public DalProfile()
         {
-            CreateMap<DateTimeOffset, DateTime>().ConvertUsing(date => date.UtcDateTime);
             CreateMap<Airport, AirportDto>();
             CreateMap<DbPdf, DbPdfDto>();
             CreateMap<DbPdf, DbPdf>();
@@ -23,7 +21,11 @@ namespace GALRANIA.Core.DAL.Profiles
             CreateMap<Atc, AtcDto>();
             CreateMap<FlightListItem, FlightListItemDto>()
                 .ForMember(dest => dest.CrewDto, opt => opt.MapFrom(src => src.CrewItem))
-                .ForMember(dest => dest.ATCEET, opt => opt.MapFrom(src => (ushort)src.ATCTime));
+                .ForMember(dest => dest.ATCEET, opt => opt.MapFrom(src => (ushort)src.ATCTime))
+                .ForMember(dest => dest.EOBT, opt => opt.MapFrom(src => src.EOBT.UtcDateTime))
+                .ForMember(dest => dest.STD, opt => opt.MapFrom(src => src.STD.UtcDateTime))
+                .ForMember(dest => dest.STA, opt => opt.MapFrom(src => src.STA.UtcDateTime))
+                .ForMember(dest => dest.LastEdit, opt => opt.MapFrom(src => src.LastEdit.UtcDateTime));
         }
     }
 }
