@@ -3,6 +3,9 @@ using System.Threading.Tasks;
 
 namespace GALRANIA.Core.DAL.Interfaces
 {
+    /// <summary>
+    /// Session and whole-database services of the data layer.
+    /// </summary>
     public interface IDalServices
     {
         bool IsSessionExpired();
