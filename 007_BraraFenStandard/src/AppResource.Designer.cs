@@ -685,9 +685,21 @@ namespace BraraFen.Standard {
             }
         }
         
+        public static string tablet_offline_text {
+            get {
+                return ResourceManager.GetString("tablet_offline_text", resourceCulture);
+            }
+        }
+        
         public static string tail {
             get {
                 return ResourceManager.GetString("tail", resourceCulture);
+            }
+        }
+        
+        public static string taillog_text {
+            get {
+                return ResourceManager.GetString("taillog_text", resourceCulture);
             }
         }
         
