@@ -58,6 +58,8 @@ namespace BraraFen.Standard
         protected override void OnStart()
         {
             base.OnStart();
+            // The service endpoints are resolved before the first login.
+            new JoinableTaskFactory(new JoinableTaskContext()).Run(() => StartUp._containerAutoFac.Resolve<IApiServices>().Intialize());
             // This needs NavigationService, which RegisterPages set in the constructor.
             IntiateRootPage();
 

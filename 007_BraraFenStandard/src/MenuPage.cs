@@ -460,7 +460,7 @@ namespace BraraFen.Standard
         /// Handles the <see cref="E:SelectedItem" /> event.
         /// </summary>
         /// <param name="cell">The cell.</param>
-        public async void SelectedItem(MenuCell cell)
+        public static async void SelectedItem(MenuCell cell)
         {
             cell.View.BackgroundColor = (Color)Application.Current.Resources["menu_background"];
             // Clears the filter flag before acting, so the next ShowItems call shows the menu
@@ -474,6 +474,10 @@ namespace BraraFen.Standard
             else if (cell.Text == AppResource.help)
             {
                 await App.NavigationService.NavigateAsync("HelpPage", true);
+            }
+            else if (cell.Text == AppResource.settings)
+            {
+                await App.NavigationService.NavigateAsync("SettingsPage", true);
             }
             else if (cell.Text == AppResource.share_app)
             {

@@ -346,6 +346,32 @@ namespace BraraFen.Standard.Controls
                 : new Thickness(0);
         }
 
+        public event EventHandler SideMenuIconClicked;
+
+        public event EventHandler RefreshIconClicked;
+
+        public static BindableProperty IsConnectivityShownProperty =
+            BindableProperty.Create(nameof(IsConnectivityShown), typeof(bool), typeof(CustomNavBar), false);
+
+        /// <summary>
+        /// Set by pages that show an offline notice of their own next to the bar.
+        /// </summary>
+        public bool IsConnectivityShown
+        {
+            get => (bool)GetValue(IsConnectivityShownProperty);
+            set => SetValue(IsConnectivityShownProperty, value);
+        }
+
+        private void SideMenuIcon_Tapped(object sender, EventArgs e)
+        {
+            SideMenuIconClicked?.Invoke(this, e);
+        }
+
+        private void RefreshIcon_Tapped(object sender, EventArgs e)
+        {
+            RefreshIconClicked?.Invoke(this, e);
+        }
+
         private void TapGestureLogo5_OnTapped(object sender, EventArgs e)
         {
             // The tap is only forwarded; the mode switcher decides when to call back into

@@ -8,6 +8,12 @@ namespace BraraFen.Standard.Controls {
     public partial class StackLayoutFlightList : StackLayout {
 
         private sealed partial class ie {
+            private readonly object[] parentValues;
+
+            internal ie(params object[] parentValues) {
+                this.parentValues = parentValues;
+            }
+
             internal object LoadDataTemplate() {
                 var cell = new ExtViewCell();
                 var cellLayout = new StackLayout();
@@ -48,7 +54,7 @@ namespace BraraFen.Standard.Controls {
                 // Zero spacing keeps the row grid and the lines beneath it touching.
                 cellLayout.Spacing = 0d;
 
-                rowGrid.SetBinding(Layout.PaddingProperty, "CellPadding");
+                rowGrid.SetBinding(Xamarin.Forms.Layout.PaddingProperty, "CellPadding");
                 rowGrid.VerticalOptions = LayoutOptions.FillAndExpand;
                 rowGrid.HorizontalOptions = LayoutOptions.FillAndExpand;
                 rowGrid.RowSpacing = 0d;
@@ -72,7 +78,7 @@ namespace BraraFen.Standard.Controls {
                 Grid.SetRow(routeLayout, 0);
                 Grid.SetColumn(routeLayout, 1);
                 routeLayout.VerticalOptions = LayoutOptions.Center;
-                routeLayout.SetBinding(Layout.PaddingProperty, "FlightListColumn2Padding");
+                routeLayout.SetBinding(Xamarin.Forms.Layout.PaddingProperty, "FlightListColumn2Padding");
                 routeLabel.SetBinding(Label.TextProperty, "Dep_Dest");
                 routeLabel.LineBreakMode = LineBreakMode.WordWrap;
                 routeLabel.Style = (Style)FindResource("GridItemStyleLabel_os");

@@ -1,5 +1,5 @@
 using GALRANIA.Core.CustomControls.Controls;
-using BraraFen.Standard.Helper;
+using GALRANIA.Core.Common.HelperClasses;
 using Xamarin.Forms;
 using GALRANIA.Core.Extentions;
 
@@ -7,6 +7,16 @@ namespace BraraFen.Standard.Controls
 {
     public partial class StackLayoutFlightList : StackLayout
     {
+        private Grid headerGrid;
+        private Grid listGrid;
+        private StackLayout headerColumn2;
+        private StackLayout busyPanel;
+        private ExtStackLayout panelFilterActive;
+        private Label LabelFilterActive;
+        private Label labelBusy;
+        private CustomListView listViewFlights;
+        private ActivityIndicator busyIndicator;
+
         /// <summary>
         /// Builds the header, filter banner and list, with a loading box overlaid centred.
         /// </summary>
@@ -99,41 +109,7 @@ namespace BraraFen.Standard.Controls
             listViewFlights.IsPullToRefreshEnabled = true;
             listViewFlights.Refreshing += this.ListViewFlights_Refreshing;
             listViewFlights.VerticalOptions = LayoutOptions.FillAndExpand;
-            listViewFlights.ItemTemplate = new DataTemplate(() =>
-                {
-                    var labelFlight = new Label { Style = (Style)Application.Current.Resources["GridHeaderStyleLabelStart"] };
-                    labelFlight.SetBinding(Label.TextProperty, new Binding("FLIGHT_NAME"));
-                    labelFlight.SetBinding(Label.FontSizeProperty, new Binding("MediumFontSize"));
-
-                    var labelStatus = new Label { Style = (Style)Application.Current.Resources["GridHeaderStyleLabelStart"] };
-                    labelStatus.SetBinding(Label.TextProperty, new Binding("STATUS_S"));
-                    labelStatus.SetBinding(Label.FontSizeProperty, new Binding("MediumFontSize"));
-
-                    var labelCtot = new Label { Style = (Style)Application.Current.Resources["GridHeaderStyleLabel"] };
-                    labelCtot.SetBinding(Label.TextProperty, new Binding("CTOT_HHMM"));
-                    labelCtot.SetBinding(Label.FontSizeProperty, new Binding("MediumFontSize"));
-
-                    var labelStd = new Label { Style = (Style)Application.Current.Resources["GridHeaderStyleLabelEnd"], Margin= new Thickness(0,0,10,0) };
-                    labelStd.SetBinding(Label.TextProperty, new Binding("STD_HHMM"));
-                    labelStd.SetBinding(Label.FontSizeProperty, new Binding("MediumFontSize"));
-
-                    var stackLayoutRow = new StackLayout();
-                    stackLayoutRow.SetBinding(StackLayout.AutomationIdProperty, new Binding("ID_FLT"));
-
-                    var gridRowTop = new Grid { RowSpacing = 0 };
-                    gridRowTop.Style = (Style)Application.Current.Resources["GridHeaderStyle"];
-                    gridRowTop.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
-                    gridRowTop.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("4.2*") });
-                    gridRowTop.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("3*") });
-                    gridRowTop.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("4*") });
-                    gridRowTop.VerticalOptions = LayoutOptions.Center;
-                    gridRowTop.Children.Add(labelFlight, 0, 0);
-                    gridRowTop.Children.Add(labelStatus, 0, 0);
-                    gridRowTop.Children.Add(labelCtot, 1, 0);
-                    gridRowTop.Children.Add(labelStd, 2, 0);
-                    stackLayoutRow.Children.Add(gridRowTop);
-                    return new ViewCell { View = stackLayoutRow };
-                });
+            listViewFlights.ItemTemplate = new DataTemplate(() => new ie(this).LoadDataTemplate());
             listGrid.Children.Add(listViewFlights);
             listFilter.Children.Add(listGrid);
             rootLayout.Children.Add(listFilter);

@@ -25,6 +25,21 @@ namespace BraraFen.Standard.Views
         public readonly IFilterDbSettingsRepository filterDbSettingsRepository;
 
         /// <summary>
+        /// The Done button of the view model saves and applies the filter, as the entry's Completed
+        /// does.
+        /// </summary>
+        public FilterMasterPage()
+        {
+            InitializeComponent();
+            Title = AppResource.filter_settings;
+            viewModel = Autofac.ResolutionExtensions.Resolve<FilterPageViewModel>(StartUp._containerAutoFac);
+            _dalServices = viewModel.Dalservices;
+            filterDbSettingsRepository = viewModel.filterDbSettingsRepository;
+            viewModel.donePressed += ri;
+            BindingContext = viewModel;
+        }
+
+        /// <summary>
         /// Closes the side panel and refreshes whichever list page is showing in the detail
         /// navigation stack. Any other page, or a root that is not the expected navigation shape,
         /// gets nothing.

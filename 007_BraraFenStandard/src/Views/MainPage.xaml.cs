@@ -154,6 +154,14 @@ namespace BraraFen.Standard.Views
             });
         }
 
+        /// <summary>
+        /// The page hides the navigation bar, so the logout action is shown on the page itself.
+        /// </summary>
+        private void HandleShowToolBar()
+        {
+            this.btnLogout.IsVisible = true;
+        }
+
         private void ts(object sender, EventArgs e)
         {
             // Removes the stored login state, then replaces the root page with a new login page.

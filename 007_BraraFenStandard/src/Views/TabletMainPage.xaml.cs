@@ -78,6 +78,22 @@ namespace BraraFen.Standard.Views
             });
         }
 
+        /// <summary>
+        /// The page is the binding context of its nav bar, TailLog button and offline notice. The
+        /// map starts in the middle column, not expanded.
+        /// </summary>
+        private void CustomIni()
+        {
+            TailLogCommand = new Command(HandleTailLogClicked);
+            _panelMenuMap = sideMapMenu;
+            ExpandOrShrink(false);
+            BindingContext = this;
+        }
+
+        public System.Windows.Input.ICommand TailLogCommand { get; private set; }
+
+        public bool IsOffline => !CrossConnectivity.Current.IsConnected;
+
         private static void HandleTailLogClicked()
         {
             var userName = AppSetting.Instance.GetValueOrDefault(CommonConstants.UserNameKey, string.Empty).Trim();

@@ -1,6 +1,4 @@
 using GALRANIA.Core.Common.Base;
-using GALRANIA.Core.Dtos.Models;
-using GALRANIA.Core.Entities.EntityModels;
 using BraraFen.Standard.ViewModels;
 using System;
 using Xamarin.Forms;
@@ -22,10 +20,7 @@ namespace BraraFen.Standard.Views.FlightDetials
             // Each construction reassigns the shared view model's callback, so the most recently
             // built panel handles PDF navigation; the pushed page uses the view model's current
             // Title.
-            _flightDetailsViewModel.NavigationToViewPdf = async (string storedPath) =>
-            {
-                await Navigation.PushAsync(new DisplayPdfPage(storedPath, _flightDetailsViewModel.Title));
-            };
+            _flightDetailsViewModel.NavigationToViewPdf = ShowPdf;
 
             header.IsVisible = Device.Idiom == TargetIdiom.Tablet;
         }
@@ -36,6 +31,15 @@ namespace BraraFen.Standard.Views.FlightDetials
             // Clearing the selection lets the same row be tapped again; this re-raises
             // ItemSelected with a null item.
             detialList.SelectedItem = null;
+        }
+
+        /// <summary>
+        /// Pushes a viewer for the stored file onto this view's navigation stack, titled with the
+        /// current flight's title; async void, so any failure is not observed by the caller.
+        /// </summary>
+        private async void ShowPdf(string storedPath)
+        {
+            await Navigation.PushAsync(new DisplayPdfPage(storedPath, _flightDetailsViewModel.Title));
         }
     }
 
