@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using GALRANIA.Core.Common.Setting;
 using GALRANIA.Core.Common.Keys;
+using Enums = GALRANIA.Core.Common.Keys.Enums;
 using GALRANIA.Core.Common.HelperClasses;
 using GALRANIA.Core.DAL.Interfaces;
 using GALRANIA.Core.Common.Base;

@@ -353,7 +353,7 @@ namespace BraraFen.Standard.Convertors
         /// A null or empty list gives an empty list. Fields map one-to-one from the upper-case
         /// response names.
         /// </summary>
-        public static List<Airport> AirportModelConvertor(List<GALRANIA.Core.Models.ResponseModels.Airport> airportListItems)
+        public static List<Airport> AirportModelConvertor(this List<GALRANIA.Core.Models.ResponseModels.Airport> airportListItems)
         {
             return airportListItems is null || airportListItems.Count <= 0
                 ? new List<Airport>()

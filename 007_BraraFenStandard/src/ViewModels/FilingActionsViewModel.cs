@@ -17,7 +17,6 @@ using GALRANIA.Core.Services.BrarafenFiling.SoapResponses;
 
 using Xamarin.Forms;
 
-using ApplicationSettings = BraraFen.Standard.ApplicationSettings;
 
 namespace BraraFen.Standard.ViewModels
 {
@@ -183,7 +182,7 @@ namespace BraraFen.Standard.ViewModels
 					}
 					else
 					{
-						_ = ToastUtils.ShowTemporayMessage(ToastType.Info, "Cancellation request has been aborted");
+						ToastUtils.ShowTemporayMessage(ToastType.Info, "Cancellation request has been aborted");
 					}
 				}
 				catch (Exception ex)

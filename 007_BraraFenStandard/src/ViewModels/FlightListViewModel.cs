@@ -23,7 +23,6 @@ using GALRANIA.Core.Services.BrarafenFiling.SoapResponses;
 using BraraFen.Standard.Controls;
 using BraraFen.Standard.Convertors;
 using BraraFen.Standard.Interfaces;
-using BraraFen.Standard.ViewModels.Crew;
 using BraraFen.Standard.Views;
 using AnyClone;
 using GALRANIA.Core.Common.Extensions;

@@ -14,7 +14,6 @@ using GALRANIA.Core.Services.Interfaces;
 using BraraFen.Standard.Controls;
 using BraraFen.Standard.Interfaces;
 using BraraFen.Standard.ViewModels;
-using GalaSoft.MvvmLight.Threading;
 using GeoJSON.Net.Feature;
 using GeoJSON.Net.Geometry;
 using Microsoft.AppCenter.Analytics;

@@ -2,13 +2,11 @@ using System;
 using GALRANIA.Core.Common.Base;
 using GALRANIA.Core.Common.Keys.Enums;
 using GALRANIA.Core.Common.HelperClasses;
-using BraraFen.Standard.Common.Constants;
-using BraraFen.Standard.Utils;
-using BraraFen.Standard.Views.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using BraraFen.Standard.ViewModels;
 using GALRANIA.Core.CustomControls.NavigationService;
+using NavigationService = GALRANIA.Core.CustomControls.NavigationService;
 
 namespace BraraFen.Standard.Views
 {

@@ -1,9 +1,8 @@
 using System;
 using System.IO;
 using GALRANIA.Core.CustomControls.NavigationService;
+using NavigationService = GALRANIA.Core.CustomControls.NavigationService;
 using BraraFen.Standard.Interfaces;
-using BraraFen.Standard.Singletons;
-using BraraFen.Standard.Views.WindowsScaling;
 using Telerik.XamarinForms.PdfViewer;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,7 +1,6 @@
 using GALRANIA.Core.Common.Base;
 using GALRANIA.Core.CustomControls.NavigationService;
-using BraraFen.Standard.Common.Constants;
-using BraraFen.Standard.Common.HelperClasses;
+using NavigationService = GALRANIA.Core.CustomControls.NavigationService;
 using BraraFen.Standard.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

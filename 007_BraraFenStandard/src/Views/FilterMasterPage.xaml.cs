@@ -1,8 +1,8 @@
 using GALRANIA.Core.Common.Keys;
+using Enums = GALRANIA.Core.Common.Keys.Enums;
 using GALRANIA.Core.Common.Setting;
 using GALRANIA.Core.CustomControls.Controls;
 using GALRANIA.Core.DAL.Interfaces;
-using GALRANIA.Core.DAL.Repositories;
 using GALRANIA.Core.Entities;
 using GALRANIA.Core.Common;
 using GALRANIA.Core.Common.HelperClasses;

@@ -6,7 +6,6 @@ using GALRANIA.Core.Common;
 using GALRANIA.Core.Common.Base;
 using GALRANIA.Core.Models.Flight;
 using BraraFen.Standard.Interfaces;
-using BraraFen.Standard.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
@@ -16,8 +15,10 @@ using GALRANIA.Core.Common.Keys;
 using GALRANIA.Core.Common.Keys.Enums;
 using GALRANIA.Core.Common.HelperClasses;
 using GALRANIA.Core.Models.BriefingMessage;
-using Xamarin.CommunityToolkit.Extensions;
 using ListView = Xamarin.Forms.ListView;
+using Application = Xamarin.Forms.Application;
+using NavigationPage = Xamarin.Forms.NavigationPage;
+using Keys = GALRANIA.Core.Common.Keys;
 using Point = System.Drawing.Point;
 
 namespace BraraFen.Standard.Views
@@ -269,7 +270,7 @@ namespace BraraFen.Standard.Views
                 {
                     return false;
                 }
-                panelFlightList.HandleRefreshClicked(isFlightList: true, extraFilter: null, isCausedByTimer: true, cancelToken: BaseCancellationToken);
+                panelFlightList.HandleRefreshClicked(forceRefresh: true, page: null, isAutoRefresh: true, cancellationToken: BaseCancellationToken);
                 return true;
             });
         }
@@ -287,12 +288,12 @@ namespace BraraFen.Standard.Views
 
             // A manual refresh clears the filter mark, because the reload passes no extra filter.
             navBar.IsFilterActive = false;
-            panelFlightList.HandleRefreshClicked(isFlightList: true, extraFilter: null, isCausedByTimer: false, cancelToken: BaseCancellationToken);
+            panelFlightList.HandleRefreshClicked(forceRefresh: true, page: null, isAutoRefresh: false, cancellationToken: BaseCancellationToken);
         }
 
         public void HandleFilterDone()
         {
-            panelFlightList.HandleRefreshClicked(isFlightList: true, extraFilter: null, isCausedByTimer: false, cancelToken: BaseCancellationToken);
+            panelFlightList.HandleRefreshClicked(forceRefresh: true, page: null, isAutoRefresh: false, cancellationToken: BaseCancellationToken);
         }
 
         private void Filter_Clicked(object sender, EventArgs e)

@@ -16,6 +16,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
+using Position = Xamarin.Forms.Maps.Position;
 using Xamarin.Forms.Xaml;
 
 namespace BraraFen.Standard.Views

@@ -1,4 +1,5 @@
 using GALRANIA.Core.Common.Base;
+using GALRANIA.Core.Common.HelperClasses;
 using GALRANIA.Core.Dtos;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

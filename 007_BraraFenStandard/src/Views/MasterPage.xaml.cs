@@ -3,6 +3,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using GALRANIA.Core.CustomControls.Controls;
 using GALRANIA.Core.Common.Base;
+using GALRANIA.Core.Common.HelperClasses;
 
 namespace BraraFen.Standard.Views
 {

@@ -1,6 +1,5 @@
 using GALRANIA.Core.Common.Base;
 using BraraFen.Standard.Controls;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -48,7 +47,7 @@ namespace BraraFen.Standard.Views
         {
             // A square allocation counts as horizontal, since only width strictly below height is
             // vertical.
-            _orientation = width < height ? OrientationValue.Vertical : OrientationValue.Horizontal;
+            _orientation = width < height ? OrientationValue.Portrait : OrientationValue.Landscape;
             GridSizeChange(width, height);
         }
 
@@ -63,7 +62,7 @@ namespace BraraFen.Standard.Views
             // The base allocation is done here rather than in the override, so it still runs on
             // every resize, ahead of the icon size change.
             base.OnSizeAllocated(width, height);
-            if (_orientation == OrientationValue.Vertical)
+            if (_orientation == OrientationValue.Portrait)
             {
                 // Portrait gives the tab menu larger icons, 56 against 46 in landscape.
                 tabMenu.ImageSize = 56;

@@ -7,7 +7,6 @@ using GALRANIA.Core.Services.ConnectedApps;
 using Microsoft.AppCenter.Analytics;
 using System;
 using System.Threading.Tasks;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
