@@ -114,7 +114,7 @@ namespace BraraFen.Standard.Views
             // In portrait the whole page is padded by the insets and the list carries no padding.
             // In landscape the page keeps only the bottom inset and the list takes the side inset.
             // Any orientation not listed here leaves padding as it was.
-            if (new[] { Keys.Orientation.Portrait, Keys.Orientation.PortraitFlipped }.Contains(orientation))
+            if (new[] { Keys.Orientation.Portrait, Keys.Orientation.PortraitUpsideDown }.Contains(orientation))
             {
                 Padding = new Thickness(insets.Left, insets.Top, insets.Right, insets.Bottom);
 
@@ -154,7 +154,7 @@ namespace BraraFen.Standard.Views
             {
                 var orientation = DependencyService.Get<IShare>().GetDeviceOrientation();
                 var insets = this.On<iOS>().SafeAreaInsets();
-                if (new[] { Keys.Orientation.Portrait, Keys.Orientation.PortraitFlipped }.Contains(orientation))
+                if (new[] { Keys.Orientation.Portrait, Keys.Orientation.PortraitUpsideDown }.Contains(orientation))
                 {
                     // Only a Padding value that differs from the insets triggers a reapply, and
                     // the flag then skips the next Padding change. Setting Padding inside

@@ -1,6 +1,7 @@
 using System;
 using GALRANIA.Core.Common.Base;
 using GALRANIA.Core.CustomControls.NavigationService;
+using NavigationService = GALRANIA.Core.CustomControls.NavigationService;
 using GALRANIA.Core.Models;
 using Plugin.Connectivity;
 using BraraFen.Standard.Interfaces;
