@@ -61,28 +61,9 @@ namespace Naxam.Controls.Forms
         public static readonly BindableProperty ZoomLevelProperty =
             BindableProperty.Create(nameof(ZoomLevel), typeof(double), typeof(MapView), 0d, BindingMode.TwoWay);
 
-        public static readonly BindableProperty MapStyleProperty =
-            BindableProperty.Create(nameof(MapStyle), typeof(MapStyle), typeof(MapView), null,
-                propertyChanged: (b, o, n) => ((MapView)b).LoadStyle());
-
-        public static readonly BindableProperty ShowUserLocationProperty =
-            BindableProperty.Create(nameof(ShowUserLocation), typeof(bool), typeof(MapView), false);
-
-        public static readonly BindableProperty RotateEnabledProperty =
-            BindableProperty.Create(nameof(RotateEnabled), typeof(bool), typeof(MapView), true);
-
-        public static readonly BindableProperty ForegroundLoadColorProperty =
-            BindableProperty.Create(nameof(ForegroundLoadColor), typeof(Color), typeof(MapView), Color.Default);
-
-        public static readonly BindableProperty DidTapOnMapCommandProperty =
-            BindableProperty.Create(nameof(DidTapOnMapCommand), typeof(ICommand), typeof(MapView));
-
-        public static readonly BindableProperty DidFinishLoadingStyleCommandProperty =
-            BindableProperty.Create(nameof(DidFinishLoadingStyleCommand), typeof(ICommand), typeof(MapView), null,
-                propertyChanged: (b, o, n) => ((MapView)b).LoadStyle());
-
         private readonly MapFunctions _functions;
-        private MapStyle _loadedStyle;
+        private MapStyle _mapStyle, _loadedStyle;
+        private ICommand _didFinishLoadingStyleCommand;
 
         public MapView()
         {
@@ -93,17 +74,25 @@ namespace Naxam.Controls.Forms
 
         public double ZoomLevel { get => (double)GetValue(ZoomLevelProperty); set => SetValue(ZoomLevelProperty, value); }
 
-        public MapStyle MapStyle { get => (MapStyle)GetValue(MapStyleProperty); set => SetValue(MapStyleProperty, value); }
+        public MapStyle MapStyle
+        {
+            get => _mapStyle;
+            set { _mapStyle = value; LoadStyle(); }
+        }
 
-        public bool ShowUserLocation { get => (bool)GetValue(ShowUserLocationProperty); set => SetValue(ShowUserLocationProperty, value); }
+        public bool ShowUserLocation { get; set; }
 
-        public bool RotateEnabled { get => (bool)GetValue(RotateEnabledProperty); set => SetValue(RotateEnabledProperty, value); }
+        public bool RotateEnabled { get; set; } = true;
 
-        public Color ForegroundLoadColor { get => (Color)GetValue(ForegroundLoadColorProperty); set => SetValue(ForegroundLoadColorProperty, value); }
+        public Color ForegroundLoadColor { get; set; }
 
-        public ICommand DidTapOnMapCommand { get => (ICommand)GetValue(DidTapOnMapCommandProperty); set => SetValue(DidTapOnMapCommandProperty, value); }
+        public ICommand DidTapOnMapCommand { get; set; }
 
-        public ICommand DidFinishLoadingStyleCommand { get => (ICommand)GetValue(DidFinishLoadingStyleCommandProperty); set => SetValue(DidFinishLoadingStyleCommandProperty, value); }
+        public ICommand DidFinishLoadingStyleCommand
+        {
+            get => _didFinishLoadingStyleCommand;
+            set { _didFinishLoadingStyleCommand = value; LoadStyle(); }
+        }
 
         public IMapFunctions Functions => _functions;
 

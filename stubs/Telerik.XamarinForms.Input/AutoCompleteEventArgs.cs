@@ -47,9 +47,6 @@ namespace Telerik.XamarinForms.Input.AutoCompleteView
         public static readonly BindableProperty HighlightTextProperty =
             BindableProperty.Create(nameof(HighlightText), typeof(string), typeof(SuggestionItemLabel));
 
-        public static readonly BindableProperty HighlightTextColorProperty =
-            BindableProperty.Create(nameof(HighlightTextColor), typeof(Color), typeof(SuggestionItemLabel), Color.Default);
-
         public string UnformattedText
         {
             get => (string)GetValue(UnformattedTextProperty);
@@ -62,10 +59,6 @@ namespace Telerik.XamarinForms.Input.AutoCompleteView
             set => SetValue(HighlightTextProperty, value);
         }
 
-        public Color HighlightTextColor
-        {
-            get => (Color)GetValue(HighlightTextColorProperty);
-            set => SetValue(HighlightTextColorProperty, value);
-        }
+        public Color HighlightTextColor { get; set; }
     }
 }

@@ -22,36 +22,6 @@ namespace Telerik.XamarinForms.Input
             BindableProperty.Create(nameof(Text), typeof(string), typeof(RadAutoCompleteView), string.Empty, BindingMode.TwoWay,
                 propertyChanged: (b, o, n) => ((RadAutoCompleteView)b).Filter());
 
-        public static readonly BindableProperty TextSearchPathProperty =
-            BindableProperty.Create(nameof(TextSearchPath), typeof(string), typeof(RadAutoCompleteView));
-
-        public static readonly BindableProperty CompletionModeProperty =
-            BindableProperty.Create(nameof(CompletionMode), typeof(CompletionMode), typeof(RadAutoCompleteView), CompletionMode.StartsWith);
-
-        public static readonly BindableProperty SearchThresholdProperty =
-            BindableProperty.Create(nameof(SearchThreshold), typeof(int), typeof(RadAutoCompleteView), 1);
-
-        public static readonly BindableProperty WatermarkProperty =
-            BindableProperty.Create(nameof(Watermark), typeof(string), typeof(RadAutoCompleteView));
-
-        public static readonly BindableProperty WatermarkTextColorProperty =
-            BindableProperty.Create(nameof(WatermarkTextColor), typeof(Color), typeof(RadAutoCompleteView), Color.Default);
-
-        public static readonly BindableProperty FontSizeProperty =
-            BindableProperty.Create(nameof(FontSize), typeof(double), typeof(RadAutoCompleteView), 14d);
-
-        public static readonly BindableProperty TextColorProperty =
-            BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(RadAutoCompleteView), Color.Default);
-
-        public static readonly BindableProperty SuggestionViewBackgroundColorProperty =
-            BindableProperty.Create(nameof(SuggestionViewBackgroundColor), typeof(Color), typeof(RadAutoCompleteView), Color.Default);
-
-        public static readonly BindableProperty SuggestionItemTemplateProperty =
-            BindableProperty.Create(nameof(SuggestionItemTemplate), typeof(DataTemplate), typeof(RadAutoCompleteView));
-
-        public static readonly BindableProperty SuggestionViewHeightProperty =
-            BindableProperty.Create(nameof(SuggestionViewHeight), typeof(double), typeof(RadAutoCompleteView), -1d);
-
         private readonly Entry _entry;
         private readonly ListView _suggestions;
         private string _selectedText;
@@ -60,15 +30,7 @@ namespace Telerik.XamarinForms.Input
         {
             _entry = new Entry();
             _entry.SetBinding(Entry.TextProperty, new Binding(nameof(Text), BindingMode.TwoWay, source: this));
-            _entry.SetBinding(Entry.PlaceholderProperty, new Binding(nameof(Watermark), source: this));
-            _entry.SetBinding(Entry.PlaceholderColorProperty, new Binding(nameof(WatermarkTextColor), source: this));
-            _entry.SetBinding(Entry.FontSizeProperty, new Binding(nameof(FontSize), source: this));
-            _entry.SetBinding(Entry.TextColorProperty, new Binding(nameof(TextColor), source: this));
-
             _suggestions = new ListView { IsVisible = false };
-            _suggestions.SetBinding(ItemsView<Cell>.ItemTemplateProperty, new Binding(nameof(SuggestionItemTemplate), source: this));
-            _suggestions.SetBinding(BackgroundColorProperty, new Binding(nameof(SuggestionViewBackgroundColor), source: this));
-            _suggestions.SetBinding(HeightRequestProperty, new Binding(nameof(SuggestionViewHeight), source: this));
             _suggestions.ItemSelected += OnSuggestionSelected;
 
             Content = new StackLayout { Spacing = 0, Children = { _entry, _suggestions } };
@@ -82,25 +44,25 @@ namespace Telerik.XamarinForms.Input
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
 
-        public string TextSearchPath { get => (string)GetValue(TextSearchPathProperty); set => SetValue(TextSearchPathProperty, value); }
+        public string TextSearchPath { get; set; }
 
-        public CompletionMode CompletionMode { get => (CompletionMode)GetValue(CompletionModeProperty); set => SetValue(CompletionModeProperty, value); }
+        public CompletionMode CompletionMode { get; set; } = CompletionMode.StartsWith;
 
-        public int SearchThreshold { get => (int)GetValue(SearchThresholdProperty); set => SetValue(SearchThresholdProperty, value); }
+        public int SearchThreshold { get; set; } = 1;
 
-        public string Watermark { get => (string)GetValue(WatermarkProperty); set => SetValue(WatermarkProperty, value); }
+        public string Watermark { get => _entry.Placeholder; set => _entry.Placeholder = value; }
 
-        public Color WatermarkTextColor { get => (Color)GetValue(WatermarkTextColorProperty); set => SetValue(WatermarkTextColorProperty, value); }
+        public Color WatermarkTextColor { get => _entry.PlaceholderColor; set => _entry.PlaceholderColor = value; }
 
-        public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
+        public double FontSize { get => _entry.FontSize; set => _entry.FontSize = value; }
 
-        public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
+        public Color TextColor { get => _entry.TextColor; set => _entry.TextColor = value; }
 
-        public Color SuggestionViewBackgroundColor { get => (Color)GetValue(SuggestionViewBackgroundColorProperty); set => SetValue(SuggestionViewBackgroundColorProperty, value); }
+        public Color SuggestionViewBackgroundColor { get => _suggestions.BackgroundColor; set => _suggestions.BackgroundColor = value; }
 
-        public DataTemplate SuggestionItemTemplate { get => (DataTemplate)GetValue(SuggestionItemTemplateProperty); set => SetValue(SuggestionItemTemplateProperty, value); }
+        public DataTemplate SuggestionItemTemplate { get => _suggestions.ItemTemplate; set => _suggestions.ItemTemplate = value; }
 
-        public double SuggestionViewHeight { get => (double)GetValue(SuggestionViewHeightProperty); set => SetValue(SuggestionViewHeightProperty, value); }
+        public double SuggestionViewHeight { get => _suggestions.HeightRequest; set => _suggestions.HeightRequest = value; }
 
         private string SearchTextOf(object item)
         {

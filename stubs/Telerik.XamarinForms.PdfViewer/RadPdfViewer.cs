@@ -36,23 +36,19 @@ namespace Telerik.XamarinForms.PdfViewer
 
     public class RadPdfViewer : View
     {
-        public static readonly BindableProperty SourceProperty =
-            BindableProperty.Create(nameof(Source), typeof(DocumentSource), typeof(RadPdfViewer), null,
-                propertyChanged: (b, o, n) => ((RadPdfViewer)b).CheckSource((DocumentSource)n));
-
-        public static readonly BindableProperty MaxZoomLevelProperty =
-            BindableProperty.Create(nameof(MaxZoomLevel), typeof(double), typeof(RadPdfViewer), 4d);
-
-        public static readonly BindableProperty SourceExceptionTemplateProperty =
-            BindableProperty.Create(nameof(SourceExceptionTemplate), typeof(DataTemplate), typeof(RadPdfViewer));
+        private DocumentSource _source;
 
         public event EventHandler<SourceExceptionEventArgs> SourceException;
 
-        public DocumentSource Source { get => (DocumentSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
+        public DocumentSource Source
+        {
+            get => _source;
+            set { _source = value; CheckSource(value); }
+        }
 
-        public double MaxZoomLevel { get => (double)GetValue(MaxZoomLevelProperty); set => SetValue(MaxZoomLevelProperty, value); }
+        public double MaxZoomLevel { get; set; } = 4;
 
-        public DataTemplate SourceExceptionTemplate { get => (DataTemplate)GetValue(SourceExceptionTemplateProperty); set => SetValue(SourceExceptionTemplateProperty, value); }
+        public DataTemplate SourceExceptionTemplate { get; set; }
 
         private void CheckSource(DocumentSource source)
         {
@@ -80,12 +76,9 @@ namespace Telerik.XamarinForms.PdfViewer
         public static readonly BindableProperty PdfViewerProperty =
             BindableProperty.Create(nameof(PdfViewer), typeof(RadPdfViewer), typeof(RadPdfViewerToolbar));
 
-        public static readonly BindableProperty IsScrollableProperty =
-            BindableProperty.Create(nameof(IsScrollable), typeof(bool), typeof(RadPdfViewerToolbar), false);
-
         public RadPdfViewer PdfViewer { get => (RadPdfViewer)GetValue(PdfViewerProperty); set => SetValue(PdfViewerProperty, value); }
 
-        public bool IsScrollable { get => (bool)GetValue(IsScrollableProperty); set => SetValue(IsScrollableProperty, value); }
+        public bool IsScrollable { get; set; }
 
         public IList<ToolbarItemBase> Items { get; } = new List<ToolbarItemBase>();
     }

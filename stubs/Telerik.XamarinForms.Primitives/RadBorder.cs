@@ -12,9 +12,6 @@ namespace Telerik.XamarinForms.Primitives
         public static readonly BindableProperty BorderThicknessProperty =
             BindableProperty.Create(nameof(BorderThickness), typeof(Thickness), typeof(RadBorder), default(Thickness));
 
-        public static readonly BindableProperty CornerRadiusProperty =
-            BindableProperty.Create(nameof(CornerRadius), typeof(Thickness), typeof(RadBorder), default(Thickness));
-
         public Color BorderColor
         {
             get => (Color)GetValue(BorderColorProperty);
@@ -27,11 +24,7 @@ namespace Telerik.XamarinForms.Primitives
             set => SetValue(BorderThicknessProperty, value);
         }
 
-        public Thickness CornerRadius
-        {
-            get => (Thickness)GetValue(CornerRadiusProperty);
-            set => SetValue(CornerRadiusProperty, value);
-        }
+        public Thickness CornerRadius { get; set; }
 
         public static Color GetBorderColor(BindableObject view) => (Color)view.GetValue(BorderColorProperty);
 
