@@ -1,3 +1,4 @@
+using Realms;
 using System.Threading.Tasks;
 
 namespace GALRANIA.Core.DAL.Interfaces
@@ -8,6 +9,9 @@ namespace GALRANIA.Core.DAL.Interfaces
     public interface IDalServices
     {
         bool IsSessionExpired();
+
         Task<bool> DeleteAllDateBase();
+
+        Task<Realm> InitRealm();
     }
 }
