@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
-using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -191,31 +190,12 @@ namespace Phone
 
         Element Need(string target) => Find(target) ?? throw new InvalidOperationException($"not on screen: {target}");
 
-        static Type _touchEffect;
-        static BindableProperty Attached(string typeName, string field)
-        {
-            _touchEffect = _touchEffect ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null);
-            return _touchEffect?.GetField(field, BindingFlags.Public | BindingFlags.Static)?.GetValue(null) as BindableProperty;
-        }
-
-        static ICommand OwnCommand(Element e, out object parameter)
-        {
-            parameter = null;
-            if (Attached("Xamarin.CommunityToolkit.Effects.TouchEffect", "CommandProperty") is BindableProperty touch && e.GetValue(touch) is ICommand tc)
-            {
-                parameter = Attached("Xamarin.CommunityToolkit.Effects.TouchEffect", "CommandParameterProperty") is BindableProperty tp ? e.GetValue(tp) : null;
-                return tc;
-            }
-            if (e.GetType().Assembly == Forms) return null;
-            parameter = e.GetType().GetProperty("CommandParameter")?.GetValue(e);
-            return e.GetType().GetProperty("Command")?.GetValue(e) as ICommand;
-        }
-
         static bool Tappable(Element e) =>
             e is Button || e is ImageButton || e is MenuItem || e is Switch || e is CheckBox || e is Cell
-            || (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()) || OwnCommand(e, out _) != null;
+            || (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
 
-        /// <summary>Taps the element (by x:Name or text): the innermost tappable thing at or around it gets the tap.</summary>
+        /// <summary>Taps the element (by x:Name or text): the innermost tappable thing at or around it gets the tap
+        /// (tap gestures carry the Ext* controls' and TouchEffect's commands).</summary>
         public void Tap(string target) => Act(() =>
         {
             var el = Need(target);
@@ -231,11 +211,6 @@ namespace Phone
                     case MenuItem m: ((IMenuItemController)m).Activate(); return;
                     case Switch s: s.IsToggled = !s.IsToggled; return;
                     case CheckBox c: c.IsChecked = !c.IsChecked; return;
-                }
-                if (OwnCommand(e, out var p) is ICommand cmd)
-                {
-                    if (cmd.CanExecute(p)) cmd.Execute(p);
-                    return;
                 }
                 if (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() is var taps && taps.Count > 0)
                 {
