@@ -136,6 +136,13 @@ namespace Phone
         /// <summary>Switches the phone's connection (the connectivity stand-in raises its change event on the UI thread).</summary>
         public void Online(bool online) => _ui.Invoke(() => { Print(online ? "ONLINE" : "OFFLINE"); SetOnline(online); });
 
+        /// <summary>The phone's theme changes (read by the app on its next resume).</summary>
+        public void Theme(bool dark) => _ui.Invoke(() =>
+        {
+            _options.Dark = dark;
+            App.TriggerThemeChanged(new AppThemeChangedEventArgs(dark ? OSAppTheme.Dark : OSAppTheme.Light));
+        });
+
         /// <summary>The app goes to the background / comes back (OnSleep / OnResume).</summary>
         public void Sleep() => _ui.Invoke(() => App.SendSleep());
         public void Resume() => _ui.Invoke(() => App.SendResume());

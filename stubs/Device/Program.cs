@@ -1,6 +1,7 @@
 // Device stand-in (the Android head can't be built here): the start. Options: --server URL, --tablet, --data DIR,
 // --dark. Then it reads commands from standard input: show | tap X | type X text | enter X | pick X item | back |
-// wait X [seconds] | answer A | push message | offline | online | sleep | resume | quit.
+// wait X [seconds] | answer A | push message | offline | online | dark | light | sleep |
+// resume | quit.
 // X is an x:Name or a text on screen; quote it ("Log in") when a command takes more after it.
 using System;
 using System.Collections.Generic;
@@ -53,6 +54,8 @@ namespace Phone
                         case "push": host.Push(rest); break;
                         case "offline": host.Online(false); break;
                         case "online": host.Online(true); break;
+                        case "dark": host.Theme(true); break;
+                        case "light": host.Theme(false); break;
                         case "sleep": host.Sleep(); break;
                         case "resume": host.Resume(); break;
                         case "quit": return 0;
