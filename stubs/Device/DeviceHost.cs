@@ -1,6 +1,7 @@
 // Device stand-in (the Android head can't be built here): starts the phone (UI thread, platform services,
-// dialogs, the app's platform services) and the app on it, and hands the screen driver to the start and to tests.
+// dialogs, the app's platform services) and the app on it; the host is the screen driver of the start and tests.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -13,9 +14,8 @@ namespace Phone
     {
         /// <summary>Root URL of the server stand-in, e.g. http://127.0.0.1:5080 (null: the app's defaults).</summary>
         public string Server;
-        public bool Tablet;
-        public bool Dark;
-        /// <summary>The phone's data folder (BRARAFEN_DATA_DIR); null: a folder under the temp folder.</summary>
+        public bool Tablet, Dark;
+        /// <summary>The phone's data folder (BRARAFEN_DATA_DIR); null: brarafen-device in the temp folder.</summary>
         public string DataDir;
         /// <summary>Where the phone prints (toasts, alerts, pages); null: the console.</summary>
         public TextWriter Out;
@@ -31,56 +31,52 @@ namespace Phone
 
         readonly List<string> _printed = new List<string>();
         readonly DeviceOptions _options;
+        readonly Size _size;
 
         public static string DataDir => Environment.GetEnvironmentVariable("BRARAFEN_DATA_DIR");
-
-        public Screen Screen { get; }
         public Application App { get; private set; }
         public UiThread Ui => _ui;
 
-        /// <summary>Answers for the next alerts/action sheets/prompts: a button text, "yes"/"no", or a prompt's text.</summary>
-        public System.Collections.Concurrent.ConcurrentQueue<string> Answers => _dialogs.Answers;
+        /// <summary>Answers for the next alerts and action sheets: a button text, or "yes"/"no".</summary>
+        public ConcurrentQueue<string> Answers => _dialogs.Answers;
 
         DeviceHost(DeviceOptions options)
         {
             _options = options;
-            Screen = new Screen(_ui, options.Tablet ? new Size(1280, 800) : new Size(411, 823));
+            _size = options.Tablet ? new Size(1280, 800) : new Size(411, 823);
         }
 
-        /// <summary>Starts the phone and the app on it (createApp null: the real app), and sends the app's start.</summary>
+        /// <summary>Starts the phone and the app on it (createApp null: the real app) and sends the app's start.</summary>
         public static DeviceHost Start(DeviceOptions options, Func<Application> createApp = null)
         {
             lock (Gate)
             {
                 if (_ui == null)
                 {
-                    _ui = new UiThread();
-                    _ui.Unhandled = e => Print("UNHANDLED: " + e);
+                    _ui = new UiThread { Unhandled = e => Print("UNHANDLED: " + e) };
                     _dialogs = _ui.Invoke(() => new Dialogs(_ui));
                     System.Threading.Tasks.TaskScheduler.UnobservedTaskException += (s, e) => Print("UNOBSERVED: " + e.Exception.InnerException);
-                    _syncTimer = new Timer(_ => _ui.Post(() => _current?.Screen.Sync()), null, 50, 50);
+                    _syncTimer = new Timer(_ => _ui.Post(() => _current?.Sync()), null, 50, 50);
                 }
                 _current?.Stop();
-                var host = new DeviceHost(options);
-                _current = host;
+                var host = _current = new DeviceHost(options);
                 while (_dialogs.Answers.TryDequeue(out _)) { }
                 Environment.SetEnvironmentVariable("BRARAFEN_DATA_DIR",
                     Directory.CreateDirectory(options.DataDir ?? Path.Combine(Path.GetTempPath(), "brarafen-device")).FullName);
                 _ui.Invoke(() =>
                 {
                     Xamarin.Forms.Device.PlatformServices = new PlatformServices(_ui, options);
-                    Xamarin.Forms.Device.Info = new ScreenInfo(host.Screen.TopPageSize);
+                    Xamarin.Forms.Device.Info = new ScreenInfo(host._size);
                     Xamarin.Forms.Device.SetIdiom(options.Tablet ? TargetIdiom.Tablet : TargetIdiom.Phone);
                     Xamarin.Forms.Device.SetFlags(new List<string>());
                     DependencyService.Register<Xamarin.Forms.Internals.ISystemResourcesProvider, SystemResources>();
                     ConfigureServer(options.Server);
                     RegisterServices(options);
-                    Application app = null;
-                    if (createApp != null) app = createApp();
-                    else CreateApp(ref app);
-                    host.App = app ?? throw new InvalidOperationException("no app to start: build with the app (007) or pass one");
+                    Application app = createApp?.Invoke();
+                    if (createApp == null) CreateApp(ref app);
+                    host.App = app ?? throw new InvalidOperationException("no app: build with the app project (007) or pass one");
                     app.SendStart();
-                    host.Screen.Sync();
+                    host.Sync();
                 });
                 return host;
             }
@@ -91,13 +87,12 @@ namespace Phone
         static partial void CreateApp(ref Application app);
         static partial void SetOnline(bool online);
 
-        /// <summary>Everything the phone prints goes here: the output writer and the list tests read.</summary>
+        /// <summary>What the phone prints goes to the output and to Printed.</summary>
         public static void Print(string text)
         {
             var host = _current;
-            if (host == null) { Console.WriteLine(text); return; }
-            lock (host._printed) host._printed.Add(text);
-            (host._options.Out ?? Console.Out).WriteLine(text);
+            if (host != null) lock (host._printed) host._printed.Add(text);
+            (host?._options.Out ?? Console.Out).WriteLine(text);
         }
 
         public IReadOnlyList<string> Printed { get { lock (_printed) return _printed.ToList(); } }
@@ -114,29 +109,21 @@ namespace Phone
             return true;
         }
 
-        public string Show() => Screen.Show();
-        public void Tap(string target) => Screen.Tap(target);
-        public void Type(string target, string text, bool enter = false) => Screen.Type(target, text, enter);
-        public void Enter(string target) => Screen.Enter(target);
-        public void Pick(string target, string item) => Screen.Pick(target, item);
-        public void Back() => Screen.Back();
-        public bool WaitFor(string target, int timeoutMs = 10000) => Screen.WaitFor(target, timeoutMs);
-
         /// <summary>Runs code on the UI thread and waits for it.</summary>
         public T Run<T>(Func<T> func) => _ui.Invoke(func);
 
-        /// <summary>A push notification arrives: the app's "PushNotification" message with the text.</summary>
-        public void Push(string message) => _ui.Invoke(() =>
-        {
-            Print("PUSH: " + message);
-            typeof(MessagingCenter).GetMethods().Single(m => m.Name == "Send" && m.GetGenericArguments().Length == 2)
-                .MakeGenericMethod(App.GetType(), typeof(string)).Invoke(null, new object[] { App, "PushNotification", message });
-        });
+        // MessagingCenter's Send/Unsubscribe with the app's own type as the sender type.
+        void Messaging(string name, params object[] args) => typeof(MessagingCenter).GetMethods()
+            .Single(m => m.Name == name && m.GetGenericArguments().Length == 2 && m.GetParameters().Length == args.Length)
+            .MakeGenericMethod(App.GetType(), typeof(string)).Invoke(null, args);
 
-        /// <summary>Switches the phone's connection (the connectivity stand-in raises its change event on the UI thread).</summary>
+        /// <summary>A push notification arrives: the app's "PushNotification" message with the text.</summary>
+        public void Push(string message) => _ui.Invoke(() => { Print("PUSH: " + message); Messaging("Send", App, "PushNotification", message); });
+
+        /// <summary>Switches the phone's connection (the connectivity stand-in raises its change on the UI thread).</summary>
         public void Online(bool online) => _ui.Invoke(() => { Print(online ? "ONLINE" : "OFFLINE"); SetOnline(online); });
 
-        /// <summary>The phone's theme changes (read by the app on its next resume).</summary>
+        /// <summary>The phone's theme changes (the app reads it on start and resume).</summary>
         public void Theme(bool dark) => _ui.Invoke(() =>
         {
             _options.Dark = dark;
@@ -147,15 +134,13 @@ namespace Phone
         public void Sleep() => _ui.Invoke(() => App.SendSleep());
         public void Resume() => _ui.Invoke(() => App.SendResume());
 
-        /// <summary>Leaves the app: its messages are unsubscribed so a next start in this process stands alone.</summary>
+        /// <summary>Leaves the app (a next Start in this process stands alone).</summary>
         public void Stop()
         {
             if (_current != this) return;
             _ui.Invoke(() =>
             {
-                if (App != null)
-                    typeof(MessagingCenter).GetMethods().Single(m => m.Name == "Unsubscribe" && m.GetGenericArguments().Length == 2)
-                        .MakeGenericMethod(App.GetType(), typeof(string)).Invoke(null, new object[] { App, "PushNotification" });
+                if (App != null) Messaging("Unsubscribe", App, "PushNotification");
                 Application.Current = null;
             });
             _current = null;

@@ -1,6 +1,6 @@
-// Device stand-in (the Android head can't be built here): the phone's alert, action-sheet and prompt dialogs.
+// Device stand-in (the Android head can't be built here): the phone's alert and action-sheet dialogs.
 // Xamarin.Forms sends them through MessagingCenter; each is printed and answered from a queue of answers
-// (default: accept / the first button / the initial text).
+// (default: accept / the first button).
 using System.Collections.Concurrent;
 using System.Linq;
 using Xamarin.Forms;
@@ -10,7 +10,7 @@ namespace Phone
 {
     sealed class Dialogs
     {
-        /// <summary>Answers for the next dialogs, in order: a button text (or "yes"/"no") or a prompt's text.</summary>
+        /// <summary>Answers for the next dialogs, in order: a button text (or "yes"/"no").</summary>
         public readonly ConcurrentQueue<string> Answers = new ConcurrentQueue<string>();
         readonly UiThread _ui;
 
@@ -19,7 +19,6 @@ namespace Phone
             _ui = ui;
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (p, a) => Alert(a));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (p, a) => Sheet(a));
-            MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (p, a) => Prompt(a));
         }
 
         string Next() => Answers.TryDequeue(out var answer) ? answer : null;
@@ -41,11 +40,5 @@ namespace Phone
             _ui.Post(() => a.SetResult(answer));
         }
 
-        void Prompt(PromptArguments a)
-        {
-            var answer = Next() ?? a.InitialValue ?? string.Empty;
-            DeviceHost.Print($"PROMPT: {a.Title} | {a.Message} -> {answer}");
-            _ui.Post(() => a.Result.TrySetResult(answer == a.Cancel ? null : answer));
-        }
     }
 }

@@ -39,13 +39,11 @@ namespace Phone
             switch (size)
             {
                 case NamedSize.Micro: return 10;
-                case NamedSize.Small: return 14;
                 case NamedSize.Medium: return 17;
                 case NamedSize.Large: return 22;
-                case NamedSize.Body: return 16;
+                case NamedSize.Body: case NamedSize.Subtitle: return 16;
                 case NamedSize.Caption: return 12;
                 case NamedSize.Header: return 96;
-                case NamedSize.Subtitle: return 16;
                 case NamedSize.Title: return 24;
                 default: return 14;
             }
@@ -54,20 +52,16 @@ namespace Phone
         public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) =>
             await Http.GetStreamAsync(uri, cancellationToken);
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => new FolderStore(Path.Combine(DeviceHost.DataDir, "isolated"));
+        // Only images from the web would cache here; the app shows none.
+        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
 
         public void OpenUriAction(Uri uri) => DeviceHost.Print("OPEN URI: " + uri);
 
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
-            timer = new Timer(_ => _ui.Post(() =>
-            {
-                if (!callback())
-                    timer.Dispose();
-                else
-                    timer.Change(interval, Timeout.InfiniteTimeSpan);
-            }), null, interval, Timeout.InfiniteTimeSpan);
+            timer = new Timer(_ => _ui.Post(() => { if (callback()) timer.Change(interval, Timeout.InfiniteTimeSpan); else timer.Dispose(); }),
+                null, interval, Timeout.InfiniteTimeSpan);
         }
 
         public void QuitApplication() => DeviceHost.Print("QUIT APPLICATION");
@@ -75,24 +69,19 @@ namespace Phone
         // A plausible size: text at the font size wraps within the width constraint; other views get a touch target.
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
         {
-            var text = Screen.TextOf(view);
+            var text = DeviceHost.TextOf(view);
             var fontSize = view is IFontElement f && f.FontSize > 0 ? f.FontSize : 14;
-            if (text == null)
-                return new SizeRequest(new Size(Math.Min(48, widthConstraint), Math.Min(48, heightConstraint)));
-            return new SizeRequest(TextSize(text, fontSize, widthConstraint));
+            return new SizeRequest(text == null ? new Size(Math.Min(48, widthConstraint), Math.Min(48, heightConstraint)) : TextSize(text, fontSize, widthConstraint));
         }
 
         public static Size TextSize(string text, double fontSize, double widthConstraint = double.PositiveInfinity)
         {
-            var lines = (text ?? string.Empty).Split('\n');
-            double charWidth = fontSize * 0.55, width = 0;
-            var rows = 0;
-            foreach (var line in lines)
+            double charWidth = fontSize * 0.55, width = 0, rows = 0;
+            foreach (var line in (text ?? string.Empty).Split('\n'))
             {
                 var w = Math.Max(1, line.Length) * charWidth;
-                var wrapped = double.IsInfinity(widthConstraint) || widthConstraint <= 0 ? 1 : (int)Math.Ceiling(w / widthConstraint);
-                rows += Math.Max(1, wrapped);
-                width = Math.Max(width, Math.Min(w, double.IsInfinity(widthConstraint) ? w : widthConstraint));
+                rows += widthConstraint > 0 && !double.IsInfinity(widthConstraint) ? Math.Ceiling(w / widthConstraint) : 1;
+                width = Math.Max(width, Math.Min(w, widthConstraint));
             }
             return new Size(width, rows * fontSize * 1.3);
         }
@@ -116,23 +105,6 @@ namespace Phone
         public override double ScalingFactor => 2.0;
     }
 
-    sealed class FolderStore : IIsolatedStorageFile
-    {
-        readonly string _root;
-        public FolderStore(string root) { _root = Directory.CreateDirectory(root).FullName; }
-        string P(string p) => Path.Combine(_root, p);
-        public Task CreateDirectoryAsync(string path) { Directory.CreateDirectory(P(path)); return Task.CompletedTask; }
-        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(P(path)));
-        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(P(path)));
-        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(P(path))));
-        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
-        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
-            Task.FromResult<Stream>(new FileStream(P(path), mode, access, share));
-    }
-}
-
-namespace Phone
-{
     // The phone's system styles (Device.Styles keys) that an Application merges in.
     sealed class SystemResources : ISystemResourcesProvider
     {

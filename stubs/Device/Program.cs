@@ -1,6 +1,6 @@
 // Device stand-in (the Android head can't be built here): the start. Options: --server URL, --tablet, --data DIR,
 // --dark. Then it reads commands from standard input: show | tap X | type X text | enter X | pick X item | back |
-// wait X [seconds] | answer A | push message | offline | online | dark | light | sleep |
+// wait X [seconds] | answer A (for the next dialog) | push message | offline | online | dark | light | sleep |
 // resume | quit.
 // X is an x:Name or a text on screen; quote it ("Log in") when a command takes more after it.
 using System;

@@ -11,20 +11,9 @@ using Xamarin.Forms.Internals;
 
 namespace Phone
 {
-    public sealed class Screen
+    partial class DeviceHost
     {
-        readonly UiThread _ui;
-        readonly Size _size;
         List<Page> _shown = new List<Page>();
-
-        internal Screen(UiThread ui, Size size) { _ui = ui; _size = size; }
-
-        internal Size TopPageSize => _size;
-
-        sealed class Node
-        {
-            public Element El; public int Depth; public string Name; public string Text;
-        }
 
         /// <summary>The page on top: the last modal page, else the application's main page.</summary>
         public Page TopPage => _ui.Invoke(Top);
@@ -35,35 +24,28 @@ namespace Phone
             return main?.Navigation.ModalStack.LastOrDefault() ?? main;
         }
 
-        /// <summary>The pages on screen, container first (navigation/flyout/tabbed pages resolved to what they show).</summary>
-        static IEnumerable<Page> Chain(Page p, bool withHiddenFlyout)
+        // The pages on screen, containers first (navigation, flyout and tabbed pages resolved to what they show).
+        static IEnumerable<Page> Chain(Page p, bool hiddenFlyout)
         {
-            if (p == null) yield break;
-            yield return p;
-            IEnumerable<Page> inner = Enumerable.Empty<Page>();
-            if (p is FlyoutPage f)
-                inner = (f.IsPresented || withHiddenFlyout ? Chain(f.Flyout, withHiddenFlyout) : inner).Concat(Chain(f.Detail, withHiddenFlyout));
-            else if (p is IPageContainer<Page> c)
-                inner = Chain(c.CurrentPage, withHiddenFlyout);
-            foreach (var x in inner) yield return x;
+            if (p == null) return Enumerable.Empty<Page>();
+            var inner = p is FlyoutPage f ? (f.IsPresented || hiddenFlyout ? Chain(f.Flyout, hiddenFlyout) : Enumerable.Empty<Page>()).Concat(Chain(f.Detail, hiddenFlyout))
+                : p is IPageContainer<Page> c ? Chain(c.CurrentPage, hiddenFlyout) : Enumerable.Empty<Page>();
+            return new[] { p }.Concat(inner);
         }
 
-        /// <summary>Sends Appearing/Disappearing as the platform would and gives the top page the screen's size.</summary>
-        internal void Sync()
+        // What the platform does: Appearing/Disappearing as pages come and go, renderers for what is shown
+        // (pages then run their pending alerts, layouts measure), the screen's size for the top page.
+        void Sync()
         {
             var top = Top();
             var now = Chain(top, true).ToList();
-            foreach (var gone in _shown.Except(now).Reverse().ToList())
-                gone.SendDisappearing();
-            foreach (var come in now.Except(_shown))
-                come.SendAppearing();
+            foreach (var gone in _shown.Except(now).Reverse().ToList()) gone.SendDisappearing();
+            foreach (var come in now.Except(_shown)) come.SendAppearing();
             _shown = now;
             foreach (var page in now) Enable(page);
-            if (top != null && top.Bounds.Size != _size)
-                top.Layout(new Rectangle(Point.Zero, _size));
+            if (top != null && top.Bounds.Size != _size) top.Layout(new Rectangle(Point.Zero, _size));
         }
 
-        // What a renderer does for each element it shows: the page then runs its pending alerts, layouts measure.
         static void Enable(Element e)
         {
             if (e is VisualElement ve && !ve.IsPlatformEnabled) ve.IsPlatformEnabled = true;
@@ -72,14 +54,9 @@ namespace Phone
 
         static IEnumerable<Element> Children(Element e)
         {
-            if (e is ListView lv)
-            {
-                foreach (var c in ((IElementController)lv).LogicalChildren) yield return c;
-                foreach (var cell in ((ITemplatedItemsView<Cell>)lv).TemplatedItems.Cast<object>().SelectMany(Rows)) yield return cell;
-                yield break;
-            }
-            if (e is ViewCell vc) { if (vc.View != null) yield return vc.View; yield break; }
-            foreach (var c in ((IElementController)e).LogicalChildren) yield return c;
+            var logical = ((IElementController)e).LogicalChildren;
+            return e is ListView lv ? logical.Concat(Rows(((ITemplatedItemsView<Cell>)lv).TemplatedItems))
+                : e is ViewCell vc ? (vc.View != null ? new Element[] { vc.View } : new Element[0]) : logical;
         }
 
         // A grouped list's TemplatedItems holds the group lists; a flat one holds the cells.
@@ -88,55 +65,48 @@ namespace Phone
 
         static readonly Dictionary<Type, FieldInfo[]> FieldCache = new Dictionary<Type, FieldInfo[]>();
         static readonly FieldInfo NamesField = typeof(NameScope).GetField("_names", BindingFlags.Instance | BindingFlags.NonPublic);
-        static readonly Assembly Forms = typeof(Element).Assembly;
 
         // x:Name comes from each XAML root's name scope; pages built in code name their parts by their fields.
         static void AddNames(Element e, Dictionary<object, string> names)
         {
-            if (NameScope.GetNameScope(e) is NameScope ns && NamesField?.GetValue(ns) is Dictionary<string, object> d)
-                foreach (var kv in d) if (!names.ContainsKey(kv.Value)) names[kv.Value] = kv.Key;
+            if (NameScope.GetNameScope(e) is NameScope ns && NamesField.GetValue(ns) is Dictionary<string, object> d)
+                foreach (var kv in d) names.TryAdd(kv.Value, kv.Key);
             var type = e.GetType();
             if (!FieldCache.TryGetValue(type, out var fields))
             {
                 var list = new List<FieldInfo>();
-                for (var t = type; t != null && t.Assembly != Forms && t != typeof(object); t = t.BaseType)
+                for (var t = type; t.Assembly != typeof(Element).Assembly && t != typeof(object); t = t.BaseType)
                     list.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .Where(f => typeof(Element).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(object)));
+                        .Where(f => typeof(Element).IsAssignableFrom(f.FieldType) && !f.Name.Contains('<')));
                 FieldCache[type] = fields = list.ToArray();
             }
             foreach (var f in fields)
-                if (f.GetValue(e) is Element v && !names.ContainsKey(v) && !f.Name.Contains('<')) names[v] = f.Name;
+                if (f.GetValue(e) is Element v) names.TryAdd(v, f.Name);
         }
 
-        List<(Page Page, List<Node> Nodes)> Scan()
+        // Each page on screen (not the containers) with its visible elements and toolbar items: (element, depth, name, text).
+        static List<(Page Page, List<(Element El, int Depth, string Name, string Text)> Items)> Scan()
         {
-            var result = new List<(Page, List<Node>)>();
             var names = new Dictionary<object, string>();
+            var result = new List<(Page, List<(Element, int, string, string)>)>();
             foreach (var page in Chain(Top(), false).Where(p => !(p is IPageContainer<Page>) && !(p is FlyoutPage)))
             {
-                var nodes = new List<Node>();
-                void Visit(Element e, int depth)
+                var found = new List<Element>();
+                var depth = new Dictionary<Element, int>();
+                void Visit(Element e, int level)
                 {
                     if (e is VisualElement ve && !ve.IsVisible) return;
                     AddNames(e, names);
-                    nodes.Add(new Node { El = e, Depth = depth, Text = TextOf(e) });
-                    foreach (var c in Children(e).ToList()) Visit(c, depth + 1);
+                    found.Add(e);
+                    depth[e] = level;
+                    foreach (var c in Children(e).ToList()) Visit(c, level + 1);
                 }
                 Visit(page, 0);
-                foreach (var t in ToolbarOf(page)) nodes.Add(new Node { El = t, Depth = 1, Text = t.Text });
-                foreach (var n in nodes) n.Name = names.TryGetValue(n.El, out var nm) ? nm : (n.El as Element)?.StyleId ?? n.El.AutomationId;
-                result.Add((page, nodes));
+                for (Element e = page; e != null; e = e.Parent)
+                    if (e is Page p) foreach (var t in p.ToolbarItems.Where(t => !found.Contains(t))) { found.Add(t); depth[t] = 1; }
+                result.Add((page, found.Select(e => (e, depth[e], names.TryGetValue(e, out var n) ? n : e.StyleId, TextOf(e))).ToList()));
             }
             return result;
-        }
-
-        // Toolbar items show for the page and the navigation pages holding it.
-        static IEnumerable<ToolbarItem> ToolbarOf(Page page)
-        {
-            var items = new List<ToolbarItem>();
-            for (Element e = page; e != null; e = e.Parent)
-                if (e is Page p) items.AddRange(p.ToolbarItems);
-            return items.Distinct();
         }
 
         /// <summary>The text a user sees on an element (null when it shows none).</summary>
@@ -147,162 +117,128 @@ namespace Phone
                 case Label l: return l.Text ?? l.FormattedText?.ToString();
                 case Button b: return b.Text;
                 case InputView i:
-                    var t = (string)i.GetValue(i is Entry ? Entry.TextProperty : i is Editor ? Editor.TextProperty : i is SearchBar ? SearchBar.TextProperty : InputView.TextProperty);
+                    var t = i.Text;
                     return string.IsNullOrEmpty(t) && !string.IsNullOrEmpty(i.Placeholder) ? "(" + i.Placeholder + ")" : t;
                 case Picker p: return p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "(" + p.Title + ")";
-                case DatePicker d: return d.Date.ToString(string.IsNullOrEmpty(d.Format) ? "d" : d.Format);
-                case TimePicker tp: return tp.Time.ToString();
                 case Switch s: return s.IsToggled ? "on" : "off";
-                case CheckBox c: return c.IsChecked ? "checked" : "unchecked";
                 case ActivityIndicator a: return a.IsRunning ? "busy" : null;
-                case TextCell tc: return string.IsNullOrEmpty(tc.Detail) ? tc.Text : tc.Text + " / " + tc.Detail;
                 case MenuItem m: return m.Text;
             }
             // Stand-in controls (e.g. Telerik) carry a Text property of their own.
-            return e.GetType().Assembly != Forms ? e.GetType().GetProperty("Text", typeof(string))?.GetValue(e) as string : null;
+            return e.GetType().Assembly != typeof(Element).Assembly ? e.GetType().GetProperty("Text", typeof(string))?.GetValue(e) as string : null;
         }
 
-        /// <summary>Prints the current page: title, then each visible element that has a text or a name.</summary>
+        static bool Tappable(Element e) => e is IButtonController || e is MenuItem || e is Switch || e is Cell
+            || (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
+
+        /// <summary>Prints the pages on screen: title, then each visible element with a text or a name (* = tappable).</summary>
         public string Show() => _ui.Invoke(() =>
         {
             Sync();
             var sb = new StringBuilder();
-            foreach (var (page, nodes) in Scan())
+            foreach (var (page, items) in Scan())
             {
-                var f = page.Parent as FlyoutPage;
-                sb.AppendLine($"PAGE: {page.Title} ({page.GetType().Name}){(f != null && f.Flyout == page ? " [flyout]" : "")}{(Application.Current.MainPage.Navigation.ModalStack.Contains(page) ? " [modal]" : "")}");
-                foreach (var n in nodes.Skip(1).Where(n => n.Text != null || n.Name != null))
-                    sb.AppendLine($"{new string(' ', 2 * n.Depth)}{(n.El is ToolbarItem ? "TOOLBAR " : "")}{n.El.GetType().Name}{(n.Name != null ? " " + n.Name : "")}{(n.Text != null ? ": \"" + n.Text + "\"" : "")}{(Tappable(n.El) ? " *" : "")}{(n.El is VisualElement ve && !ve.IsEnabled ? " (disabled)" : "")}");
+                var where = page.Parent is FlyoutPage f && f.Flyout == page ? " [side menu]" : Application.Current.MainPage.Navigation.ModalStack.Contains(page) ? " [modal]" : "";
+                sb.AppendLine($"PAGE: {page.Title} ({page.GetType().Name}){where}");
+                foreach (var (e, depth, name, text) in items.Skip(1).Where(i => i.Text != null || i.Name != null))
+                    sb.AppendLine($"{new string(' ', 2 * depth)}{(e is ToolbarItem ? "TOOLBAR " : "")}{e.GetType().Name}{(name != null ? " " + name : "")}"
+                        + $"{(text != null ? ": \"" + text + "\"" : "")}{(Tappable(e) ? " *" : "")}{(e is VisualElement ve && !ve.IsEnabled ? " (disabled)" : "")}");
             }
-            var text = sb.ToString().TrimEnd();
-            DeviceHost.Print(text);
-            return text;
+            var shown = sb.ToString().TrimEnd();
+            Print(shown);
+            return shown;
         });
 
-        /// <summary>Finds a visible element by x:Name, else by exact text, else by text containing the target.</summary>
+        /// <summary>Finds a visible element by x:Name, else by exact text, else by a text containing the target.</summary>
         public Element Find(string target) => _ui.Invoke(() =>
         {
-            var nodes = Scan().SelectMany(s => s.Nodes.Skip(1)).ToList();
-            return (nodes.FirstOrDefault(n => n.Name == target)
-                ?? nodes.FirstOrDefault(n => n.Text?.Trim() == target)
-                ?? nodes.FirstOrDefault(n => n.Text != null && n.Text.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0))?.El;
+            var items = Scan().SelectMany(s => s.Items.Skip(1)).ToList();
+            var hit = items.FirstOrDefault(i => i.Name == target);
+            if (hit.El == null) hit = items.FirstOrDefault(i => i.Text?.Trim() == target);
+            if (hit.El == null) hit = items.FirstOrDefault(i => i.Text != null && i.Text.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0);
+            return hit.El;
         });
 
-        Element Need(string target) => Find(target) ?? throw new InvalidOperationException($"not on screen: {target}");
+        Element Need(string target) => Find(target) ?? throw new InvalidOperationException("not on screen: " + target);
 
-        static bool Tappable(Element e) =>
-            e is Button || e is ImageButton || e is MenuItem || e is Switch || e is CheckBox || e is Cell
-            || (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
-
-        /// <summary>Taps the element (by x:Name or text): the innermost tappable thing at or around it gets the tap
-        /// (tap gestures carry the Ext* controls' and TouchEffect's commands).</summary>
+        /// <summary>Taps an element (by x:Name or text): the innermost tappable thing at or around it gets the tap
+        /// (tap gestures also carry the Ext* controls' and TouchEffect's commands).</summary>
         public void Tap(string target) => Act(() =>
         {
-            var el = Need(target);
-            for (var e = el; e != null && !(e is Page); e = e.Parent)
+            for (var e = Need(target); e != null && !(e is Page); e = e.Parent)
             {
-                if (e is VisualElement ve && !ve.IsEnabled)
-                    throw new InvalidOperationException($"disabled: {target}");
+                if (e is VisualElement ve && !ve.IsEnabled) throw new InvalidOperationException("disabled: " + target);
                 if (!Tappable(e)) continue;
-                DeviceHost.Print($"TAP: {target} ({e.GetType().Name})");
-                switch (e)
-                {
-                    case IButtonController b: b.SendClicked(); return;
-                    case MenuItem m: ((IMenuItemController)m).Activate(); return;
-                    case Switch s: s.IsToggled = !s.IsToggled; return;
-                    case CheckBox c: c.IsChecked = !c.IsChecked; return;
-                }
-                if (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() is var taps && taps.Count > 0)
-                {
-                    foreach (var t in taps) t.SendTapped(v);
-                    return;
-                }
-                if (e is Cell cell && cell.Parent is ListView lv)
-                {
+                Print($"TAP: {target} ({e.GetType().Name})");
+                if (e is IButtonController b) b.SendClicked();
+                else if (e is MenuItem m) ((IMenuItemController)m).Activate();
+                else if (e is Switch s) s.IsToggled = !s.IsToggled;
+                else if (e is Cell cell && cell.Parent is ListView lv)
                     lv.NotifyRowTapped(((ITemplatedItemsView<Cell>)lv).TemplatedItems.GetGlobalIndexOfItem(cell.BindingContext), cell);
-                    return;
-                }
+                else if (e is View v) foreach (var g in v.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) g.SendTapped(v);
+                return;
             }
-            throw new InvalidOperationException($"nothing to tap at: {target}");
+            throw new InvalidOperationException("nothing to tap at: " + target);
         });
 
-        /// <summary>Types into an entry/editor/search bar (or a stand-in control with a Text); enter=true also presses return.</summary>
+        /// <summary>Types into an entry or editor (or a stand-in control's Text); enter: then presses return.</summary>
         public void Type(string target, string text, bool enter = false) => Act(() =>
         {
-            var el = Need(target);
-            if (el is VisualElement ve && !ve.IsEnabled) throw new InvalidOperationException($"disabled: {target}");
-            DeviceHost.Print($"TYPE: {target} <- {text}");
-            switch (el)
-            {
-                case Entry en: en.Text = text; if (enter) en.SendCompleted(); return;
-                case Editor ed: ed.Text = text; if (enter) ed.SendCompleted(); return;
-                case SearchBar sb: sb.Text = text; if (enter) sb.OnSearchButtonPressed(); return;
-            }
-            var prop = el.GetType().GetProperty("Text", typeof(string));
-            if (prop?.CanWrite != true) throw new InvalidOperationException($"cannot type into: {target}");
-            prop.SetValue(el, text);
+            var e = Need(target);
+            if (e is VisualElement ve && !ve.IsEnabled) throw new InvalidOperationException("disabled: " + target);
+            Print($"TYPE: {target} <- {text}");
+            var prop = e.GetType().GetProperty("Text", typeof(string));
+            if (prop?.CanWrite != true || e is Label || e is Button) throw new InvalidOperationException("cannot type into: " + target);
+            prop.SetValue(e, text);
+            if (enter) Return(e, target);
         });
 
-        /// <summary>Presses return in an entry/editor/search bar.</summary>
-        public void Enter(string target) => Act(() =>
+        /// <summary>Presses return in an entry or editor (Completed).</summary>
+        public void Enter(string target) => Act(() => Return(Need(target), target));
+
+        static void Return(Element e, string target)
         {
-            switch (Need(target))
-            {
-                case Entry en: en.SendCompleted(); return;
-                case Editor ed: ed.SendCompleted(); return;
-                case SearchBar sb: sb.OnSearchButtonPressed(); return;
-                default: throw new InvalidOperationException($"no return key at: {target}");
-            }
-        });
+            if (e is Entry en) en.SendCompleted();
+            else if (e is Editor ed) ed.SendCompleted();
+            else throw new InvalidOperationException("no return key at: " + target);
+        }
 
-        /// <summary>Picks an item of a picker by its text, a date in a date picker, a time in a time picker.</summary>
+        /// <summary>Picks an item of a picker by its text.</summary>
         public void Pick(string target, string item) => Act(() =>
         {
-            var el = Need(target);
-            DeviceHost.Print($"PICK: {target} <- {item}");
-            switch (el)
+            var e = Need(target);
+            Print($"PICK: {target} <- {item}");
+            if (e is Picker p)
             {
-                case Picker p:
-                    var i = p.Items.IndexOf(item);
-                    if (i < 0) i = p.Items.ToList().FindIndex(x => x != null && x.IndexOf(item, StringComparison.OrdinalIgnoreCase) >= 0);
-                    if (i < 0) throw new InvalidOperationException($"{target} has no item {item}: {string.Join(", ", p.Items)}");
-                    p.SelectedIndex = i;
-                    return;
-                case DatePicker d: d.Date = DateTime.Parse(item); return;
-                case TimePicker t: t.Time = TimeSpan.Parse(item); return;
-                default: throw new InvalidOperationException($"not a picker: {target}");
+                var i = p.Items.IndexOf(item);
+                if (i < 0) i = p.Items.ToList().FindIndex(x => x != null && x.IndexOf(item, StringComparison.OrdinalIgnoreCase) >= 0);
+                p.SelectedIndex = i >= 0 ? i : throw new InvalidOperationException($"{target} has no {item}: {string.Join(", ", p.Items)}");
             }
+            else throw new InvalidOperationException("not a picker: " + target);
         });
 
         /// <summary>The back button: closes a modal page or the open side menu, else the pages handle it (navigation pop).</summary>
         public void Back() => Act(() =>
         {
-            DeviceHost.Print("BACK");
+            Print("BACK");
             var main = Application.Current.MainPage;
             var modal = main.Navigation.ModalStack.LastOrDefault();
-            if (modal != null)
-            {
-                if (!modal.SendBackButtonPressed()) main.Navigation.PopModalAsync();
-                return;
-            }
-            if (Chain(main, false).OfType<FlyoutPage>().FirstOrDefault(f => f.IsPresented) is FlyoutPage open)
-            {
-                open.IsPresented = false;
-                return;
-            }
-            if (!main.SendBackButtonPressed()) DeviceHost.Print("BACK: the app would close");
+            var open = Chain(main, false).OfType<FlyoutPage>().FirstOrDefault(f => f.IsPresented);
+            if (modal != null) { if (!modal.SendBackButtonPressed()) main.Navigation.PopModalAsync(); }
+            else if (open != null) open.IsPresented = false;
+            else if (!main.SendBackButtonPressed()) Print("BACK: the app would close");
         });
 
         /// <summary>Waits until an element with this name or text is on screen.</summary>
         public bool WaitFor(string target, int timeoutMs = 10000)
         {
             var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-            do
+            while (!_ui.Invoke(() => { Sync(); return Find(target) != null; }))
             {
-                if (_ui.Invoke(() => { Sync(); return Find(target) != null; })) return true;
+                if (DateTime.UtcNow > end) return false;
                 Thread.Sleep(100);
-            } while (DateTime.UtcNow < end);
-            return false;
+            }
+            return true;
         }
 
         void Act(Action action) => _ui.Invoke(() => { Sync(); action(); Sync(); });

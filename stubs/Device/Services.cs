@@ -1,10 +1,8 @@
 // Device stand-in (the Android head can't be built here): the platform's implementations of the shared library's
 // DependencyService interfaces (001 GALRANIA.Core.Common.Interfaces), registered before the app is created.
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using GALRANIA.Core.Common.Interfaces;
 using GALRANIA.Core.Common.Keys.Enums;
@@ -23,8 +21,6 @@ namespace Phone
             DependencyService.RegisterSingleton<IAppVersion>(new AppVersion(options.Tablet));
             DependencyService.RegisterSingleton<IShareLink>(new ShareLink());
             DependencyService.RegisterSingleton<INetworkStatus>(new NetworkStatus());
-            DependencyService.RegisterSingleton<ILocalize>(new Localize());
-            DependencyService.RegisterSingleton<IOrientation>(new OrientationService(options.Tablet));
             RegisterAppServices(options);
         }
 
@@ -106,18 +102,5 @@ namespace Phone
     sealed class NetworkStatus : INetworkStatus
     {
         public bool IsInternet() => CrossConnectivity.Current.IsConnected;
-    }
-
-    sealed class Localize : ILocalize
-    {
-        public CultureInfo GetCurrentCultureInfo() => CultureInfo.CurrentUICulture;
-        public void SetLocale(CultureInfo ci) => Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = ci;
-    }
-
-    sealed class OrientationService : IOrientation
-    {
-        readonly bool _tablet;
-        public OrientationService(bool tablet) { _tablet = tablet; }
-        public DeviceOrientations GetOrientation() => _tablet ? DeviceOrientations.Landscape : DeviceOrientations.Portrait;
     }
 }
