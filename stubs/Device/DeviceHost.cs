@@ -14,7 +14,8 @@ namespace Phone
     {
         /// <summary>Root URL of the server stand-in, e.g. http://127.0.0.1:5080 (null: the app's defaults).</summary>
         public string Server;
-        public bool Tablet, Dark;
+        /// <summary>Offline: the phone starts without a connection.</summary>
+        public bool Tablet, Dark, Offline;
         /// <summary>The phone's data folder (BRARAFEN_DATA_DIR); null: brarafen-device in the temp folder.</summary>
         public string DataDir;
         /// <summary>Where the phone prints (toasts, alerts, pages); null: the console.</summary>
@@ -70,6 +71,7 @@ namespace Phone
                     Xamarin.Forms.Device.SetIdiom(options.Tablet ? TargetIdiom.Tablet : TargetIdiom.Phone);
                     Xamarin.Forms.Device.SetFlags(new List<string>());
                     DependencyService.Register<Xamarin.Forms.Internals.ISystemResourcesProvider, SystemResources>();
+                    SetOnline(!options.Offline);
                     ConfigureServer(options.Server);
                     RegisterServices(options);
                     Application app = createApp?.Invoke();

@@ -1,5 +1,5 @@
 // Device stand-in (the Android head can't be built here): the start. Options: --server URL, --tablet, --data DIR,
-// --dark. Then it reads commands from standard input: show | tap X | type X text | enter X | pick X item | back |
+// --dark, --offline. Then it reads commands from standard input: show | tap X | type X text | enter X | pick X item | back |
 // wait X [seconds] | answer A (for the next dialog) | push message | offline | online | dark | light | sleep |
 // resume | quit.
 // X is an x:Name or a text on screen; quote it ("Log in") when a command takes more after it.
@@ -24,7 +24,8 @@ namespace Phone
                     case "--tablet": options.Tablet = true; break;
                     case "--data": options.DataDir = args[++i]; break;
                     case "--dark": options.Dark = true; break;
-                    default: Console.Error.WriteLine("usage: Device [--server URL] [--tablet] [--data DIR] [--dark]"); return 2;
+                    case "--offline": options.Offline = true; break;
+                    default: Console.Error.WriteLine("usage: Device [--server URL] [--tablet] [--data DIR] [--dark] [--offline]"); return 2;
                 }
             }
             var host = DeviceHost.Start(options, createApp);
