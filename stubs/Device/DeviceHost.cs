@@ -57,7 +57,7 @@ namespace Phone
                     _ui = new UiThread { Unhandled = e => Print("UNHANDLED: " + e) };
                     _dialogs = _ui.Invoke(() => new Dialogs(_ui));
                     System.Threading.Tasks.TaskScheduler.UnobservedTaskException += (s, e) => Print("UNOBSERVED: " + e.Exception.InnerException);
-                    _syncTimer = new Timer(_ => _ui.Post(() => _current?.Sync()), null, 50, 50);
+                    _syncTimer = new Timer(_ => _ui.Post(() => _current?.Sync()), null, 100, 100);
                 }
                 _current?.Stop();
                 var host = _current = new DeviceHost(options);
