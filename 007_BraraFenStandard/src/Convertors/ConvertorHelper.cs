@@ -74,6 +74,9 @@ namespace BraraFen.Standard.Convertors
                 {
                     return new MapperConfiguration(cfg =>
                     {
+                        // Names are matched whole: splitting CrewDto into Crew + Dto makes AutoMapper
+                        // close every Enumerable method over Crew, which fails on newer runtimes.
+                        cfg.DestinationMemberNamingConvention = new ExactMatchNamingConvention();
                         cfg.CreateMap<GALRANIA.Core.Models.FlightListItem, FlightListItemDto>()
                         .ForMember(dest => dest.CrewDto, dest => dest.MapFrom<List<CrewDto>>(src => CrewDtoConvertor(src.Crew, src.ID)));
                     }).CreateMapper().Map<IList<GALRANIA.Core.Models.FlightListItem>, IEnumerable<FlightListItemDto>>(flightListItems);
