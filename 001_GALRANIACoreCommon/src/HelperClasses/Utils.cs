@@ -318,6 +318,16 @@ namespace GALRANIA.Core.Common.HelperClasses
         public static Color SelnoTixBlue => Color.FromHex("#1B4F8A");
 
         /// <summary>
+        /// The app's regular text font; where it is not installed the default font is used.
+        /// </summary>
+        public static string RegularFontName => "TitilliumWeb";
+
+        /// <summary>
+        /// The platform's micro label size.
+        /// </summary>
+        public static double MicroSize => Device.GetNamedSize(NamedSize.Micro, typeof(Label));
+
+        /// <summary>
         /// Asks the platform's INetworkStatus; without one, the connectivity plugin answers.
         /// </summary>
         public static bool IsInternet()
