@@ -15,6 +15,7 @@ using GALRANIA.Core.Services.BrarafenFiling;
 using GALRANIA.Core.Services.Interfaces;
 using BraraFenForms.Helper;
 using BraraFen.Standard.Helper;
+using CommonStatic = GALRANIA.Core.Common.HelperClasses.CommonStatic;
 using BraraFen.Standard.Interfaces;
 using BraraFen.Standard.Views;
 using BraraFen.Standard.Views.FlightDetials;

@@ -7,6 +7,7 @@ using GALRANIA.Core.Common.HelperClasses;
 using GALRANIA.Core.Common.Interfaces;
 using GALRANIA.Core.Common.Setting;
 using BraraFen.Standard.Helper;
+using CommonStatic = GALRANIA.Core.Common.HelperClasses.CommonStatic;
 using BraraFen.Standard.ViewModels;
 using Xamarin.Forms;
 using static Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;

@@ -9,6 +9,7 @@ using GALRANIA.Core.CustomControls.NavigationService;
 using GALRANIA.Core.Dtos;
 using BraraFen.Standard.Controls;
 using BraraFen.Standard.Helper;
+using CommonStatic = GALRANIA.Core.Common.HelperClasses.CommonStatic;
 using BraraFen.Standard.Interfaces;
 using BraraFen.Standard.ViewModels;
 using BraraFen.Standard.Views.FlightDetials;
