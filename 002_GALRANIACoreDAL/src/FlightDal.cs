@@ -94,8 +94,8 @@ namespace GALRANIA.Core.DAL
             }
             else
             {
-                // An unknown id returns an empty FlightDto1 rather than null.
-                tcs.TrySetResult(new FlightDto1());
+                // An unknown id returns null, which the callers test for.
+                tcs.TrySetResult(null);
             }
 
             #endregion

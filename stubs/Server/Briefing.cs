@@ -201,7 +201,8 @@ namespace Server
         XElement Pdf(string element, Flight f, string kind)
         {
             var lines = f == null ? null : Lines(f, kind);
-            if (lines == null) return null;
+            // A known flight without that document answers with a failed status and no file.
+            if (lines == null) return f == null ? null : E(element, Status("Responce", false));
             var title = $"{kind} {f.Callsign} {f.Dep}-{f.Dest} {f.StdUtc:dd MMM yyyy}";
             return E(element, E("BArray", Convert.ToBase64String(Server.Pdf.Build(title, lines))), E("FileName", $"{f.LogId}_{kind}.pdf"), Status("Responce", true));
         }

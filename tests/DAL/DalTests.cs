@@ -62,7 +62,7 @@ namespace BraraFen.Tests.DAL
             Assert.Equal("ATC2", read.AtcData.AtcId);
             Assert.Equal("Carl", Assert.Single(read.Crews).CrewName);
             Assert.Equal(7, Assert.Single(read.RoutePoints).FlightId);
-            Assert.Equal(0, (await flights.GetFilghtDb(8)).Id);
+            Assert.Null(await flights.GetFilghtDb(8));
         }
 
         [Fact]

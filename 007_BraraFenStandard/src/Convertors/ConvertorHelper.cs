@@ -99,6 +99,7 @@ namespace BraraFen.Standard.Convertors
                 var recalcCancelDelayText = await GetRecalcCancelDelayTextAsync(flight);
                 return new MapperConfiguration(cfg =>
                 {
+                    cfg.DestinationMemberNamingConvention = new ExactMatchNamingConvention();
                     cfg.CreateMap<Flight, FlightDto>()
                     .ForMember(dest => dest.RecalcCancelDelayText, opt => opt.MapFrom(src => recalcCancelDelayText))
                     .ForMember(dest => dest.AdequateApt, dest => dest.MapFrom<List<string>>(src => src.AdequateApt as List<string>))
@@ -148,6 +149,7 @@ namespace BraraFen.Standard.Convertors
                 {
                     return new MapperConfiguration(cfg =>
                     {
+                        cfg.DestinationMemberNamingConvention = new ExactMatchNamingConvention();
                         cfg.CreateMap<Atc, AtcDto>()
                         .ForMember(dest => dest.FlightId, opt => opt.MapFrom(src => id));
                     }).CreateMapper().Map<Atc, AtcDto>(atcData);
@@ -162,6 +164,7 @@ namespace BraraFen.Standard.Convertors
             {
                 return new MapperConfiguration(cfg =>
                 {
+                    cfg.DestinationMemberNamingConvention = new ExactMatchNamingConvention();
                     cfg.CreateMap<GetFlightResult, Flight>()
                     .ForMember(dest => dest.Std, opt => opt.MapFrom(src => src.STD.ToDateTimeOffset()))
                     .ForMember(dest => dest.Crews, dest => dest.MapFrom<List<Crew>>(src => CrewConvertor(src.Crews.Crew)))
@@ -276,7 +279,7 @@ namespace BraraFen.Standard.Convertors
                     IdEnt = item.IdEnt,
                     AccDist = item.AccDist,
                     LegAwy = item.LegAwy,
-                    AccTime = item.AccDist,
+                    AccTime = item.AccTime,
                     LegName = item.LegName,
                     DistRemaining = item.DistRemaining
                 }).Where(routePointDto => !itemList.Any(o => o.IdEnt == routePointDto.IdEnt && o.DistRemaining == routePointDto.DistRemaining));
@@ -304,6 +307,7 @@ namespace BraraFen.Standard.Convertors
             {
                 return new MapperConfiguration(cfg =>
                 {
+                    cfg.DestinationMemberNamingConvention = new ExactMatchNamingConvention();
                     cfg.CreateMap<ATCData, Atc>()
                     .ForMember(dest => dest.FlightId, opt => opt.MapFrom(src => flightId));
                 }).CreateMapper().Map<ATCData, Atc>(atcData);

@@ -210,6 +210,7 @@ namespace BraraFen.Standard.ViewModels
             cdFilingService = BrarafenRawSoap.GetInstance();
             _configuration = new MapperConfiguration(cfg =>
             {
+                cfg.DestinationMemberNamingConvention = new ExactMatchNamingConvention();
                 cfg.CreateMap<AtcDto, Atc>();
                 cfg.CreateMap<RoutePointDto, RoutePoint>();
                 cfg.CreateMap<CrewDto, Crew>();
@@ -355,9 +356,9 @@ namespace BraraFen.Standard.ViewModels
             else
             {
                 // In the earliest hour, minutes run from its minute to 59. In the latest hour,
-                // GetRange(0, m) gives 0 through m - 1. Any hour in between offers all 60.
+                // GetRange(0, m + 1) gives 0 through m. Any hour in between offers all 60.
                 MinsList = SelectedHour.Value == MinimumDateTime.Hour ? MinOptions.Skip(MinimumDateTime.Minute).ToList() :
-                    SelectedHour.Value == MaximumDateTime.Hour ? MinOptions.GetRange(0, MaximumDateTime.Minute) : MinOptions;
+                    SelectedHour.Value == MaximumDateTime.Hour ? MinOptions.GetRange(0, MaximumDateTime.Minute + 1) : MinOptions;
             }
         }
 

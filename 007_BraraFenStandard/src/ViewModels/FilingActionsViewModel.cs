@@ -88,6 +88,7 @@ namespace BraraFen.Standard.ViewModels
 			this.cBFilingService = BrarafenRawSoap.GetInstance();
 			_configuration = new MapperConfiguration(cfg =>
 			{
+				cfg.DestinationMemberNamingConvention = new ExactMatchNamingConvention();
 				cfg.CreateMap<AtcDto, GALRANIA.Core.Entities.Atc>();
 				cfg.CreateMap<RoutePointDto, GALRANIA.Core.Entities.RoutePoint>();
 				cfg.CreateMap<CrewDto, GALRANIA.Core.Entities.Crew>();

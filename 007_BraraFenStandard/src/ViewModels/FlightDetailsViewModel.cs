@@ -266,6 +266,7 @@ namespace BraraFen.Standard.ViewModels
             // wherever a DTO has to be turned back into a Flight.
             _configuration = new MapperConfiguration(cfg =>
             {
+                cfg.DestinationMemberNamingConvention = new ExactMatchNamingConvention();
                 // provide all the Mapping Configuration
                 cfg.CreateMap<AtcDto, Atc>();
                 cfg.CreateMap<RoutePointDto, RoutePoint>();
@@ -352,6 +353,12 @@ namespace BraraFen.Standard.ViewModels
 
                             });
                         }
+
+                        // The row shown below carries the filing data just written.
+                        flightEntity.FilingStatus = filingStatus;
+                        flightEntity.EOBT = filInfo.EstimatedOffBlockTime;
+                        flightEntity.IsCancelled = filInfo.IsCancelled;
+                        flightEntity.IsDelayed = filInfo.IsDelayed;
                     }
                 }
                 else
@@ -360,9 +367,8 @@ namespace BraraFen.Standard.ViewModels
                 }
 
 
-                // These two values come from flightEntity as it was read at the start of this
-                // method. They do not come from the filInfo values written to Realm above, so what
-                // is shown is the cached row.
+                // Online these are the filInfo values written to Realm above; offline they are
+                // the cached row.
                 EOBT = flightEntity.EOBT.DateTime;
                 // An empty stored status shows plain "Filing". A stored status of "X" shows
                 // "Filing (X)".

@@ -175,11 +175,9 @@ namespace BraraFen.Standard.ViewModels {
             }
 
             SetItemDownloading(false);
-            // Operator precedence makes this pdf == null || (pdf.Responce == null && (...)). With
-            // Responce null, the inner null-conditional falls back to true, so a null Responce
-            // always counts as a failure here. A non-null Responce is accepted regardless of its
-            // Succeed value or whether BArray is set.
-            if (pdf == null || pdf.Responce == null && (pdf.BArray == null || (pdf.Responce?.Succeed.Equals("false") ?? true))) {
+            // A missing reply, a missing Responce, a reply without BArray or one whose Succeed is
+            // false all count as a failure here.
+            if (pdf == null || pdf.Responce == null || (pdf.BArray == null || (pdf.Responce?.Succeed.Equals(false) ?? true))) {
                 ToastUtils.ShowTemporayMessage(ToastType.Info, AppResource.no_uploaded_doc, 3 * 1000);
                 return;
             }

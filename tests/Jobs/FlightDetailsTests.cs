@@ -1,0 +1,265 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using BraraFen.Standard.Views;
+using BraraFen.Standard.Views.FlightDetials;
+using GALRANIA.Core.Services.ConnectedApps;
+using Naxam.Controls.Forms;
+using Phone;
+using Server;
+using Xamarin.Forms;
+using Xunit;
+
+namespace BraraFen.Tests.Jobs
+{
+    /// <summary>Jobs 14–22: flight details, documents, viewer, map, summary, upload to, filing status, delay, cancel.</summary>
+    [Collection(JobCollection.Name)]
+    public class FlightDetailsTests
+    {
+        readonly JobFixture _jobs;
+
+        public FlightDetailsTests(JobFixture jobs) => _jobs = jobs;
+
+        /// <summary>Logs in and taps the flight row until its details page opens (the list ignores taps while it updates).</summary>
+        DeviceHost Open(string flightNo, User user = null, string title = null)
+        {
+            var phone = _jobs.LogIn(user);
+            if (!phone.WaitFor(flightNo, 10000)) phone.Tap("imgRefresh");
+            Assert.True(phone.WaitFor(flightNo, 20000), phone.Show());
+            for (var i = 0; i < 60 && phone.TopPage is FlightListPage; i++)
+            {
+                if (phone.Find(flightNo) != null) phone.Tap(flightNo);
+                Thread.Sleep(500);
+            }
+            Assert.True(phone.WaitFor("Upload to", 20000), phone.Show() + string.Join("\n", phone.Printed));
+            return phone;
+        }
+
+        static bool Until(Func<bool> test, int ms = 20000)
+        {
+            for (var end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end; Thread.Sleep(100))
+                if (test()) return true;
+            return test();
+        }
+
+        /// <summary>The row (or the Messages row) whose title label reads title.</summary>
+        static Layout Row(DeviceHost phone, string title) => phone.Run(() =>
+        {
+            Element e = phone.Find(title);
+            while (e != null && !(e is Grid g && g.Children.OfType<Grid>().Any(c => c.Children.OfType<Image>().Any())) && !(e is Page))
+                e = e.Parent;
+            return e as Layout;
+        });
+
+        /// <summary>Taps the download icon of a document row.</summary>
+        static void Download(DeviceHost phone, string title) => phone.Run(() =>
+        {
+            var icon = ((Grid)Row(phone, title)).Children.OfType<Grid>().SelectMany(g => g.Children.OfType<Image>()).Single();
+            foreach (var t in icon.GestureRecognizers.OfType<TapGestureRecognizer>()) t.SendTapped(icon);
+            return true;
+        });
+
+        /// <summary>The download-age text and its colour under a row's title.</summary>
+        static (string text, Color color) Age(DeviceHost phone, string title) => phone.Run(() =>
+        {
+            var labels = ((Grid)Row(phone, title)).Children.OfType<StackLayout>().SelectMany(s => s.Children.OfType<Label>()).ToList();
+            return (labels[1].Text, labels[1].TextColor);
+        });
+
+        static bool Visible(DeviceHost phone, string name) => phone.Run(() => (phone.Find(name) as VisualElement)?.IsVisible == true);
+
+        static string Text(DeviceHost phone, string name) => phone.Run(() => (phone.Find(name) as Label)?.Text);
+
+        [Fact]
+        public void Job14_Details_OpensTitledWithTheFlightId_RowsAndFreshFilingStatus()
+        {
+            var phone = Open("101");
+            Assert.Equal("BRA101-01", phone.Run(() => phone.TopPage.Title));
+            foreach (var row in new[] { "Route map", "Flight summary", "Itinerary", "Flight log", "WX", "NOTAMs", "ATC", "Wind and temperature",
+                         "Significant weather", "Cross section", "Uploaded documents", "Combined documents", "Upload to" })
+                Assert.NotNull(phone.Find(row));
+            // The filing service's status and EOBT show on the first opening.
+            Assert.True(Until(() => Text(phone, "lblFilingStatus") == "Filing (Acknowledged)"), phone.Show());
+            Assert.Equal("EOBT " + _jobs.Server.Store.Flights.First(f => f.Id == 101).StdUtc.ToString("dd HH:mm"), Text(phone, "lblEobt"));
+            Assert.DoesNotContain(phone.Printed, l => l.StartsWith("UNHANDLED") || l.StartsWith("[AppCenter] error"));
+            phone.Stop();
+        }
+
+        [Fact]
+        public void Job15_Documents_EachTypeDownloadsAndShowsNow()
+        {
+            var phone = Open("305");
+            foreach (var row in new[] { "Itinerary", "Flight log", "Messages", "WX", "NOTAMs", "ATC", "Wind and temperature", "Significant weather",
+                         "Cross section", "Uploaded documents", "Combined documents" })
+            {
+                Download(phone, row);
+                Assert.True(Until(() => Age(phone, row.Replace(" documents", "")).text == "Now"), row + "\n" + phone.Show());
+            }
+            var files = Directory.GetFiles(Path.Combine(phone.Run(() => DeviceHost.DataDir), "files"), "*", SearchOption.AllDirectories);
+            Assert.Equal(11, files.Length);
+            Assert.All(files, f => Assert.StartsWith("%PDF", File.ReadAllText(f)));
+            Assert.DoesNotContain(phone.Printed, l => l.StartsWith("TOAST") || l.StartsWith("UNHANDLED"));
+            phone.Stop();
+        }
+
+        [Fact]
+        public void Job15_Documents_ATypeTheServerHasNoneOf_GivesItsToastAndStaysUndownloaded()
+        {
+            // Flight 306 (id 106) has no messages: the server answers Succeed=false.
+            var phone = Open("306");
+            Download(phone, "Messages");
+            Assert.True(phone.WaitForPrinted("TOAST: ", 20000), phone.Show());
+            Download(phone, "Uploaded documents");
+            Assert.True(Until(() => phone.Printed.Count(l => l.StartsWith("TOAST")) == 2), phone.Show());
+            Thread.Sleep(500);
+            Assert.NotEqual("Now", Age(phone, "Messages").text);
+            Assert.NotEqual("Now", Age(phone, "Uploaded documents").text);
+            Assert.False(Directory.Exists(Path.Combine(phone.Run(() => DeviceHost.DataDir), "files"))
+                         && Directory.GetFiles(Path.Combine(phone.Run(() => DeviceHost.DataDir), "files"), "*", SearchOption.AllDirectories).Any());
+            phone.Stop();
+        }
+
+        [Fact]
+        public void Job16_Viewer_OpensTheDownloadedFileAndShares()
+        {
+            var phone = Open("101");
+            phone.Tap("WX");
+            Assert.IsType<FlightDetialsMain>(phone.TopPage); // not downloaded: nothing opens
+            Download(phone, "WX");
+            Assert.True(Until(() => Age(phone, "WX").text == "Now"), phone.Show());
+            phone.Tap("WX");
+            Assert.True(Until(() => phone.TopPage is DisplayPdfPage), phone.Show());
+            var path = phone.Run(() => phone.TopPage.FindByName<Telerik.XamarinForms.PdfViewer.RadPdfViewer>("pdfViewer").Source?.ToString());
+            Assert.True(File.Exists(path), path);
+            phone.Run(() => { ((IMenuItemController)phone.TopPage.ToolbarItems.First()).Activate(); return true; });
+            Assert.True(phone.WaitForPrinted("SHARE: ", 5000));
+            Assert.Contains(phone.Printed, l => l.StartsWith("SHARE: ") && l.EndsWith(path));
+            phone.Stop();
+        }
+
+        [Fact]
+        public void Job17_RouteMap_PhonePage_DrawsTheRouteAndFitsIt()
+        {
+            var phone = Open("101");
+            phone.Tap("Route map");
+            Assert.True(Until(() => phone.TopPage is FlightMapPage), phone.Show());
+            var map = phone.Run(() => phone.TopPage.FindByName<StackLayout>("mapContainer").Children.OfType<MapView>().Single());
+            Assert.True(Until(() => phone.Run(() => map.Functions.GetLayers().Count()) >= 3), phone.Show());
+            // EKCH (55.6, 12.7) to EGLL (51.5, -0.5): the centre is the route's box middle.
+            Assert.Equal((55.618 + 51.471) / 2, map.Center.Lat, 2);
+            Assert.Equal((12.656 - 0.462) / 2, map.Center.Long, 2);
+            Assert.InRange(map.ZoomLevel, 3, 7);
+            phone.Stop();
+        }
+
+        [Fact]
+        public void Job17_18_Tablet_MapPanelThenSummaryPanel()
+        {
+            var tablet = _jobs.LogIn(tablet: true);
+            Assert.True(tablet.WaitFor("Flight summary", 30000), tablet.Show());
+            Assert.True(Until(() => tablet.Run(() => tablet.Find("mapViewContainer") is StackLayout s && s.Children.OfType<MapView>().Any())), tablet.Show());
+            tablet.Tap("Flight summary");
+            Assert.True(Until(() => tablet.Find("Light turbulence") != null), tablet.Show());
+            tablet.Stop();
+        }
+
+        [Fact]
+        public void Job18_Summary_PhonePage_OrTheNoSummaryNotice()
+        {
+            var phone = Open("101");
+            phone.Tap("Flight summary");
+            Assert.True(Until(() => phone.TopPage is FlightSummaryPage), phone.Show());
+            Assert.Contains("Light turbulence expected over the North Sea", Text(phone, "labelInfo"));
+            phone.Stop();
+
+            phone = Open("306");
+            phone.Tap("Flight summary");
+            Assert.True(Until(() => phone.TopPage is FlightSummaryPage), phone.Show());
+            Assert.True(Visible(phone, "panelNoInfo"), phone.Show());
+            phone.Stop();
+        }
+
+        [Fact]
+        public void Job19_UploadTo_NoneSwitchedOnAlerts_ChosenAppsLinkOpens()
+        {
+            var phone = Open("101");
+            phone.Tap("Upload to");
+            Assert.True(phone.WaitForPrinted("ALERT: No Applications", 10000), phone.Show());
+
+            phone.Run(() => ConnectedAppsHelper.AddApp("Garmin Pilot™").Wait(1) || true);
+            Environment.SetEnvironmentVariable("BRARAFEN_INSTALLED_SCHEMES", "garminpilot");
+            var console = Console.Out;
+            var opened = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(opened));
+            try
+            {
+                phone.Answers.Enqueue("Garmin Pilot™");
+                phone.Tap("Upload to");
+                Assert.True(Until(() => opened.ToString().Contains("[Launcher] open ")), phone.Show());
+            }
+            finally
+            {
+                Console.SetOut(console);
+                Environment.SetEnvironmentVariable("BRARAFEN_INSTALLED_SCHEMES", null);
+            }
+            Assert.Contains("[Launcher] open garminpilot://flightplan?departure=EKCH&destination=EGLL&route=EKCH%20VEDAR%20TOPPA%20REFSO%20LOGAN%20EGLL", opened.ToString());
+            phone.Stop();
+        }
+
+        [Fact]
+        public void Job20_FilingStatus_ActionsAndMessagesOnlyWithRights()
+        {
+            var phone = Open("101");
+            Assert.True(Until(() => Visible(phone, "btnActions") && Visible(phone, "messagesRow")), phone.Show());
+            phone.Stop();
+
+            phone = Open("101", _jobs.FirstOfficer);
+            Assert.True(Until(() => Text(phone, "lblFilingStatus") != null), phone.Show());
+            Thread.Sleep(1000);
+            Assert.False(Visible(phone, "btnActions") || Visible(phone, "messagesRow"), phone.Show());
+            phone.Stop();
+        }
+
+        [Fact]
+        public void Job21_Delay_PickTheLastAllowedMinute_TheServiceDelaysIt()
+        {
+            var phone = Open("407");
+            Assert.True(Until(() => Visible(phone, "btnActions")), phone.Show());
+            phone.Tap("btnActions");
+            Assert.True(phone.WaitFor("btnCancel", 10000), phone.Show());
+            phone.Tap("btnDelay");
+            Assert.True(Until(() => phone.Run(() => (phone.Find("hourPicker") as Picker)?.ItemsSource?.Count > 0)), phone.Show());
+            var vm = phone.Run(() => (BraraFen.Standard.ViewModels.DelayTimePickerViewModel)phone.TopPage.BindingContext);
+            var max = vm.MaximumDateTime;
+            phone.Run(() => { ((DatePicker)phone.Find("datePicker")).Date = max.Date; return true; });
+            phone.Pick("hourPicker", max.Hour.ToString("00"));
+            // The last allowed minute is offered in the last allowed hour.
+            phone.Pick("minutePicker", max.Minute.ToString("00"));
+            phone.Answers.Enqueue("Yes");
+            phone.Answers.Enqueue("OK");
+            phone.Tap("btnDelay");
+            Assert.True(phone.WaitForPrinted("ALERT: Success", 20000), phone.Show());
+            Assert.True(Until(() => phone.TopPage is FlightDetialsMain || phone.TopPage is FilingActionsPage));
+            if (phone.TopPage is FilingActionsPage) phone.Back();
+            Assert.True(Until(() => Text(phone, "lblEobt") == "EOBT " + max.ToString("dd HH:mm")), phone.Show());
+            phone.Stop();
+        }
+
+        [Fact]
+        public void Job22_Cancel_TheServiceCancelsItAndTheStatusShows()
+        {
+            var phone = Open("204", _jobs.Server.Store.Accounts.Users.First(u => u.User == "ops"));
+            Assert.True(Until(() => Visible(phone, "btnActions")), phone.Show());
+            phone.Tap("btnActions");
+            Assert.True(phone.WaitFor("btnCancel", 10000), phone.Show());
+            phone.Answers.Enqueue("Yes");
+            phone.Tap("btnCancel");
+            Assert.True(Until(() => phone.Printed.Any(l => l.StartsWith("ALERT") && l.Contains("cancel", StringComparison.OrdinalIgnoreCase))), phone.Show());
+            for (var i = 0; i < 3 && !(phone.TopPage is FlightDetialsMain); i++) { phone.Answers.Enqueue("OK"); Thread.Sleep(1000); }
+            if (phone.TopPage is FilingActionsPage) phone.Back();
+            Assert.True(Until(() => Text(phone, "lblFilingStatus") == "Filing (Cancelled)"), phone.Show());
+            phone.Stop();
+        }
+    }
+}
