@@ -318,7 +318,6 @@ namespace BraraFen.Standard.Controls
                         if (task.Exception != null)
                         {
                             Utils.TrackErrorWithAdditionalParam(task.Exception);
-                            return;
                         }
 
                         if (this.CustomNavBar != null) this.CustomNavBar.IsFilterActive = true;

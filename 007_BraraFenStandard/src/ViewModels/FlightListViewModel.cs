@@ -395,6 +395,7 @@ namespace BraraFen.Standard.ViewModels
 
                     // Only flights changed after the last stored retrieval time are requested, so
                     // the repository keeps earlier flights and the response adds to it.
+                    DateTime retrievedTime = DateTime.Now;
                     FlightListSearchResponseRoot cdApiReply = await _apiServices.GetFlightList(
                         CreateFlightSearchRequest(), sessionId,
                         cancellationToken);
@@ -407,6 +408,7 @@ namespace BraraFen.Standard.ViewModels
                         // EOBT, cancelled and delayed flags would not be stored.
                         await AddETDsAsync(flightEntity);
                         await flightListItemRepository.UpdateFlights(flightEntity, true);
+                        AppSetting.Instance.AddOrUpdateValue(CommonConstants.FlightListRetrievedKey, retrievedTime);
 
                         // The displayed list is rebuilt from the repository through the filter,
                         // not from the reply, so saved filters and older stored flights still
