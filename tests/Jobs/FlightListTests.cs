@@ -84,12 +84,14 @@ namespace BraraFen.Tests.Jobs
             var tablet = _jobs.LogIn(tablet: true);
             Loaded(tablet);
             var details = (FlightDetailsViewModel)tablet.Run(() => tablet.Find("panelFlightDetails").BindingContext);
-            // The first flight is selected by itself and its details load in the side panel.
-            Assert.True(Until(() => details.FlightId == 101), "details of " + details.FlightId);
-            Assert.Equal(101, FlightListViewModel.LastItemSelected?.ID);
+            // The last selected flight (else the first) is selected by itself and its details load in the side panel.
+            var ids = _jobs.Server.Store.FlightsOf(_jobs.Pilot).Select(f => f.Id).ToList();
+            Assert.True(Until(() => details.FlightId != 0 && details.FlightId == FlightListViewModel.LastItemSelected?.ID), "details of " + details.FlightId);
+            Assert.Contains(details.FlightId, ids);
             Assert.NotNull(tablet.Find("mapContainer"));
-            tablet.Tap("EKCH-ENGM");
-            Assert.True(Until(() => details.FlightId == 105), "details of " + details.FlightId);
+            var (route, id) = details.FlightId == 105 ? ("EKCH-LEMD", 107) : ("EKCH-ENGM", 105);
+            tablet.Tap(route);
+            Assert.True(Until(() => details.FlightId == id), "details of " + details.FlightId);
             Assert.True(FlightListViewModel.LastItemSelected.IsSelected);
             Assert.DoesNotContain(tablet.Printed, l => l.StartsWith("UNHANDLED"));
         }
@@ -179,6 +181,26 @@ namespace BraraFen.Tests.Jobs
             Assert.True(Until(() => phone.Find("panelFilterActive") == null && Ids(phone).Count == all.Count), phone.Show());
             Assert.Equal(all, Ids(phone));
             Assert.DoesNotContain(phone.Printed, l => l.StartsWith("UNHANDLED"));
+        }
+
+        [Fact]
+        public void Filter_IsKeptPerUser()
+        {
+            var dataDir = JobFixture.NewDataDir();
+            var phone = _jobs.LogIn(dataDir: dataDir);
+            Loaded(phone);
+            phone.Tap("imgFilter");
+            FilterLoaded(phone);
+            phone.Type("_txtTailFilterAndroid", "OY-KBE", enter: true);
+            Assert.True(Until(() => phone.Find("panelFilterActive") != null && Ids(phone).SequenceEqual(new[] { "407" })), phone.Show());
+
+            // Another user on the same phone has no filter; the first one finds his again.
+            phone = _jobs.LogIn(_jobs.FirstOfficer, dataDir: dataDir);
+            Loaded(phone);
+            Assert.Null(phone.Find("panelFilterActive"));
+            Assert.Equal(_jobs.Server.Store.FlightsOf(_jobs.FirstOfficer).Count(), Ids(phone).Count);
+            phone = _jobs.LogIn(dataDir: dataDir);
+            Assert.True(Until(() => phone.Find("panelFilterActive") != null && Ids(phone).SequenceEqual(new[] { "407" }), 20000), phone.Show());
         }
 
         [Fact]
