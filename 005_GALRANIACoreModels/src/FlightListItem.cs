@@ -96,6 +96,11 @@ namespace GALRANIA.Core.Models
         public string Text { get; set; }
         public int FromLevel { get; set; }
         public int ToLevel { get; set; }
+
+        /// <summary>
+        /// The heading of a NOTAM: its number and its lower/upper limits in flight levels.
+        /// </summary>
+        public string Title => $"{Number} {FromLevel:000}/{ToLevel:000}";
     }
 
     [XmlType(AnonymousType = true, Namespace = Ns.Brarafen)]

@@ -2,7 +2,8 @@
 // view keeps the style images, sources and layers the app adds, runs DidFinishLoadingStyleCommand
 // once its style is loaded (as soon as it has a parent, a MapStyle and the command), and answers
 // QueryFeatures from its GeoJSON sources in Web Mercator screen pixels around Center/ZoomLevel,
-// clustering points as a clustered source does. SimulateTap stands for a tap on the map.
+// clustering points as a clustered source does. SimulateTap stands for a tap on the map. Showing the
+// user location centres the camera on the device's position (Xamarin.Essentials Geolocation), if it has one.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +13,7 @@ using GeoJSON.Net.Geometry;
 using Naxam.Mapbox;
 using Naxam.Mapbox.Layers;
 using Naxam.Mapbox.Sources;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Point = Xamarin.Forms.Point;
 
@@ -64,6 +66,7 @@ namespace Naxam.Controls.Forms
         private readonly MapFunctions _functions;
         private MapStyle _mapStyle, _loadedStyle;
         private ICommand _didFinishLoadingStyleCommand;
+        private bool _showUserLocation;
 
         public MapView()
         {
@@ -80,7 +83,11 @@ namespace Naxam.Controls.Forms
             set { _mapStyle = value; LoadStyle(); }
         }
 
-        public bool ShowUserLocation { get; set; }
+        public bool ShowUserLocation
+        {
+            get => _showUserLocation;
+            set { _showUserLocation = value; if (value) FollowUser(); }
+        }
 
         public bool RotateEnabled { get; set; } = true;
 
@@ -122,6 +129,24 @@ namespace Naxam.Controls.Forms
         {
             base.OnParentSet();
             LoadStyle();
+        }
+
+        /// <summary>
+        /// The location component tracks the user: the camera moves to the device's position.
+        /// No position (or no permission) leaves the camera where it is.
+        /// </summary>
+        private void FollowUser()
+        {
+            Location location = null;
+            try
+            {
+                location = Geolocation.GetLocationAsync(new GeolocationRequest(GeolocationAccuracy.Medium, TimeSpan.FromSeconds(10))).Result;
+            }
+            catch (Exception)
+            {
+            }
+            if (location != null)
+                Center = new LatLng(location.Latitude, location.Longitude);
         }
 
         private double ViewWidth => Width > 0 ? Width : DefaultWidth;

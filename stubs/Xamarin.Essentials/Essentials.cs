@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Essentials device features: Preferences and SecureStorage in files under the device's data folder
 // (BRARAFEN_DATA_DIR, else ./.device-data); Launcher/Share/Email print what they would open;
-// Geolocation reads BRARAFEN_POSITION ("lat,lon"; no location when unset).
+// Geolocation reads BRARAFEN_POSITION ("lat,lon"; no location when unset; "denied": location permission denied).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -249,8 +249,12 @@ namespace Xamarin.Essentials
 
     public static class Geolocation
     {
+        internal static bool Denied => Environment.GetEnvironmentVariable("BRARAFEN_POSITION") == "denied";
+
         public static Task<Location> GetLocationAsync(GeolocationRequest request)
         {
+            if (Denied)
+                throw new PermissionException();
             var parts = (Environment.GetEnvironmentVariable("BRARAFEN_POSITION") ?? string.Empty).Split(',');
             Location location = null;
             if (parts.Length == 2
@@ -284,10 +288,10 @@ namespace Xamarin.Essentials
         {
         }
 
-        /// <summary>The desktop device grants location; whether a position exists is up to BRARAFEN_POSITION.</summary>
+        /// <summary>The desktop device grants location unless BRARAFEN_POSITION says "denied"; whether a position exists is up to BRARAFEN_POSITION.</summary>
         public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission, new()
         {
-            return Task.FromResult(PermissionStatus.Granted);
+            return Task.FromResult(Geolocation.Denied ? PermissionStatus.Denied : PermissionStatus.Granted);
         }
     }
 }

@@ -312,7 +312,7 @@ namespace BraraFen.Standard.Controls
                 case BottomTabMenuType.Route:
                     if (!string.IsNullOrEmpty(current) && current != nameof(RoutesPage))
                     {
-                        ((BaseContentPage)_this.Detail).BaseCancellationTokenSource.Cancel();
+                        ((BaseContentPage)page)?.BaseCancellationTokenSource.Cancel();
                         _this.Detail = new CustomNavigationPage(new RoutesPage());
                     }
 
@@ -320,7 +320,7 @@ namespace BraraFen.Standard.Controls
                 case BottomTabMenuType.FlightWatch:
                     if (!string.IsNullOrEmpty(current) && current != nameof(FlightWatchPage))
                     {
-                        ((BaseContentPage)_this.Detail).BaseCancellationTokenSource.Cancel();
+                        ((BaseContentPage)page)?.BaseCancellationTokenSource.Cancel();
                         _this.Detail = new CustomNavigationPage(new FlightWatchPage());
                     }
 

@@ -203,6 +203,8 @@ namespace BraraFen.Standard.Views
 			{
 				VerticalOptions = LayoutOptions.FillAndExpand,
 				HorizontalOptions = LayoutOptions.FillAndExpand,
+				Center = _airportsViewModel.CenterLocation,
+				ZoomLevel = _airportsViewModel.CurrentZoom,
 				DidTapOnMapCommand = new Command<(LatLng, Xamarin.Forms.Point)>(AirportsMapClicked),
 				DidFinishLoadingStyleCommand = new Command<MapStyle>(MapStyleLoaded),
 				ShowUserLocation = true,
