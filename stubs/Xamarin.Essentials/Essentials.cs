@@ -24,6 +24,14 @@ namespace Xamarin.Essentials
                 return folder;
             }
         }
+
+        // A whole new file replaces the old one, so a stop halfway through a write leaves the old one.
+        public static void WriteWhole(string path, string text)
+        {
+            File.WriteAllText(path + ".new", text);
+            if (File.Exists(path)) File.Replace(path + ".new", path, null);
+            else File.Move(path + ".new", path);
+        }
     }
 
     public class FeatureNotSupportedException : NotSupportedException
@@ -117,7 +125,7 @@ namespace Xamarin.Essentials
 
         private static void Save(Dictionary<string, string> values)
         {
-            File.WriteAllText(FilePath, JsonConvert.SerializeObject(values));
+            DataFolder.WriteWhole(FilePath, JsonConvert.SerializeObject(values));
         }
     }
 
@@ -138,7 +146,7 @@ namespace Xamarin.Essentials
             {
                 var values = Read();
                 values[key] = value;
-                File.WriteAllText(FilePath, JsonConvert.SerializeObject(values));
+                DataFolder.WriteWhole(FilePath, JsonConvert.SerializeObject(values));
             }
 
             return Task.CompletedTask;
