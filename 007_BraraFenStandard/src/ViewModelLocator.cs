@@ -9,15 +9,14 @@ namespace BraraFen.Standard
     /// One shared instance of each view model, resolved from the container on first use. The
     /// container registers view models per dependency, so the pages that read the same view model
     /// here (phone and tablet list, details panel and its cells) share its state. A new container
-    /// (a new App) starts a new set. Each login page gets its own view model, which reads the
-    /// stored credentials when made: after a logout they are gone from the page too.
+    /// (a new App) starts a new set.
     /// </summary>
     public static class ViewModelLocator
     {
         private static readonly Dictionary<Type, object> Instances = new Dictionary<Type, object>();
         private static IContainer _container;
 
-        public static LoginPageViewModel LoginPageViewModel => StartUp._containerAutoFac.Resolve<LoginPageViewModel>();
+        public static LoginPageViewModel LoginPageViewModel => Get<LoginPageViewModel>();
 
         public static FlightListViewModel FlightListViewModel => Get<FlightListViewModel>();
 
