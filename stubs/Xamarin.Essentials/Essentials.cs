@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Essentials device features: Preferences and SecureStorage in files under the device's data folder
 // (BRARAFEN_DATA_DIR, else ./.device-data); Launcher/Share/Email print what they would open;
-// Geolocation reads BRARAFEN_POSITION ("lat,lon"; no location when unset).
+// Geolocation reads BRARAFEN_POSITION ("lat,lon"; no location when unset; "denied": location permission denied).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -23,6 +23,14 @@ namespace Xamarin.Essentials
                 Directory.CreateDirectory(folder);
                 return folder;
             }
+        }
+
+        // A whole new file replaces the old one, so a stop halfway through a write leaves the old one.
+        public static void WriteWhole(string path, string text)
+        {
+            File.WriteAllText(path + ".new", text);
+            if (File.Exists(path)) File.Replace(path + ".new", path, null);
+            else File.Move(path + ".new", path);
         }
     }
 
@@ -117,7 +125,7 @@ namespace Xamarin.Essentials
 
         private static void Save(Dictionary<string, string> values)
         {
-            File.WriteAllText(FilePath, JsonConvert.SerializeObject(values));
+            DataFolder.WriteWhole(FilePath, JsonConvert.SerializeObject(values));
         }
     }
 
@@ -138,7 +146,7 @@ namespace Xamarin.Essentials
             {
                 var values = Read();
                 values[key] = value;
-                File.WriteAllText(FilePath, JsonConvert.SerializeObject(values));
+                DataFolder.WriteWhole(FilePath, JsonConvert.SerializeObject(values));
             }
 
             return Task.CompletedTask;
@@ -249,8 +257,12 @@ namespace Xamarin.Essentials
 
     public static class Geolocation
     {
+        internal static bool Denied => Environment.GetEnvironmentVariable("BRARAFEN_POSITION") == "denied";
+
         public static Task<Location> GetLocationAsync(GeolocationRequest request)
         {
+            if (Denied)
+                throw new PermissionException();
             var parts = (Environment.GetEnvironmentVariable("BRARAFEN_POSITION") ?? string.Empty).Split(',');
             Location location = null;
             if (parts.Length == 2
@@ -284,10 +296,10 @@ namespace Xamarin.Essentials
         {
         }
 
-        /// <summary>The desktop device grants location; whether a position exists is up to BRARAFEN_POSITION.</summary>
+        /// <summary>The desktop device grants location unless BRARAFEN_POSITION says "denied"; whether a position exists is up to BRARAFEN_POSITION.</summary>
         public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission, new()
         {
-            return Task.FromResult(PermissionStatus.Granted);
+            return Task.FromResult(Geolocation.Denied ? PermissionStatus.Denied : PermissionStatus.Granted);
         }
     }
 }
