@@ -143,8 +143,7 @@ namespace BraraFen.Tests.DAL
 
             Assert.True(await Get<IDalServices>().DeleteAllDateBase());
 
-            var flight = await Get<IFlightRepository>().GetFilghtDb(7);
-            Assert.Equal(0, flight.Id);
+            Assert.Null(await Get<IFlightRepository>().GetFilghtDb(7));
             Assert.Empty(await Get<IFlightListItemRepository>().GetFlights());
             Assert.Null(await Get<IAirportRepository>().GetAirportDb("EDDF"));
             using (var realm = RealmProvider.Create())
