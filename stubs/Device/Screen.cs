@@ -16,7 +16,7 @@ namespace Phone
         List<Page> _shown = new List<Page>();
 
         /// <summary>The page on top: the last modal page, else the application's main page.</summary>
-        public Page TopPage => _ui.Invoke(Top);
+        public Page TopPage => _ui.Invoke(() => Chain(Top(), false).LastOrDefault(p => !(p is IPageContainer<Page>) && !(p is FlyoutPage)));
 
         static Page Top()
         {
