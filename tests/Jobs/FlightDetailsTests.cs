@@ -2,8 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Autofac;
+using BraraFen.Standard;
 using BraraFen.Standard.Views;
 using BraraFen.Standard.Views.FlightDetials;
+using GALRANIA.Core.Common.Keys.Enums;
+using GALRANIA.Core.DAL.Interfaces;
+using GALRANIA.Core.Entities;
 using GALRANIA.Core.Services.ConnectedApps;
 using Naxam.Controls.Forms;
 using Phone;
@@ -99,6 +104,15 @@ namespace BraraFen.Tests.Jobs
             var files = Directory.GetFiles(Path.Combine(phone.Run(() => DeviceHost.DataDir), "files"), "*", SearchOption.AllDirectories);
             Assert.Equal(11, files.Length);
             Assert.All(files, f => Assert.StartsWith("%PDF", File.ReadAllText(f)));
+            // WX downloaded 40 min ago turn red (over 30 min); NOTAMs not yet (over 3 h). The page reads the dates on return.
+            var pdfs = StartUp._containerAutoFac.Resolve<IPdfRepository>();
+            foreach (var type in new[] { PdfDocType.wx, PdfDocType.notams })
+                pdfs.InsertOrUpdatePdf(new DbPdf { Id = "105 " + (int)type, FlightId = 105, DocType = (int)type, DownloadTime = DateTimeOffset.UtcNow.AddMinutes(-40) }).GetAwaiter().GetResult();
+            phone.Tap("WX");
+            Assert.True(Until(() => phone.TopPage is DisplayPdfPage), phone.Show());
+            phone.Back();
+            Assert.True(Until(() => Age(phone, "WX") == ("40min", Color.Red)), phone.Show());
+            Assert.Equal(("40min", Color.Black), Age(phone, "NOTAMs"));
             Assert.DoesNotContain(phone.Printed, l => l.StartsWith("TOAST") || l.StartsWith("UNHANDLED"));
             phone.Stop();
         }
@@ -159,8 +173,12 @@ namespace BraraFen.Tests.Jobs
             var tablet = _jobs.LogIn(tablet: true);
             Assert.True(tablet.WaitFor("Flight summary", 30000), tablet.Show());
             Assert.True(Until(() => tablet.Run(() => tablet.Find("mapViewContainer") is StackLayout s && s.Children.OfType<MapView>().Any())), tablet.Show());
-            tablet.Tap("Flight summary");
-            Assert.True(Until(() => tablet.Find("Light turbulence") != null), tablet.Show());
+            // The details panel ignores taps while it loads (and 2.5 s after): tap until the summary shows.
+            Assert.True(Until(() =>
+            {
+                tablet.Tap("Flight summary");
+                return Until(() => tablet.Find("Light turbulence") != null, 1000);
+            }), tablet.Show());
             tablet.Stop();
         }
 
@@ -227,7 +245,8 @@ namespace BraraFen.Tests.Jobs
             var phone = Open("407");
             Assert.True(Until(() => Visible(phone, "btnActions")), phone.Show());
             phone.Tap("btnActions");
-            Assert.True(phone.WaitFor("btnCancel", 10000), phone.Show());
+            // The buttons act on the flight the page loads; its title shows once it has.
+            Assert.True(Until(() => phone.Run(() => phone.TopPage.Title) == "Actions BRA407-01"), phone.Show());
             phone.Tap("btnDelay");
             Assert.True(Until(() => phone.Run(() => (phone.Find("hourPicker") as Picker)?.ItemsSource?.Count > 0)), phone.Show());
             var vm = phone.Run(() => (BraraFen.Standard.ViewModels.DelayTimePickerViewModel)phone.TopPage.BindingContext);
@@ -252,12 +271,12 @@ namespace BraraFen.Tests.Jobs
             var phone = Open("204", _jobs.Server.Store.Accounts.Users.First(u => u.User == "ops"));
             Assert.True(Until(() => Visible(phone, "btnActions")), phone.Show());
             phone.Tap("btnActions");
-            Assert.True(phone.WaitFor("btnCancel", 10000), phone.Show());
+            Assert.True(Until(() => phone.Run(() => phone.TopPage.Title) == "Actions BRA204-01-R"), phone.Show());
             phone.Answers.Enqueue("Yes");
+            phone.Answers.Enqueue("OK");
             phone.Tap("btnCancel");
-            Assert.True(Until(() => phone.Printed.Any(l => l.StartsWith("ALERT") && l.Contains("cancel", StringComparison.OrdinalIgnoreCase))), phone.Show());
-            for (var i = 0; i < 3 && !(phone.TopPage is FlightDetialsMain); i++) { phone.Answers.Enqueue("OK"); Thread.Sleep(1000); }
-            if (phone.TopPage is FilingActionsPage) phone.Back();
+            Assert.True(phone.WaitForPrinted("ALERT: Success", 20000), phone.Show());
+            Assert.True(Until(() => phone.TopPage is FlightDetialsMain), phone.Show());
             Assert.True(Until(() => Text(phone, "lblFilingStatus") == "Filing (Cancelled)"), phone.Show());
             phone.Stop();
         }
