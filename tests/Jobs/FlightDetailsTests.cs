@@ -126,6 +126,7 @@ namespace BraraFen.Tests.Jobs
             Assert.True(phone.WaitForPrinted("TOAST: ", 20000), phone.Show());
             Download(phone, "Uploaded documents");
             Assert.True(Until(() => phone.Printed.Count(l => l.StartsWith("TOAST")) == 2), phone.Show());
+            Assert.All(phone.Printed.Where(l => l.StartsWith("TOAST")), l => Assert.Equal("TOAST: No uploaded documents", l));
             Thread.Sleep(500);
             Assert.NotEqual("Now", Age(phone, "Messages").text);
             Assert.NotEqual("Now", Age(phone, "Uploaded documents").text);
@@ -164,6 +165,9 @@ namespace BraraFen.Tests.Jobs
             Assert.Equal((55.618 + 51.471) / 2, map.Center.Lat, 2);
             Assert.Equal((12.656 - 0.462) / 2, map.Center.Long, 2);
             Assert.InRange(map.ZoomLevel, 3, 7);
+            // The route's points keep the server's accumulated times.
+            Assert.Equal(_jobs.Server.Store.Legs(_jobs.Server.Store.Flights.First(f => f.Id == 101)).Select(l => l.minutes),
+                phone.Run(() => ViewModelLocator.FlightDetailsViewModel.FlightDetial.RoutePoints.Select(p => p.AccTime).ToList()));
             phone.Stop();
         }
 
