@@ -11,17 +11,11 @@ namespace Plugin.Connectivity.Abstractions
     }
 
     public delegate void ConnectivityChangedEventHandler(object sender, ConnectivityChangedEventArgs e);
-
-    public interface IConnectivity
-    {
-        bool IsConnected { get; }
-        event ConnectivityChangedEventHandler ConnectivityChanged;
-    }
 }
 
 namespace Plugin.Connectivity
 {
-    public class ConnectivityImplementation : IConnectivity
+    public class ConnectivityImplementation
     {
         private bool _isConnected = true;
 
@@ -46,7 +40,5 @@ namespace Plugin.Connectivity
         private static readonly ConnectivityImplementation Implementation = new ConnectivityImplementation();
 
         public static ConnectivityImplementation Current => Implementation;
-
-        public static bool IsSupported => true;
     }
 }

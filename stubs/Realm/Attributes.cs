@@ -7,7 +7,6 @@ namespace Realms
     public sealed class PreserveAttribute : Attribute
     {
         public bool AllMembers;
-        public bool Conditional;
 
         public PreserveAttribute()
         {
@@ -16,7 +15,6 @@ namespace Realms
         public PreserveAttribute(bool allMembers, bool conditional)
         {
             AllMembers = allMembers;
-            Conditional = conditional;
         }
     }
 
@@ -38,22 +36,18 @@ namespace Realms
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Class)]
     public sealed class MapToAttribute : Attribute
     {
-        public string Mapping { get; }
-
+        // The stored JSON keeps the property names, so the column name is not needed.
         public MapToAttribute(string mapping)
         {
-            Mapping = mapping;
         }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class WovenAttribute : Attribute
     {
-        public Type HelperType { get; }
-
+        // No weaver runs, so the helper type is not needed.
         public WovenAttribute(Type helperType)
         {
-            HelperType = helperType;
         }
     }
 

@@ -21,15 +21,15 @@ namespace Realms
 
     public class RealmConfiguration
     {
-        public RealmConfiguration(string optionalPath = null)
+        public RealmConfiguration()
         {
             var folder = Environment.GetEnvironmentVariable("BRARAFEN_DATA_DIR");
             if (string.IsNullOrEmpty(folder))
                 folder = Path.Combine(Directory.GetCurrentDirectory(), ".device-data");
-            DatabasePath = Path.Combine(folder, optionalPath ?? "default.realm");
+            DatabasePath = Path.Combine(folder, "default.realm");
         }
 
-        public string DatabasePath { get; }
+        internal string DatabasePath { get; }
         public ulong SchemaVersion { get; set; }
         public MigrationCallbackDelegate MigrationCallback { get; set; }
         public bool ShouldDeleteIfMigrationNeeded { get; set; }
@@ -238,8 +238,11 @@ namespace Realms
 
         private void Save()
         {
+            // A whole new file replaces the old one, so a stop halfway through a write leaves the old one.
             Directory.CreateDirectory(Path.GetDirectoryName(_path));
-            File.WriteAllText(_path, JsonConvert.SerializeObject(_store));
+            File.WriteAllText(_path + ".new", JsonConvert.SerializeObject(_store));
+            if (File.Exists(_path)) File.Replace(_path + ".new", _path, null);
+            else File.Move(_path + ".new", _path);
         }
 
         /// <summary>Stores public settable properties and fields, plus getter-only lists; skips [Ignored] and computed members.</summary>

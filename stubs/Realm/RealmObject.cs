@@ -16,7 +16,7 @@ namespace Realms
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public bool IsManaged { get; internal set; }
+        public bool IsManaged { get; }
 
         protected RealmObjectBase()
         {

@@ -53,16 +53,10 @@ namespace Xamarin.Essentials
 
         public static string Get(string key, string defaultValue) => Read(key, defaultValue, v => v);
         public static bool Get(string key, bool defaultValue) => Read(key, defaultValue, bool.Parse);
-        public static int Get(string key, int defaultValue) => Read(key, defaultValue, v => int.Parse(v, CultureInfo.InvariantCulture));
-        public static long Get(string key, long defaultValue) => Read(key, defaultValue, v => long.Parse(v, CultureInfo.InvariantCulture));
-        public static double Get(string key, double defaultValue) => Read(key, defaultValue, v => double.Parse(v, CultureInfo.InvariantCulture));
         public static DateTime Get(string key, DateTime defaultValue) => Read(key, defaultValue, v => DateTime.FromBinary(long.Parse(v, CultureInfo.InvariantCulture)));
 
         public static void Set(string key, string value) => Write(key, value);
         public static void Set(string key, bool value) => Write(key, value.ToString());
-        public static void Set(string key, int value) => Write(key, value.ToString(CultureInfo.InvariantCulture));
-        public static void Set(string key, long value) => Write(key, value.ToString(CultureInfo.InvariantCulture));
-        public static void Set(string key, double value) => Write(key, value.ToString("R", CultureInfo.InvariantCulture));
         // ToBinary keeps the DateTime's Kind.
         public static void Set(string key, DateTime value) => Write(key, value.ToBinary().ToString(CultureInfo.InvariantCulture));
 
@@ -223,24 +217,15 @@ namespace Xamarin.Essentials
 
     public enum GeolocationAccuracy
     {
-        Default,
-        Lowest,
-        Low,
-        Medium,
-        High,
-        Best
+        Medium
     }
 
+    /// <summary>The desktop position is known at once, so accuracy and timeout change nothing.</summary>
     public class GeolocationRequest
     {
         public GeolocationRequest(GeolocationAccuracy accuracy, TimeSpan timeout)
         {
-            DesiredAccuracy = accuracy;
-            Timeout = timeout;
         }
-
-        public GeolocationAccuracy DesiredAccuracy { get; set; }
-        public TimeSpan Timeout { get; set; }
     }
 
     public class Location
@@ -275,11 +260,8 @@ namespace Xamarin.Essentials
 
     public enum PermissionStatus
     {
-        Unknown,
         Denied,
-        Disabled,
-        Granted,
-        Restricted
+        Granted
     }
 
     public static class Permissions

@@ -5,7 +5,7 @@ namespace GALRANIA.Core.Common.Setting
 {
     /// <summary>
     /// Typed settings kept in the platform preferences, so they survive a restart. Supports string,
-    /// bool, int, long, double and DateTime (kept with its Kind).
+    /// bool and DateTime (kept with its Kind), the types the app stores.
     /// </summary>
     public class AppSetting : IAppSetting
     {
@@ -18,9 +18,6 @@ namespace GALRANIA.Core.Common.Setting
             {
                 case string s: value = Preferences.Get(key, s); break;
                 case bool b: value = Preferences.Get(key, b); break;
-                case int i: value = Preferences.Get(key, i); break;
-                case long l: value = Preferences.Get(key, l); break;
-                case double d: value = Preferences.Get(key, d); break;
                 case DateTime dt: value = Preferences.Get(key, dt); break;
                 default:
                     // A null default is only possible for string.
@@ -39,9 +36,6 @@ namespace GALRANIA.Core.Common.Setting
             {
                 case string s: Preferences.Set(key, s); break;
                 case bool b: Preferences.Set(key, b); break;
-                case int i: Preferences.Set(key, i); break;
-                case long l: Preferences.Set(key, l); break;
-                case double d: Preferences.Set(key, d); break;
                 case DateTime dt: Preferences.Set(key, dt); break;
                 case null: Preferences.Remove(key); break;
                 default: throw new ArgumentException($"Setting type {typeof(T).Name} is not supported.");

@@ -1,4 +1,3 @@
-using Realms;
 using System.Threading.Tasks;
 
 namespace GALRANIA.Core.DAL.Interfaces
@@ -11,7 +10,5 @@ namespace GALRANIA.Core.DAL.Interfaces
         bool IsSessionExpired();
 
         Task<bool> DeleteAllDateBase();
-
-        Task<Realm> InitRealm();
     }
 }
