@@ -15,6 +15,7 @@ namespace GALRANIA.Core.DAL.AutoFacModule
             builder.RegisterType<AtcDal>().As<IAtcRepository>();
             builder.RegisterType<CrewDal>().As<ICrewRepository>();
             builder.RegisterType<DbPdfDal>().As<IPdfRepository>();
+            builder.RegisterType<DbSettingsDal>().As<ISettingRepository>();
             builder.RegisterType<FilterDbSettingsDal>().As<IFilterDbSettingsRepository>();
             builder.RegisterType<FlightDal>().As<IFlightRepository>();
             builder.RegisterType<RoutePointDal>().As<IRoutePointRepository>();

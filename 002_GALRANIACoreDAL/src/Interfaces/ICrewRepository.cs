@@ -7,5 +7,7 @@ namespace GALRANIA.Core.DAL.Interfaces
     public interface ICrewRepository
     {
         Task SaveCrewDb(int flightId, IList<Crew> crews);
+
+        Task SaveCrewDb(FlightListItem flightListItem, IList<Crew> crews);
     }
 }

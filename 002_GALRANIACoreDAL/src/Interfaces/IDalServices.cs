@@ -1,3 +1,4 @@
+using Realms;
 using System.Threading.Tasks;
 
 namespace GALRANIA.Core.DAL.Interfaces
@@ -10,5 +11,7 @@ namespace GALRANIA.Core.DAL.Interfaces
         bool IsSessionExpired();
 
         Task<bool> DeleteAllDateBase();
+
+        Task<Realm> InitRealm();
     }
 }

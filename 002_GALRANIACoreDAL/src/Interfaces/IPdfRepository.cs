@@ -11,6 +11,8 @@ namespace GALRANIA.Core.DAL.Interfaces
 
         Task<string> GetStoredPdfPath(int flightId, PdfDocType docType);
 
+        Task<string> GetStoredPdfPathMaskDelete(int flightId, PdfDocType docType);
+
         Task<bool> DeletePdf(int flightId, PdfDocType docType);
 
         Task<PdfDocTypeWithDate> GetStoredPdf(int flightId, PdfDocType docType);
