@@ -1,6 +1,6 @@
 // Device stand-in (the Android head can't be built here): the app's part of the phone. It points the app's
 // service URLs at the server, registers the platform implementations of the app's (007) DependencyService
-// interfaces and creates the real App. Built only when the app project is there (see Device.csproj).
+// interfaces and creates the real App.
 using System;
 using System.Threading.Tasks;
 using BraraFen.Standard;

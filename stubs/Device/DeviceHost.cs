@@ -36,7 +36,6 @@ namespace Phone
 
         public static string DataDir => Environment.GetEnvironmentVariable("BRARAFEN_DATA_DIR");
         public Application App { get; private set; }
-        public UiThread Ui => _ui;
 
         /// <summary>Answers for the next alerts and action sheets: a button text, or "yes"/"no".</summary>
         public ConcurrentQueue<string> Answers => _dialogs.Answers;
@@ -47,8 +46,8 @@ namespace Phone
             _size = options.Tablet ? new Size(1280, 800) : new Size(411, 823);
         }
 
-        /// <summary>Starts the phone and the app on it (createApp null: the real app) and sends the app's start.</summary>
-        public static DeviceHost Start(DeviceOptions options, Func<Application> createApp = null)
+        /// <summary>Starts the phone and the app on it and sends the app's start.</summary>
+        public static DeviceHost Start(DeviceOptions options)
         {
             lock (Gate)
             {
@@ -74,9 +73,9 @@ namespace Phone
                     SetOnline(!options.Offline);
                     ConfigureServer(options.Server);
                     RegisterServices(options);
-                    Application app = createApp?.Invoke();
-                    if (createApp == null) CreateApp(ref app);
-                    host.App = app ?? throw new InvalidOperationException("no app: build with the app project (007) or pass one");
+                    Application app = null;
+                    CreateApp(ref app);
+                    host.App = app;
                     app.SendStart();
                     host.Sync();
                 });

@@ -10,10 +10,7 @@ namespace Phone
 {
     public static class Program
     {
-        public static int Main(string[] args) => Run(args, null);
-
-        /// <summary>The start's loop, for the real app (createApp null) or another.</summary>
-        public static int Run(string[] args, Func<Xamarin.Forms.Application> createApp)
+        public static int Main(string[] args)
         {
             var options = new DeviceOptions();
             for (var i = 0; i < args.Length; i++)
@@ -28,7 +25,7 @@ namespace Phone
                     default: Console.Error.WriteLine("usage: Device [--server URL] [--tablet] [--data DIR] [--dark] [--offline]"); return 2;
                 }
             }
-            var host = DeviceHost.Start(options, createApp);
+            var host = DeviceHost.Start(options);
             string line;
             while ((line = Console.ReadLine()) != null)
             {

@@ -4,8 +4,6 @@
 using System.Windows.Input;
 using Xamarin.Forms;
 
-[assembly: XmlnsDefinition("http://xamarin.com/schemas/2020/toolkit", "Xamarin.CommunityToolkit.Effects")]
-
 namespace Xamarin.CommunityToolkit.Effects
 {
     public static class TouchEffect

@@ -4,7 +4,7 @@ namespace GALRANIA.Core.CustomControls.NavigationService
 {
     /// <summary>
     /// Navigation page whose bar is styled by each page: title position, title colour and bar
-    /// background are attached to the page and read by the platform renderer.
+    /// background are attached to the page for the platform renderer to read.
     /// </summary>
     public class CustomNavigationPage : NavigationPage
     {
@@ -28,15 +28,9 @@ namespace GALRANIA.Core.CustomControls.NavigationService
         {
         }
 
-        public static TitleAlignment GetTitlePosition(BindableObject view) => (TitleAlignment)view.GetValue(TitlePositionProperty);
-
         public static void SetTitlePosition(BindableObject view, TitleAlignment value) => view.SetValue(TitlePositionProperty, value);
 
-        public static Color GetTitleColor(BindableObject view) => (Color)view.GetValue(TitleColorProperty);
-
         public static void SetTitleColor(BindableObject view, Color value) => view.SetValue(TitleColorProperty, value);
-
-        public static Color GetBarBackground(BindableObject view) => (Color)view.GetValue(BarBackgroundProperty);
 
         public static void SetBarBackground(BindableObject view, Color value) => view.SetValue(BarBackgroundProperty, value);
     }
