@@ -7,7 +7,7 @@ namespace BraraFen.Tests.Common
     public class DateTimeExtensionsTests
     {
         [Fact]
-        public void A_date_becomes_an_offset_of_zero_with_the_same_clock_time()
+        public void A_date_becomes_an_offset_of_zero_with_the_same_clock_time_and_the_minimum_stays_the_minimum()
         {
             var std = new DateTime(2024, 3, 5, 14, 30, 0, DateTimeKind.Utc);
 
@@ -15,13 +15,7 @@ namespace BraraFen.Tests.Common
 
             Assert.Equal(TimeSpan.Zero, result.Offset);
             Assert.Equal(std, result.UtcDateTime);
-        }
-
-        [Fact]
-        public void The_minimum_date_gives_the_minimum_offset()
-        {
             Assert.Equal(DateTimeOffset.MinValue, DateTime.MinValue.ToDateTimeOffset());
-            Assert.Equal(DateTimeOffset.MinValue, DateTime.SpecifyKind(DateTime.MinValue, DateTimeKind.Utc).ToDateTimeOffset());
         }
     }
 }

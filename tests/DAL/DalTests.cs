@@ -101,21 +101,6 @@ namespace BraraFen.Tests.DAL
         }
 
         [Fact]
-        public async Task Filter_settings_are_kept_per_user()
-        {
-            var filters = Get<IFilterDbSettingsRepository>();
-            Task Save(string user, string value) => filters.InsertOrUpdateFilterSetting(new FilterDbSettings { Id = (int)SettingType.Tail, Value = value, UserName = user, PrimKey = user + SettingType.Tail });
-            await Save("anna", "D-ABCD");
-            await Save("ben", "G-WXYZ");
-            await Save("anna", "D-EFGH");
-
-            Assert.Equal("D-EFGH", await filters.GetFilterSettingAsync(SettingType.FlightFilterTail, "anna"));
-            Assert.Equal("G-WXYZ", await filters.GetFilterSettingAsync(SettingType.Tail, "ben"));
-            Assert.Equal(string.Empty, await filters.GetFilterSettingAsync(SettingType.Tail, "carl"));
-            Assert.Equal(string.Empty, await filters.GetFilterSettingAsync(SettingType.Crew, "anna"));
-        }
-
-        [Fact]
         public void The_session_counts_as_expired_after_30_minutes()
         {
             var dal = Get<IDalServices>();

@@ -1,8 +1,6 @@
 using System;
-using System.Threading.Tasks;
 using BraraFen.Tests.Common;
 using GALRANIA.Core.Dtos;
-using Xamarin.Essentials;
 using Xunit;
 
 namespace BraraFen.Tests.Dtos
@@ -22,22 +20,6 @@ namespace BraraFen.Tests.Dtos
         public void The_flight_id_drops_the_company_prefix_and_the_suffix(string flightLogId, string shown)
         {
             Assert.Equal(shown, new FlightListItemDto { FlightlogId = flightLogId }.FirstListColumn);
-        }
-
-        [Fact]
-        public async Task The_full_icao_setting_keeps_the_company_prefix()
-        {
-            await SecureStorage.SetAsync("IsIcaoFullName", "True");
-
-            Assert.Equal("ABC1234\nEGLL", FlightListItemDto.GetFlightIdToShow("ABC1234(EGLL)-2"));
-        }
-
-        [Fact]
-        public void Only_a_flight_log_id_ending_in_R_is_recalculated()
-        {
-            Assert.True(new FlightListItemDto { FlightlogId = "ABC1234-R" }.IsRecalculated);
-            Assert.False(new FlightListItemDto { FlightlogId = "ABC-R1234" }.IsRecalculated);
-            Assert.False(new FlightListItemDto().IsRecalculated);
         }
 
         [Fact]

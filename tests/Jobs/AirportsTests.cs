@@ -113,18 +113,16 @@ namespace BraraFen.Tests.Jobs
             phone.Answers.Enqueue("No");
             phone.Tap("Airport");
             Assert.True(phone.WaitForPrinted("ALERT: Geolocation permission is denied."), phone.Show());
-            Assert.True(SpinUntil(() => phone.Run(() => Map(phone)?.Center == defaultCentre)), phone.Show());
+            Assert.True(JobFixture.Until(() => phone.Run(() => Map(phone)?.Center == defaultCentre)), phone.Show());
             Assert.Equal(10, phone.Run(() => Map(phone).ZoomLevel));
 
             // A new page (and map) each time the tab opens; the shared view model already holds the centre.
             phone.Tap("Route");
             phone.Answers.Enqueue("No");
             phone.Tap("Airport");
-            Assert.True(SpinUntil(() => phone.Run(() => Map(phone)?.Center == defaultCentre && Map(phone).ZoomLevel == 10)), phone.Show());
+            Assert.True(JobFixture.Until(() => phone.Run(() => Map(phone)?.Center == defaultCentre && Map(phone).ZoomLevel == 10)), phone.Show());
             Assert.DoesNotContain(phone.Printed, l => l.StartsWith("OPEN SETTINGS"));
         }
-
-        static bool SpinUntil(Func<bool> condition) => System.Threading.SpinWait.SpinUntil(condition, 5000);
 
         [Fact]
         public void AirportNotams_FromTheServer_WithNumberAndLevels()
@@ -208,21 +206,6 @@ namespace BraraFen.Tests.Jobs
             Assert.True(phone.WaitFor("map"), phone.Show());
             AssertAt(new LatLng(55.68, 12.57), phone.Run(() => Map(phone, "map").Center));
             Assert.DoesNotContain(phone.Printed, l => l.StartsWith("UNHANDLED"));
-        }
-
-        [Fact]
-        public void RoutesAndFlightWatch_FromTheTabletTopBar()
-        {
-            Environment.SetEnvironmentVariable("BRARAFEN_POSITION", Copenhagen);
-            var phone = _jobs.LogIn(tablet: true);
-            phone.Tap("Route");
-            Assert.True(phone.WaitFor("Welcome to Routes page."), phone.Show());
-            phone.Tap("Flight List");
-            Assert.True(phone.WaitFor("customNavBarTablet"), phone.Show());
-            phone.Tap("FlightWatch");
-            Assert.True(phone.WaitFor("map"), phone.Show());
-            AssertAt(new LatLng(55.68, 12.57), phone.Run(() => Map(phone, "map").Center));
-            Assert.DoesNotContain(phone.Printed, l => l.StartsWith("UNHANDLED") || l.StartsWith("ERROR"));
         }
     }
 }

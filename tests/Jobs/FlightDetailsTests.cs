@@ -41,12 +41,7 @@ namespace BraraFen.Tests.Jobs
             return phone;
         }
 
-        static bool Until(Func<bool> test, int ms = 20000)
-        {
-            for (var end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end; Thread.Sleep(100))
-                if (test()) return true;
-            return test();
-        }
+        static bool Until(Func<bool> test, int ms = 20000) => JobFixture.Until(test, ms);
 
         /// <summary>The row (or the Messages row) whose title label reads title.</summary>
         static Layout Row(DeviceHost phone, string title) => phone.Run(() =>
@@ -71,6 +66,15 @@ namespace BraraFen.Tests.Jobs
             var labels = ((Grid)Row(phone, title)).Children.OfType<StackLayout>().SelectMany(s => s.Children.OfType<Label>()).ToList();
             return (labels[1].Text, labels[1].TextColor);
         });
+
+        /// <summary>Runs an action that changes a flight's filing on the server, then puts the filing back.</summary>
+        void KeepingFiling(string flightNo, Action action)
+        {
+            var filing = _jobs.Server.Store.Filing(_jobs.Server.Store.Flights.Single(f => f.LogId.Substring(3, 3) == flightNo).Gufi);
+            var (status, cancelled, minutes, eobt) = (filing.Status, filing.Cancelled, filing.DelayedMinutes, filing.Eobt);
+            try { action(); }
+            finally { (filing.Status, filing.Cancelled, filing.DelayedMinutes, filing.Eobt) = (status, cancelled, minutes, eobt); }
+        }
 
         static bool Visible(DeviceHost phone, string name) => phone.Run(() => (phone.Find(name) as VisualElement)?.IsVisible == true);
 
@@ -210,22 +214,19 @@ namespace BraraFen.Tests.Jobs
             Assert.True(phone.WaitForPrinted("ALERT: No Applications", 10000), phone.Show());
 
             phone.Run(() => ConnectedAppsHelper.AddApp("Garmin Pilot™").Wait(1) || true);
+            var schemes = Environment.GetEnvironmentVariable("BRARAFEN_INSTALLED_SCHEMES");
             Environment.SetEnvironmentVariable("BRARAFEN_INSTALLED_SCHEMES", "garminpilot");
-            var console = Console.Out;
-            var opened = new StringWriter();
-            Console.SetOut(TextWriter.Synchronized(opened));
+            string opened;
             try
             {
                 phone.Answers.Enqueue("Garmin Pilot™");
-                phone.Tap("Upload to");
-                Assert.True(Until(() => opened.ToString().Contains("[Launcher] open ")), phone.Show());
+                opened = JobFixture.ConsoleOf(() => phone.Tap("Upload to"), "[Launcher] open ");
             }
             finally
             {
-                Console.SetOut(console);
-                Environment.SetEnvironmentVariable("BRARAFEN_INSTALLED_SCHEMES", null);
+                Environment.SetEnvironmentVariable("BRARAFEN_INSTALLED_SCHEMES", schemes);
             }
-            Assert.Contains("[Launcher] open garminpilot://flightplan?departure=EKCH&destination=EGLL&route=EKCH%20VEDAR%20TOPPA%20REFSO%20LOGAN%20EGLL", opened.ToString());
+            Assert.Contains("[Launcher] open garminpilot://flightplan?departure=EKCH&destination=EGLL&route=EKCH%20VEDAR%20TOPPA%20REFSO%20LOGAN%20EGLL", opened);
             phone.Stop();
         }
 
@@ -246,43 +247,49 @@ namespace BraraFen.Tests.Jobs
         [Fact]
         public void Job21_Delay_PickTheLastAllowedMinute_TheServiceDelaysIt()
         {
-            var phone = Open("407");
-            Assert.True(Until(() => Visible(phone, "btnActions")), phone.Show());
-            phone.Tap("btnActions");
-            // The buttons act on the flight the page loads; its title shows once it has.
-            Assert.True(Until(() => phone.Run(() => phone.TopPage.Title) == "Actions BRA407-01"), phone.Show());
-            phone.Tap("btnDelay");
-            Assert.True(Until(() => phone.Run(() => (phone.Find("hourPicker") as Picker)?.ItemsSource?.Count > 0)), phone.Show());
-            var vm = phone.Run(() => (BraraFen.Standard.ViewModels.DelayTimePickerViewModel)phone.TopPage.BindingContext);
-            var max = vm.MaximumDateTime;
-            phone.Run(() => { ((DatePicker)phone.Find("datePicker")).Date = max.Date; return true; });
-            phone.Pick("hourPicker", max.Hour.ToString("00"));
-            // The last allowed minute is offered in the last allowed hour.
-            phone.Pick("minutePicker", max.Minute.ToString("00"));
-            phone.Answers.Enqueue("Yes");
-            phone.Answers.Enqueue("OK");
-            phone.Tap("btnDelay");
-            Assert.True(phone.WaitForPrinted("ALERT: Success", 20000), phone.Show());
-            Assert.True(Until(() => phone.TopPage is FlightDetialsMain || phone.TopPage is FilingActionsPage));
-            if (phone.TopPage is FilingActionsPage) phone.Back();
-            Assert.True(Until(() => Text(phone, "lblEobt") == "EOBT " + max.ToString("dd HH:mm")), phone.Show());
-            phone.Stop();
+            KeepingFiling("407", () =>
+            {
+                var phone = Open("407");
+                Assert.True(Until(() => Visible(phone, "btnActions")), phone.Show());
+                phone.Tap("btnActions");
+                // The buttons act on the flight the page loads; its title shows once it has.
+                Assert.True(Until(() => phone.Run(() => phone.TopPage.Title) == "Actions BRA407-01"), phone.Show());
+                phone.Tap("btnDelay");
+                Assert.True(Until(() => phone.Run(() => (phone.Find("hourPicker") as Picker)?.ItemsSource?.Count > 0)), phone.Show());
+                var vm = phone.Run(() => (BraraFen.Standard.ViewModels.DelayTimePickerViewModel)phone.TopPage.BindingContext);
+                var max = vm.MaximumDateTime;
+                phone.Run(() => { ((DatePicker)phone.Find("datePicker")).Date = max.Date; return true; });
+                phone.Pick("hourPicker", max.Hour.ToString("00"));
+                // The last allowed minute is offered in the last allowed hour.
+                phone.Pick("minutePicker", max.Minute.ToString("00"));
+                phone.Answers.Enqueue("Yes");
+                phone.Answers.Enqueue("OK");
+                phone.Tap("btnDelay");
+                Assert.True(phone.WaitForPrinted("ALERT: Success", 20000), phone.Show());
+                Assert.True(Until(() => phone.TopPage is FlightDetialsMain || phone.TopPage is FilingActionsPage));
+                if (phone.TopPage is FilingActionsPage) phone.Back();
+                Assert.True(Until(() => Text(phone, "lblEobt") == "EOBT " + max.ToString("dd HH:mm")), phone.Show());
+                phone.Stop();
+            });
         }
 
         [Fact]
         public void Job22_Cancel_TheServiceCancelsItAndTheStatusShows()
         {
-            var phone = Open("204", _jobs.Server.Store.Accounts.Users.First(u => u.User == "ops"));
-            Assert.True(Until(() => Visible(phone, "btnActions")), phone.Show());
-            phone.Tap("btnActions");
-            Assert.True(Until(() => phone.Run(() => phone.TopPage.Title) == "Actions BRA204-01-R"), phone.Show());
-            phone.Answers.Enqueue("Yes");
-            phone.Answers.Enqueue("OK");
-            phone.Tap("btnCancel");
-            Assert.True(phone.WaitForPrinted("ALERT: Success", 20000), phone.Show());
-            Assert.True(Until(() => phone.TopPage is FlightDetialsMain), phone.Show());
-            Assert.True(Until(() => Text(phone, "lblFilingStatus") == "Filing (Cancelled)"), phone.Show());
-            phone.Stop();
+            KeepingFiling("204", () =>
+            {
+                var phone = Open("204", _jobs.Server.Store.Accounts.Users.First(u => u.User == "ops"));
+                Assert.True(Until(() => Visible(phone, "btnActions")), phone.Show());
+                phone.Tap("btnActions");
+                Assert.True(Until(() => phone.Run(() => phone.TopPage.Title) == "Actions BRA204-01-R"), phone.Show());
+                phone.Answers.Enqueue("Yes");
+                phone.Answers.Enqueue("OK");
+                phone.Tap("btnCancel");
+                Assert.True(phone.WaitForPrinted("ALERT: Success", 20000), phone.Show());
+                Assert.True(Until(() => phone.TopPage is FlightDetialsMain), phone.Show());
+                Assert.True(Until(() => Text(phone, "lblFilingStatus") == "Filing (Cancelled)"), phone.Show());
+                phone.Stop();
+            });
         }
     }
 }

@@ -14,6 +14,7 @@ using GALRANIA.Core.Dtos;
 using Phone;
 using Xamarin.Forms;
 using Xunit;
+using static BraraFen.Tests.Jobs.JobFixture;
 
 namespace BraraFen.Tests.Jobs
 {
@@ -28,17 +29,6 @@ namespace BraraFen.Tests.Jobs
         // The flight id column of each row as shown, top to bottom (ids of the pilot's flights are three digits).
         static List<string> Ids(DeviceHost phone) =>
             Regex.Matches(phone.Show(), "Label: \"(\\d{3})\"").Select(m => m.Groups[1].Value).ToList();
-
-        static bool Until(Func<bool> condition, int ms = 10000)
-        {
-            var end = DateTime.UtcNow.AddMilliseconds(ms);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > end) return false;
-                Thread.Sleep(100);
-            }
-            return true;
-        }
 
         static bool Busy(DeviceHost phone) => phone.Show().Contains("\"busy\"");
 
@@ -242,7 +232,7 @@ namespace BraraFen.Tests.Jobs
                 Assert.True(Until(() => phone.Show().Contains("(" + page + ")")), tab + "\n" + phone.Show());
             }
             phone.Tap("Menu");
-            Assert.Contains("(MasterPage) [side menu]", phone.Show());
+            Assert.True(Until(() => phone.Show().Contains("(MasterPage) [side menu]")), phone.Show());
 
             var tablet = _jobs.LogIn(tablet: true);
             foreach (var (tab, page) in new[] { ("Route", "RoutesPage"), ("FlightWatch", "FlightWatchPage"), ("Flight List", "TabletMainPage") })
@@ -251,7 +241,7 @@ namespace BraraFen.Tests.Jobs
                 Assert.True(Until(() => tablet.Show().Contains("(" + page + ")")), tab + "\n" + tablet.Show());
             }
             tablet.Tap("menuCell");
-            Assert.Contains("(MasterPage) [side menu]", tablet.Show());
+            Assert.True(Until(() => tablet.Show().Contains("(MasterPage) [side menu]")), tablet.Show());
             Assert.DoesNotContain(phone.Printed.Concat(tablet.Printed), l => l.StartsWith("UNHANDLED"));
         }
 

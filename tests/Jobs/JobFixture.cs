@@ -1,7 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using GALRANIA.Core.Services;
+using GALRANIA.Core.Services.Keys;
 using Phone;
+using Plugin.Connectivity;
 using Server;
 using Xunit;
 
@@ -14,6 +19,9 @@ namespace BraraFen.Tests.Jobs
     /// </summary>
     public sealed class JobFixture : IDisposable
     {
+        readonly string _dataDir = Environment.GetEnvironmentVariable("BRARAFEN_DATA_DIR");
+        DeviceHost _phone;
+
         public BackEnd Server { get; } = BackEnd.Start(0);
 
         /// <summary>A crew member with cancel/delay rights who sees only his own flights.</summary>
@@ -25,7 +33,7 @@ namespace BraraFen.Tests.Jobs
         public static string NewDataDir() => Directory.CreateTempSubdirectory("brarafen-job").FullName;
 
         public DeviceHost Start(bool tablet = false, string dataDir = null, bool offline = false) =>
-            DeviceHost.Start(new DeviceOptions
+            _phone = DeviceHost.Start(new DeviceOptions
             {
                 Server = Server.BaseUrl,
                 DataDir = dataDir ?? NewDataDir(),
@@ -48,7 +56,58 @@ namespace BraraFen.Tests.Jobs
             return phone;
         }
 
-        public void Dispose() => Server.Dispose();
+        /// <summary>
+        /// The services without the phone, as the container wires them, after the start's endpoint
+        /// resolution against the server (online; URLs as the device start sets them).
+        /// </summary>
+        public async Task<ApiServices> StartApiAsync()
+        {
+            _phone?.Stop();
+            CrossConnectivity.Current.IsConnected = true;
+            ServiceConstants.SoapUrl = Server.ResolverUrl;
+            ServiceConstants.TestBaseUrl = Server.TestApiUrl;
+            ServiceConstants.FilingServiceUrl = Server.FilingUrl;
+            var api = new ApiServices(new UrlSelectorService(new ApiManager()), null);
+            await api.Intialize();
+            return api;
+        }
+
+        public static bool Until(Func<bool> done, int timeoutMs = 10000)
+        {
+            var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+            while (!done())
+            {
+                if (DateTime.UtcNow > end) return false;
+                Thread.Sleep(100);
+            }
+            return true;
+        }
+
+        /// <summary>What the platform stand-ins (share, mail, launcher) print to the console while the action runs.</summary>
+        public static string ConsoleOf(Action action, string expected)
+        {
+            var old = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(output));
+            try
+            {
+                action();
+                Until(() => output.ToString().Contains(expected));
+            }
+            finally
+            {
+                Console.SetOut(old);
+            }
+            return output.ToString();
+        }
+
+        public void Dispose()
+        {
+            _phone?.Stop();
+            CrossConnectivity.Current.IsConnected = true;
+            Environment.SetEnvironmentVariable("BRARAFEN_DATA_DIR", _dataDir);
+            Server.Dispose();
+        }
     }
 
     [CollectionDefinition(Name, DisableParallelization = true)]

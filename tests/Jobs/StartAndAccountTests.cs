@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Threading;
 using BraraFen.Standard;
 using BraraFenForms.Helper;
 using GALRANIA.Core.Common.Keys;
@@ -10,6 +8,7 @@ using GALRANIA.Core.Services;
 using Phone;
 using Xamarin.Forms;
 using Xunit;
+using static BraraFen.Tests.Jobs.JobFixture;
 
 namespace BraraFen.Tests.Jobs
 {
@@ -247,34 +246,5 @@ namespace BraraFen.Tests.Jobs
             phone.Find(text) is VisualElement e && DeviceHost.TextOf(e)?.Trim() == text ? e : null;
 
         static bool WaitForText(DeviceHost phone, string text) => Until(() => FindText(phone, text) != null);
-
-        static bool Until(Func<bool> done, int timeoutMs = 10000)
-        {
-            var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-            while (!done())
-            {
-                if (DateTime.UtcNow > end) return false;
-                Thread.Sleep(100);
-            }
-            return true;
-        }
-
-        // What the platform stand-ins (share, mail, launcher) print to the console while the action runs.
-        static string ConsoleOf(Action action, string expected)
-        {
-            var old = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(TextWriter.Synchronized(output));
-            try
-            {
-                action();
-                Until(() => output.ToString().Contains(expected));
-            }
-            finally
-            {
-                Console.SetOut(old);
-            }
-            return output.ToString();
-        }
     }
 }
