@@ -52,13 +52,17 @@ namespace BraraFen.Tests.Jobs
             return e as Layout;
         });
 
-        /// <summary>Taps the download icon of a document row.</summary>
-        static void Download(DeviceHost phone, string title) => phone.Run(() =>
+        /// <summary>Taps the download icon of a document row once the row shows (the Messages row comes with the filing status).</summary>
+        static void Download(DeviceHost phone, string title)
         {
-            var icon = ((Grid)Row(phone, title)).Children.OfType<Grid>().SelectMany(g => g.Children.OfType<Image>()).Single();
-            foreach (var t in icon.GestureRecognizers.OfType<TapGestureRecognizer>()) t.SendTapped(icon);
-            return true;
-        });
+            Assert.True(Until(() => Row(phone, title) is Grid), title + "\n" + phone.Show());
+            phone.Run(() =>
+            {
+                var icon = ((Grid)Row(phone, title)).Children.OfType<Grid>().SelectMany(g => g.Children.OfType<Image>()).Single();
+                foreach (var t in icon.GestureRecognizers.OfType<TapGestureRecognizer>()) t.SendTapped(icon);
+                return true;
+            });
+        }
 
         /// <summary>The download-age text and its colour under a row's title.</summary>
         static (string text, Color color) Age(DeviceHost phone, string title) => phone.Run(() =>
