@@ -36,7 +36,8 @@ namespace GALRANIA.Core.Services
             using var client = new HttpClient { Timeout = CommonConstants.RequestTimeout };
             try
             {
-                HttpRequestMessage NewRequest() {
+                HttpRequestMessage NewRequest()
+                {
                 var request = new HttpRequestMessage(HttpMethod.Get, url);
                 if (httpHeaders != null)
                 {
@@ -45,7 +46,8 @@ namespace GALRANIA.Core.Services
                         request.Headers.TryAddWithoutValidation(key, value);
                     }
                 }
-                return request; }
+                return request;
+                }
                 // A request can be sent only once, so each retry sends a new one.
                 var response = cancellationToken != null
                     ? await QueryCurrencyServiceWithRetryPolicyAsync(async () => await client.SendAsync(NewRequest(), cancellationToken.Value))
@@ -114,7 +116,8 @@ namespace GALRANIA.Core.Services
         private static async Task<T> MakeWebRequest<T>(string url, object body, Dictionary<string, string> httpHeaders, CancellationToken? cancellationToken = null)
         {
             using var client = new HttpClient { Timeout = CommonConstants.RequestTimeout };
-            HttpRequestMessage NewRequest() {
+            HttpRequestMessage NewRequest()
+            {
             var request = new HttpRequestMessage(HttpMethod.Post, url)
             {
                 Content = new StringContent(body.ToString(), Encoding.UTF8, "application/soap+xml")
@@ -126,7 +129,8 @@ namespace GALRANIA.Core.Services
                     request.Headers.TryAddWithoutValidation(key, value);
                 }
             }
-            return request; }
+            return request;
+            }
             try
             {
                 // A request can be sent only once, so each retry sends a new one.

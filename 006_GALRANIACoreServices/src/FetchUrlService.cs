@@ -23,8 +23,7 @@ namespace GALRANIA.Core.Services
     {
         public static async Task<string> FetchUrl()
         {
-            // Unlike ApiServices.FetchUrlAsync, this formats the values into the placeholders of
-            // the resource. The resource text must therefore contain {0}, {1} and {2}.
+            // The resource text must contain {0}, {1} and {2} for the three values.
             var requestXmltData = string.Format(Resource.data_fetch_url_request, ServiceConstants.ApiKey, ServiceConstants.AppName, ServiceConstants.AppVersion);
             var response = await GetDataFromWebService(requestXmltData);
 

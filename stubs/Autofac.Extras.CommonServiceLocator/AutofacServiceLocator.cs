@@ -13,7 +13,7 @@ namespace Autofac.Extras.CommonServiceLocator
 
         public AutofacServiceLocator(IComponentContext container)
         {
-            _container = container ?? throw new ArgumentNullException(nameof(container));
+            _container = container;
         }
 
         protected override object DoGetInstance(Type serviceType, string key)

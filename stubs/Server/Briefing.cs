@@ -70,7 +70,7 @@ namespace Server
                 E("Items", flights.Select(f => E("FlightListItem",
                     E("ID", f.Id), E("FPLID", f.FplId), E("FlightlogID", f.LogId), E("Gufi", f.Gufi.ToLowerInvariant()),
                     E("DEP", f.Dep), E("DEST", f.Dest), E("Alt1", f.Alt1), E("Alt2", f.Alt2), E("TOA", f.AcType), E("ACFTAIL", f.Tail),
-                    E("ATCID", f.Callsign), E("ATCCtot", f.Ctot ?? ""), E("ATCEET", Store.Hhmm(f.Block - 15)),
+                    E("ATCID", f.Callsign), E("ATCCtot", f.Ctot ?? ""),
                     E("STD", Store.Z(f.StdUtc)), E("STA", Store.Z(f.StaUtc)), E("LastEdit", Store.Z(f.LastEdit)),
                     E("Crew", store.CrewOf(f).Select(Crew))))),
                 Status("Response", user != null), E("MoreFlightsToGet", false));
@@ -238,8 +238,7 @@ namespace Server
         {
             if (a == null) return null;
             var taf = store.Taf(a, DateTime.UtcNow);
-            return E("GetAirportResult", AirportFields(a), taf.text == null ? null : E("TAF", E("Type", taf.type), E("Text", taf.text)),
-                E("Runways", (a.Runways ?? new List<string>()).Select(r => r.Split(' ')).Select(r => E("Runway", E("Name", r[0]), E("Length", r[1])))));
+            return E("GetAirportResult", AirportFields(a), taf.text == null ? null : E("TAF", E("Type", taf.type), E("Text", taf.text)));
         }
 
         XElement AirportList(User user, string[] icaos) =>

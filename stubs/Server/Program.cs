@@ -20,7 +20,7 @@ using Microsoft.Extensions.Logging;
 
 namespace Server
 {
-    public sealed class BackEnd : IDisposable, IAsyncDisposable
+    public sealed class BackEnd : IDisposable
     {
         public const string ResolverPath = "/resolver", ApiPath = "/api", TestApiPath = "/testapi", FilingPath = "/filing";
 
@@ -29,7 +29,6 @@ namespace Server
         /// <summary>e.g. http://127.0.0.1:5080 (no trailing slash).</summary>
         public string BaseUrl { get; private set; }
         public string ResolverUrl => BaseUrl + ResolverPath;
-        public string ApiUrl => BaseUrl + ApiPath;
         public string TestApiUrl => BaseUrl + TestApiPath;
         public string FilingUrl => BaseUrl + FilingPath;
 
@@ -73,9 +72,11 @@ namespace Server
             await ctx.Response.WriteAsync(reply.Envelope.ToString(SaveOptions.DisableFormatting));
         }
 
-        public Task StopAsync() => App.StopAsync();
-        public void Dispose() => DisposeAsync().AsTask().GetAwaiter().GetResult();
-        public async ValueTask DisposeAsync() { await App.StopAsync(); await App.DisposeAsync(); }
+        public void Dispose()
+        {
+            App.StopAsync().GetAwaiter().GetResult();
+            App.DisposeAsync().AsTask().GetAwaiter().GetResult();
+        }
 
         public static void Main(string[] args)
         {

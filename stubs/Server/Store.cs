@@ -11,7 +11,7 @@ namespace Server
 {
     public class AppKey { public string ApiKey, AppName, Version, ApiPath; }
     public class Login { public string User, Password; }
-    public class User : Login { public string Name, CrewId; public bool CancelDelay, AllFlights; }
+    public class User : Login { public string CrewId; public bool CancelDelay, AllFlights; }
     public class Accounts { public List<AppKey> Apps; public List<Login> Partners; public List<User> Users; }
     public class CrewMember { public string Id, Type, Name, Gsm; }
     public class Point { public string Id, Awy; public double Lat, Lon; }
@@ -29,7 +29,7 @@ namespace Server
     }
     public class FlightData { public List<CrewMember> Crew; public List<Flight> Flights; }
     public class Weather { public string Wind, Vis, Cloud, TafType; public int Temp, Dew, Qnh; public List<string> Taf; }
-    public class Airport { public string Icao, Iata, Name, Fir; public double Lat, Lon; public int Elev, Var, RunWl; public List<string> Runways; public Weather Wx; }
+    public class Airport { public string Icao, Iata, Name, Fir; public double Lat, Lon; public int Elev, Var, RunWl; public Weather Wx; }
     public class Notam { public string Icao, Series, Fir, Q, E; public int Seq, Lower, Upper; public double FromHours; public double? ToHours; public DateTime From, To; }
     public class Filing
     {

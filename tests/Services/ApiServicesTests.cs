@@ -143,7 +143,6 @@ namespace BraraFen.Tests.Services
             Assert.Equal(known[0].Name, airport.Name);
             Assert.Equal(known[0].Lat, airport.LAT, 3);
             Assert.False(string.IsNullOrEmpty(airport.TAF.Text));
-            Assert.Equal(known[0].Runways.Count, airport.Runways.Runway.Count);
             Assert.Null(unknown.Body.GetAirportResponse.GetAirportResult);
             Assert.Equal(known.Select(a => a.Icao), list.Body.GetAirportListResponse.GetAirportListResult.Airports.Airport.Select(a => a.ICAO));
         }

@@ -117,19 +117,18 @@ namespace GALRANIA.Core.Models.ResponseModels
     }
 
     /// <summary>
-    /// One airport with its weather: the current METAR and TAF, and its runways.
+    /// One airport with its weather: the current METAR and TAF.
     /// </summary>
     [XmlType(AnonymousType = true, Namespace = Ns.Brarafen)]
     public class GetAirportResult : Airport
     {
         public TAFModel TAF { get; set; }
-        public Runways Runways { get; set; }
     }
 
-    [XmlType(AnonymousType = true, Namespace = Ns.Brarafen)]
+    /// <summary>
+    /// The item type of Runways; the app reads no runway data.
+    /// </summary>
     public class Runway
     {
-        public string Name { get; set; }
-        public string Length { get; set; }
     }
 }
