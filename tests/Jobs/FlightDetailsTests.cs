@@ -26,7 +26,7 @@ namespace BraraFen.Tests.Jobs
 
         public FlightDetailsTests(JobFixture jobs) => _jobs = jobs;
 
-        /// <summary>Logs in and taps the flight row until its details page opens (the list ignores taps while it updates).</summary>
+        /// <summary>Logs in and taps the flight row until its details page opens (the list ignores taps while it updates) and the flight has loaded.</summary>
         DeviceHost Open(string flightNo, User user = null, string title = null)
         {
             var phone = _jobs.LogIn(user);
@@ -38,6 +38,8 @@ namespace BraraFen.Tests.Jobs
                 Thread.Sleep(500);
             }
             Assert.True(phone.WaitFor("Upload to", 20000), phone.Show() + string.Join("\n", phone.Printed));
+            // The rows act once the flight has loaded (a press before it is ignored).
+            Assert.True(Until(() => phone.Run(() => ViewModelLocator.FlightDetailsViewModel.FlightDetial != null)), phone.Show());
             return phone;
         }
 

@@ -32,8 +32,12 @@ namespace BraraFen.Tests.Jobs
 
         public static string NewDataDir() => Directory.CreateTempSubdirectory("brarafen-job").FullName;
 
-        public DeviceHost Start(bool tablet = false, string dataDir = null, bool offline = false) =>
-            _phone = DeviceHost.Start(new DeviceOptions
+        public DeviceHost Start(bool tablet = false, string dataDir = null, bool offline = false)
+        {
+            // What the last phone's app still has under way (a list update and its toast) would
+            // land on the new phone, so it is let finish first.
+            if (_phone != null && Xamarin.Forms.Application.Current == _phone.App) Until(() => !_phone.Show().Contains("\"busy\""));
+            return _phone = DeviceHost.Start(new DeviceOptions
             {
                 Server = Server.BaseUrl,
                 DataDir = dataDir ?? NewDataDir(),
@@ -41,6 +45,7 @@ namespace BraraFen.Tests.Jobs
                 Offline = offline,
                 Out = TextWriter.Null,
             });
+        }
 
         /// <summary>Starts the phone and logs in through the login page; returns on the flight list.</summary>
         public DeviceHost LogIn(User user = null, bool tablet = false, string dataDir = null, bool quickLogin = false)
