@@ -1,4 +1,5 @@
 using System;
+using BraraFen.Standard.Views;
 
 namespace BraraFen.Standard.Helper
 {
@@ -19,7 +20,7 @@ namespace BraraFen.Standard.Helper
                 return maxZoom;
             }
 
-            var metersAtZoomZero = EarthCircumference * Math.Cos(latitude * Math.PI / 180);
+            var metersAtZoomZero = EarthCircumference * Math.Cos(MapMath.DegToRad(latitude));
             var zoom = Math.Log(metersAtZoomZero / meters, 2) - 0.5;
             return Math.Max(0, Math.Min(maxZoom, zoom));
         }
