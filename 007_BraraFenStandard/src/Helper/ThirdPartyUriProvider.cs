@@ -25,12 +25,16 @@ namespace BraraFen.Standard.Helper
         }
 
         /// <summary>
-        /// The same link as the TailLog button of the tablet page: the flight is the selected one.
+        /// Also the link of the TailLog button of the tablet page: the flight is the one selected
+        /// in the list, whatever flight is passed.
         /// </summary>
         public string GetTailLogUri(FlightDto flight)
         {
             var userName = AppSetting.Instance.GetValueOrDefault(CommonConstants.UserNameKey, string.Empty).Trim();
-            return $"taillog://DownloadPlan/?clientId={AppConstants.ClientId}&clientKey={AppConstants.ClientKey}&flightId={FlightListViewModel.LastItemSelected?.ID}&username={Escape(userName)}";
+
+            // The selected flight's ID is read through a null-conditional. With no selection, the
+            // flightId parameter is sent empty.
+            return $"taillog://DownloadPlan/?clientId={AppConstants.ClientId}&clientKey={AppConstants.ClientKey}&flightId={FlightListViewModel.LastItemSelected?.ID}&username={userName}";
         }
 
         public string GetAddStarURi()

@@ -97,11 +97,7 @@ namespace BraraFen.Standard.Views
 
         private static void HandleTailLogClicked()
         {
-            var userName = AppSetting.Instance.GetValueOrDefault(CommonConstants.UserNameKey, string.Empty).Trim();
-
-            // The selected flight's ID is read through a null-conditional. With no selection, the
-            // flightId parameter is sent empty.
-            var urlToSend = $"taillog://DownloadPlan/?clientId={AppConstants.ClientId}&clientKey={AppConstants.ClientKey}&flightId={FlightListViewModel.LastItemSelected?.ID}&username={userName}";
+            var urlToSend = new ThirdPartyUriProvider().GetTailLogUri(null);
 
             // The store page is used only when the share service exists and reports that the
             // taillog URI cannot be opened. If the service is missing, the comparison with false
