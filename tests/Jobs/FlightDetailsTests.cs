@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using Autofac;
 using BraraFen.Standard;
+using BraraFen.Standard.ViewModels;
 using BraraFen.Standard.Views;
 using BraraFen.Standard.Views.FlightDetials;
 using GALRANIA.Core.Common.Keys.Enums;
@@ -26,10 +27,18 @@ namespace BraraFen.Tests.Jobs
 
         public FlightDetailsTests(JobFixture jobs) => _jobs = jobs;
 
-        /// <summary>Logs in and taps the flight row until its details page opens (the list ignores taps while it updates) and the flight has loaded.</summary>
-        DeviceHost Open(string flightNo, User user = null, string title = null)
+        /// <summary>Logs in, opens the flight's details and waits until the flight has loaded (the rows ignore a press before it).</summary>
+        DeviceHost Open(string flightNo, User user = null)
         {
-            var phone = _jobs.LogIn(user);
+            var phone = TapFlight(_jobs.LogIn(user), flightNo);
+            Assert.True(phone.WaitFor("Upload to", 20000), phone.Show() + string.Join("\n", phone.Printed));
+            Assert.True(Until(() => phone.Run(() => Details(phone)?.FlightDetial != null)), phone.Show());
+            return phone;
+        }
+
+        /// <summary>Taps the flight row until its details page opens (the list ignores taps while it updates).</summary>
+        static DeviceHost TapFlight(DeviceHost phone, string flightNo)
+        {
             if (!phone.WaitFor(flightNo, 10000)) phone.Tap("imgRefresh");
             Assert.True(phone.WaitFor(flightNo, 20000), phone.Show());
             for (var i = 0; i < 60 && phone.TopPage is FlightListPage; i++)
@@ -37,11 +46,12 @@ namespace BraraFen.Tests.Jobs
                 if (phone.Find(flightNo) != null) phone.Tap(flightNo);
                 Thread.Sleep(500);
             }
-            Assert.True(phone.WaitFor("Upload to", 20000), phone.Show() + string.Join("\n", phone.Printed));
-            // The rows act once the flight has loaded (a press before it is ignored).
-            Assert.True(Until(() => phone.Run(() => ViewModelLocator.FlightDetailsViewModel.FlightDetial != null)), phone.Show());
             return phone;
         }
+
+        /// <summary>The view model of the details page on top.</summary>
+        static FlightDetailsViewModel Details(DeviceHost phone) => phone.Run(() =>
+            (phone.TopPage as FlightDetialsMain)?.FindByName<FlightDetialContent>("panelFlightDetails").BindingContext as FlightDetailsViewModel);
 
         static bool Until(Func<bool> test, int ms = 20000) => JobFixture.Until(test, ms);
 
@@ -98,6 +108,28 @@ namespace BraraFen.Tests.Jobs
             Assert.True(Until(() => Text(phone, "lblFilingStatus") == "Filing (Acknowledged)"), phone.Show());
             Assert.Equal("EOBT " + _jobs.Server.Store.Flights.First(f => f.Id == 101).StdUtc.ToString("dd HH:mm"), Text(phone, "lblEobt"));
             Assert.DoesNotContain(phone.Printed, l => l.StartsWith("UNHANDLED") || l.StartsWith("[AppCenter] error"));
+            phone.Stop();
+        }
+
+        [Fact]
+        public void Job14_Details_TheNextFlightOpenedShowsOnlyItsOwnValues()
+        {
+            var phone = Open("407");
+            Assert.True(Until(() => Text(phone, "lblFilingStatus") == "Filing (Pending)"), phone.Show());
+            phone.Back();
+            // What the next flight's page shows the moment it appears, before its own load ends.
+            string shown = null;
+            phone.Run(() =>
+            {
+                Application.Current.PageAppearing += (s, page) => shown ??= (page as FlightDetialsMain)?
+                    .FindByName<FlightDetialContent>("panelFlightDetails").FindByName<Label>("lblFilingStatus").Text ?? "";
+                return 0;
+            });
+            TapFlight(phone, "306");
+            Assert.True(Until(() => shown != null), phone.Show());
+            Assert.NotEqual("Filing (Pending)", shown);
+            Assert.True(Until(() => Text(phone, "lblFilingStatus") == "Filing (Sent)"), phone.Show());
+            Assert.Equal(106, Details(phone).FlightId);
             phone.Stop();
         }
 
@@ -167,6 +199,7 @@ namespace BraraFen.Tests.Jobs
         public void Job17_RouteMap_PhonePage_DrawsTheRouteAndFitsIt()
         {
             var phone = Open("101");
+            var points = Details(phone).FlightDetial.RoutePoints;
             phone.Tap("Route map");
             Assert.True(Until(() => phone.TopPage is FlightMapPage), phone.Show());
             var map = phone.Run(() => phone.TopPage.FindByName<StackLayout>("mapContainer").Children.OfType<MapView>().Single());
@@ -177,7 +210,7 @@ namespace BraraFen.Tests.Jobs
             Assert.InRange(map.ZoomLevel, 3, 7);
             // The route's points keep the server's accumulated times.
             Assert.Equal(_jobs.Server.Store.Legs(_jobs.Server.Store.Flights.First(f => f.Id == 101)).Select(l => l.minutes),
-                phone.Run(() => ViewModelLocator.FlightDetailsViewModel.FlightDetial.RoutePoints.Select(p => p.AccTime).ToList()));
+                points.Select(p => p.AccTime).ToList());
             phone.Stop();
         }
 

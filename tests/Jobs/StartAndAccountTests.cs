@@ -126,6 +126,8 @@ namespace BraraFen.Tests.Jobs
 
             Assert.True(phone.WaitFor("txtUsername"), phone.Show());
             Assert.Null(phone.Find("btnLogout"));
+            // The new login page shows what is stored: no password.
+            Assert.True(string.IsNullOrEmpty(phone.Run(() => ((Entry)phone.Find("txtPassword")).Text)));
             Assert.Null(Setting<string>(phone, CommonConstants.PasswordKey));
             Assert.False(Setting<bool>(phone, CommonConstants.QuickLoginKey));
 

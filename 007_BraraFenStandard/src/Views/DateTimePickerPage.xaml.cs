@@ -17,8 +17,8 @@ namespace BraraFen.Standard.Views
     {
         readonly int flightId;
         /// <summary>
-        /// The view model comes from the locator, so every instance of this page shares it and
-        /// SetItem replaces whatever the previous flight left in it.
+        /// The view model comes from the locator, a new one for every instance of this page;
+        /// SetItem fills it with this page's flight.
         /// </summary>
         readonly DelayTimePickerViewModel bindingContext = ViewModelLocator.DelayTimePickerViewModel;
 

@@ -11,7 +11,7 @@ namespace BraraFen.Standard.Views
     {
         readonly int flightId;
         /// <summary>
-        /// Shared locator view model; each appearance reloads it for this page's flightId, which
+        /// The page's own locator view model; each appearance reloads it for this page's flightId, which
         /// stays 0 with the parameterless constructor.
         /// </summary>
         readonly FilingActionsViewModel bindingContext = ViewModelLocator.FilingActionsViewModel;

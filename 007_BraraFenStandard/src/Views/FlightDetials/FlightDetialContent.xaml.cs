@@ -17,8 +17,8 @@ namespace BraraFen.Standard.Views.FlightDetials
             // A binding context set before this point, such as one from the XAML, is kept.
             if (BindingContext == null)
                 BindingContext = _flightDetailsViewModel;
-            // Each construction reassigns the shared view model's callback, so the most recently
-            // built panel handles PDF navigation; the pushed page uses the view model's current
+            // Each panel has its own view model, whose callback opens PDFs on this panel's
+            // navigation; the pushed page uses the view model's current
             // Title.
             _flightDetailsViewModel.NavigationToViewPdf = ShowPdf;
 
