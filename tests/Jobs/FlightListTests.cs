@@ -8,7 +8,9 @@ using Autofac;
 using BraraFen.Standard;
 using BraraFen.Standard.Interfaces;
 using BraraFen.Standard.ViewModels;
+using GALRANIA.Core.Common.Keys;
 using GALRANIA.Core.Common.Keys.Enums;
+using GALRANIA.Core.Common.Setting;
 using GALRANIA.Core.DAL.Interfaces;
 using GALRANIA.Core.Dtos;
 using Phone;
@@ -116,6 +118,20 @@ namespace BraraFen.Tests.Jobs
             {
                 (changed.Dest, changed.LastEdit, untouched.Dest) = (changedDest, changedEdit, untouchedDest);
             }
+        }
+
+        [Fact]
+        public void Refresh_RefusedByTheServer_SaysSoAndKeepsTheRetrievalTime()
+        {
+            var phone = _jobs.LogIn();
+            Loaded(phone);
+            DateTime Retrieved() => phone.Run(() => AppSetting.Instance.GetValueOrDefault(CommonConstants.FlightListRetrievedKey, DateTime.MinValue));
+            var retrieved = Retrieved();
+            // A session the server does not know: it answers the list with Succeed false.
+            phone.Run(() => { AppSetting.Instance.AddOrUpdateValue(CommonConstants.CurrentSessionKey, "UNKNOWN"); return 0; });
+            phone.Tap("imgRefresh");
+            Assert.True(phone.WaitForPrinted("TOAST: Can't retrieve Flight List"), phone.Show());
+            Assert.Equal(retrieved, Retrieved());
         }
 
         [Fact]

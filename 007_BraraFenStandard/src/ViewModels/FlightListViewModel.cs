@@ -400,7 +400,7 @@ namespace BraraFen.Standard.ViewModels
                         CreateFlightSearchRequest(), sessionId,
                         cancellationToken);
                     if (cdApiReply?.Body?.GetFlightListSearchResponse?.GetFlightListSearchResult?.Items is
-                        { } itemsList)
+                        { } itemsList && cdApiReply.Body.GetFlightListSearchResponse.GetFlightListSearchResult.Response?.Succeed == true)
                     {
                         IEnumerable<FlightListItem> flightEntity =
                             ConvertorHelper.FlightListItemModelConvertor(itemsList);
