@@ -15,6 +15,8 @@ namespace GALRANIA.Core.Dtos
 
         private string _airports4ShowDst;
 
+        public int Id { get; set; }
+
         public string FlightLogId { get; set; }
 
         public string Dep { get; set; }

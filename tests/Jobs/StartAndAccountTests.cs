@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using BraraFen.Standard;
+using BraraFen.Standard.ViewModels;
 using BraraFenForms.Helper;
 using GALRANIA.Core.Common.Keys;
 using GALRANIA.Core.Common.Setting;
@@ -194,7 +195,19 @@ namespace BraraFen.Tests.Jobs
         public void SideMenu_TabletTailLogButtonOpensTailLog()
         {
             var phone = _jobs.LogIn(tablet: true);
-            Assert.Contains("taillog", ConsoleOf(() => phone.Tap("TailLog"), "[Launcher]"));
+            Assert.True(Until(() => FlightListViewModel.LastItemSelected != null), phone.Show());
+            var schemes = Environment.GetEnvironmentVariable("BRARAFEN_INSTALLED_SCHEMES");
+            Environment.SetEnvironmentVariable("BRARAFEN_INSTALLED_SCHEMES", "taillog");
+            try
+            {
+                // The selected flight and the user go to the TailLog app itself, not to its store page.
+                Assert.Matches($"\\[Launcher\\] open taillog://downloadplan/\\?.*&flightId={FlightListViewModel.LastItemSelected.ID}&username={_jobs.Pilot.User}\\s",
+                    ConsoleOf(() => phone.Tap("TailLog"), "[Launcher]"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("BRARAFEN_INSTALLED_SCHEMES", schemes);
+            }
         }
 
         [Fact]

@@ -4,7 +4,6 @@ using GALRANIA.Core.Common.Keys;
 using GALRANIA.Core.Common.Setting;
 using GALRANIA.Core.Dtos;
 using BraraFen.Standard.Interfaces;
-using BraraFen.Standard.ViewModels;
 
 namespace BraraFen.Standard.Helper
 {
@@ -25,16 +24,12 @@ namespace BraraFen.Standard.Helper
         }
 
         /// <summary>
-        /// Also the link of the TailLog button of the tablet page: the flight is the one selected
-        /// in the list, whatever flight is passed.
+        /// The flight's ID and the stored user name, as the TailLog button of the tablet page sends them.
         /// </summary>
         public string GetTailLogUri(FlightDto flight)
         {
             var userName = AppSetting.Instance.GetValueOrDefault(CommonConstants.UserNameKey, string.Empty).Trim();
-
-            // The selected flight's ID is read through a null-conditional. With no selection, the
-            // flightId parameter is sent empty.
-            return $"taillog://DownloadPlan/?clientId={AppConstants.ClientId}&clientKey={AppConstants.ClientKey}&flightId={FlightListViewModel.LastItemSelected?.ID}&username={userName}";
+            return $"taillog://DownloadPlan/?clientId={AppConstants.ClientId}&clientKey={AppConstants.ClientKey}&flightId={flight.Id}&username={Escape(userName)}";
         }
 
         public string GetAddStarURi()

@@ -97,7 +97,11 @@ namespace BraraFen.Standard.Views
 
         private static void HandleTailLogClicked()
         {
-            var urlToSend = new ThirdPartyUriProvider().GetTailLogUri(null);
+            var userName = AppSetting.Instance.GetValueOrDefault(CommonConstants.UserNameKey, string.Empty).Trim();
+
+            // The selected flight's ID is read through a null-conditional. With no selection, the
+            // flightId parameter is sent empty.
+            var urlToSend = $"taillog://DownloadPlan/?clientId={AppConstants.ClientId}&clientKey={AppConstants.ClientKey}&flightId={FlightListViewModel.LastItemSelected?.ID}&username={userName}";
 
             // The store page is used only when the share service exists and reports that the
             // taillog URI cannot be opened. If the service is missing, the comparison with false
