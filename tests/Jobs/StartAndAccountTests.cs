@@ -171,7 +171,8 @@ namespace BraraFen.Tests.Jobs
             OpenMenu(phone, "About");
             Assert.True(phone.WaitFor("webView"), phone.Show());
             var html = phone.Run(() => ((HtmlWebViewSource)((WebView)phone.Find("webView")).Source).Html);
-            Assert.Contains("1.0.0 (1)", html);
+            Assert.Contains("Version: 1.0.0 (1)", html);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(html, "Version"));
             Assert.Contains("Copyright(c) " + DateTime.Now.Year, html);
             phone.Back();
 
