@@ -13,12 +13,11 @@ namespace Phone
 {
     partial class DeviceHost
     {
-        // The server stand-in's routes under its root URL.
+        // The server stand-in's routes under its root URL; the API's comes from the resolver.
         static partial void ConfigureServer(string url)
         {
             if (string.IsNullOrEmpty(url)) return;
             url = url.TrimEnd('/');
-            CommonConstants.BaseUrl = url + "/api";
             ServiceConstants.SoapUrl = url + "/resolver";
             ServiceConstants.TestBaseUrl = url + "/testapi";
             ServiceConstants.FilingServiceUrl = url + "/filing";

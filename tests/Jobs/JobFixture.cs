@@ -32,14 +32,14 @@ namespace BraraFen.Tests.Jobs
 
         public static string NewDataDir() => Directory.CreateTempSubdirectory("brarafen-job").FullName;
 
-        public DeviceHost Start(bool tablet = false, string dataDir = null, bool offline = false)
+        public DeviceHost Start(bool tablet = false, string dataDir = null, bool offline = false, BackEnd server = null)
         {
             // What the last phone's app still has under way (a list update and its toast) would
             // land on the new phone, so it is let finish first.
             if (_phone != null && Xamarin.Forms.Application.Current == _phone.App) Until(() => !_phone.Show().Contains("\"busy\""));
             return _phone = DeviceHost.Start(new DeviceOptions
             {
-                Server = Server.BaseUrl,
+                Server = (server ?? Server).BaseUrl,
                 DataDir = dataDir ?? NewDataDir(),
                 Tablet = tablet,
                 Offline = offline,

@@ -23,11 +23,18 @@ namespace BraraFen.Tests.Jobs
         [Fact]
         public void Start_ResolvesTheEndpointAndShowsTheLoginPage()
         {
-            var phone = _jobs.Start();
+            // A back end of its own: the app learns its API address only from this resolver's answer.
+            using var own = Server.BackEnd.Start(0);
+            var phone = _jobs.Start(server: own);
             Assert.True(phone.WaitFor("txtUsername"), phone.Show());
-            Assert.Contains("btnLogin", phone.Show());
             // A failed endpoint resolution shows an error toast.
             Assert.DoesNotContain(phone.Printed, line => line.StartsWith("TOAST"));
+            phone.Type("txtUsername", _jobs.Pilot.User);
+            phone.Type("txtPassword", _jobs.Pilot.Password);
+            phone.Tap("btnLogin");
+            Assert.True(phone.WaitFor("listViewFlights", 20000), phone.Show());
+            Assert.NotNull(own.Store.SessionUser(Setting<string>(phone, CommonConstants.CurrentSessionKey)));
+            phone.Stop();
         }
 
         [Fact]

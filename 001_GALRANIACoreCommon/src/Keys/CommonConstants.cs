@@ -25,7 +25,7 @@ namespace GALRANIA.Core.Common.Keys
         public const string DefaultDateTimeFormat = "yyyyMMddHHmmss";
 
         /// <summary>
-        /// Briefing service endpoint. Set by the start before the services are first used.
+        /// Briefing service endpoint until the endpoint resolver answers with the customer's own.
         /// </summary>
         public static string BaseUrl = "http://127.0.0.1:5080/api";
 

@@ -1,8 +1,8 @@
 namespace GALRANIA.Core.Services.Keys
 {
     /// <summary>
-    /// Service endpoints and the app's identity at the endpoint resolver. The URLs default to the
-    /// local back end; the start sets them before the services are first used.
+    /// Service endpoints and the app's identity at the endpoint resolver. The URLs point at the
+    /// local back end.
     /// </summary>
     public static class ServiceConstants
     {
