@@ -182,7 +182,7 @@ namespace BraraFen.Tests.Jobs
         {
             var phone = Open("101");
             phone.Tap("WX");
-            Assert.IsType<FlightDetialsMain>(phone.TopPage); // not downloaded: nothing opens
+            Assert.False(Until(() => !(phone.TopPage is FlightDetialsMain), 2000), phone.Show()); // not downloaded: nothing opens
             Download(phone, "WX");
             Assert.True(Until(() => Age(phone, "WX").text == "Now"), phone.Show());
             phone.Tap("WX");
@@ -252,7 +252,7 @@ namespace BraraFen.Tests.Jobs
             phone.Tap("Upload to");
             Assert.True(phone.WaitForPrinted("ALERT: No Applications", 10000), phone.Show());
 
-            phone.Run(() => ConnectedAppsHelper.AddApp("Garmin Pilot™").Wait(1) || true);
+            Assert.True(phone.Run(() => ConnectedAppsHelper.AddApp("Garmin Pilot™")).Wait(10000));
             var schemes = Environment.GetEnvironmentVariable("BRARAFEN_INSTALLED_SCHEMES");
             Environment.SetEnvironmentVariable("BRARAFEN_INSTALLED_SCHEMES", "garminpilot");
             string opened;

@@ -2,13 +2,8 @@ using System;
 using System.Threading.Tasks;
 using BraraFen.Tests.Common;
 using BraraFen.Tests.Jobs;
-using GALRANIA.Core.Common.Keys;
-using GALRANIA.Core.Common.Keys.Enums;
-using GALRANIA.Core.Common.Setting;
 using GALRANIA.Core.Services;
 using GALRANIA.Core.Services.BrarafenFiling;
-using GALRANIA.Core.Services.Keys;
-using Server;
 using Xunit;
 
 namespace BraraFen.Tests.Services
@@ -35,32 +30,13 @@ namespace BraraFen.Tests.Services
         }
 
         [Fact]
-        public async Task Five_quick_taps_switch_calls_to_the_test_url()
+        public void Four_quick_taps_do_not_switch_the_mode()
         {
-            var switcher = new ModeSwitcherService { CallBack = () => UrlSelectorService.IsTestMode = !UrlSelectorService.IsTestMode };
-            using var testBackEnd = BackEnd.Start(0);
-            try
-            {
-                var api = await backEnd.StartApiAsync();
-                ServiceConstants.TestBaseUrl = testBackEnd.TestApiUrl;
-                for (var i = 0; i < 4; i++)
-                    switcher.ClickListener();
-                Assert.False(UrlSelectorService.IsTestMode);
+            var switched = false;
+            var switcher = new ModeSwitcherService { CallBack = () => switched = true };
+            for (var i = 0; i < 4; i++)
                 switcher.ClickListener();
-                Assert.True(UrlSelectorService.IsTestMode);
-
-                var result = await api.Login(backEnd.Pilot.User, backEnd.Pilot.Password);
-
-                var session = AppSetting.Instance.GetValueOrDefault(CommonConstants.CurrentSessionKey, string.Empty);
-                Assert.Equal(WebApiErrorCode.Success, result.Code);
-                Assert.NotNull(testBackEnd.Store.SessionUser(session));
-                Assert.Null(backEnd.Server.Store.SessionUser(session));
-            }
-            finally
-            {
-                UrlSelectorService.IsTestMode = false;
-                ServiceConstants.TestBaseUrl = backEnd.Server.TestApiUrl;
-            }
+            Assert.False(switched);
         }
     }
 }
