@@ -87,18 +87,7 @@ namespace GALRANIA.Core.DAL
             await semaphore.WaitAsync();
             try
             {
-                // When the schema version changes, ShouldDeleteIfMigrationNeeded drops the stored
-                // database instead of migrating, so all local data is lost on a version bump.
-                var config = new RealmConfiguration
-                {
-                    SchemaVersion = CommonConstants.RealmDataBaseVersion,
-                    MigrationCallback = (migration, oldSchemaVersion) =>
-                    {
-                    },
-                    ShouldDeleteIfMigrationNeeded = true
-                };
-
-                return await Realm.GetInstanceAsync(config);
+                return await Realm.GetInstanceAsync(Configuration);
             }
             catch (Exception ex)
             {
@@ -110,6 +99,28 @@ namespace GALRANIA.Core.DAL
             {
                 // The semaphore covers only opening the realm, not its later use by the caller.
                 semaphore.Release();
+            }
+        }
+
+        /// <summary>
+        /// The app's realm, as InitRealm and RealmProvider open it.
+        /// </summary>
+        internal static RealmConfiguration Configuration
+        {
+            get
+            {
+                // When the schema version changes, ShouldDeleteIfMigrationNeeded drops the stored
+                // database instead of migrating, so all local data is lost on a version bump.
+                var config = new RealmConfiguration
+                {
+                    SchemaVersion = CommonConstants.RealmDataBaseVersion,
+                    MigrationCallback = (migration, oldSchemaVersion) =>
+                    {
+                    },
+                    ShouldDeleteIfMigrationNeeded = true
+                };
+
+                return config;
             }
         }
     }

@@ -1,4 +1,3 @@
-using GALRANIA.Core.Common.Keys;
 using Realms;
 
 namespace GALRANIA.Core.DAL
@@ -10,16 +9,7 @@ namespace GALRANIA.Core.DAL
         /// </summary>
         public static Realm Create()
         {
-            var config = new RealmConfiguration
-            {
-                SchemaVersion = CommonConstants.RealmDataBaseVersion,
-                MigrationCallback = (migration, oldSchemaVersion) =>
-                {
-                },
-                ShouldDeleteIfMigrationNeeded = true
-            };
-
-            return Realm.GetInstance(config);
+            return Realm.GetInstance(DalServices.Configuration);
         }
     }
 }

@@ -33,21 +33,8 @@ namespace AnyClone
                 var arrayCopy = (Array)array.Clone();
                 copies[source] = arrayCopy;
                 if (!type.GetElementType().IsPrimitive)
-                {
-                    // Element-wise copy; multi-dimensional arrays are walked by flat index.
-                    var index = new int[array.Rank];
                     for (int i = 0; i < array.Length; i++)
-                    {
-                        int rest = i;
-                        for (int d = array.Rank - 1; d >= 0; d--)
-                        {
-                            int len = array.GetLength(d);
-                            index[d] = rest % len + array.GetLowerBound(d);
-                            rest /= len;
-                        }
-                        arrayCopy.SetValue(Copy(array.GetValue(index), copies), index);
-                    }
-                }
+                        arrayCopy.SetValue(Copy(array.GetValue(i), copies), i);
                 return arrayCopy;
             }
 

@@ -16,7 +16,7 @@ namespace Phone
         public string Server;
         /// <summary>Offline: the phone starts without a connection.</summary>
         public bool Tablet, Dark, Offline;
-        /// <summary>The phone's data folder (BRARAFEN_DATA_DIR); null: brarafen-device in the temp folder.</summary>
+        /// <summary>The phone's data folder, passed on as BRARAFEN_DATA_DIR; null: as set, else brarafen-device in the temp folder.</summary>
         public string DataDir;
         /// <summary>Where the phone prints (toasts, alerts, pages); null: the console.</summary>
         public TextWriter Out;
@@ -34,7 +34,7 @@ namespace Phone
         readonly DeviceOptions _options;
         readonly Size _size;
 
-        public static string DataDir => Environment.GetEnvironmentVariable("BRARAFEN_DATA_DIR");
+        public static string DataDir => Xamarin.Essentials.FileSystem.AppDataDirectory;
         public Application App { get; private set; }
 
         /// <summary>Answers for the next alerts and action sheets: a button text, or "yes"/"no".</summary>
@@ -61,8 +61,7 @@ namespace Phone
                 _current?.Stop();
                 var host = _current = new DeviceHost(options);
                 while (_dialogs.Answers.TryDequeue(out _)) { }
-                Environment.SetEnvironmentVariable("BRARAFEN_DATA_DIR",
-                    Directory.CreateDirectory(options.DataDir ?? Path.Combine(Path.GetTempPath(), "brarafen-device")).FullName);
+                if (options.DataDir != null) Environment.SetEnvironmentVariable("BRARAFEN_DATA_DIR", Path.GetFullPath(options.DataDir));
                 _ui.Invoke(() =>
                 {
                     Xamarin.Forms.Device.PlatformServices = new PlatformServices(_ui, options);

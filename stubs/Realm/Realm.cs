@@ -1,5 +1,5 @@
 // Stand-in for the Realm package: an object store kept in memory and saved as JSON to a file in the
-// device's data folder (BRARAFEN_DATA_DIR, else ./.device-data), upserting by [PrimaryKey].
+// device's data folder (the Xamarin.Essentials stand-in's FileSystem.AppDataDirectory), upserting by [PrimaryKey].
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -23,10 +23,7 @@ namespace Realms
     {
         public RealmConfiguration()
         {
-            var folder = Environment.GetEnvironmentVariable("BRARAFEN_DATA_DIR");
-            if (string.IsNullOrEmpty(folder))
-                folder = Path.Combine(Directory.GetCurrentDirectory(), ".device-data");
-            DatabasePath = Path.Combine(folder, "default.realm");
+            DatabasePath = Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "default.realm");
         }
 
         internal string DatabasePath { get; }
@@ -238,11 +235,8 @@ namespace Realms
 
         private void Save()
         {
-            // A whole new file replaces the old one, so a stop halfway through a write leaves the old one.
             Directory.CreateDirectory(Path.GetDirectoryName(_path));
-            File.WriteAllText(_path + ".new", JsonConvert.SerializeObject(_store));
-            if (File.Exists(_path)) File.Replace(_path + ".new", _path, null);
-            else File.Move(_path + ".new", _path);
+            File.WriteAllText(_path, JsonConvert.SerializeObject(_store));
         }
 
         /// <summary>Stores public settable properties and fields, plus getter-only lists; skips [Ignored] and computed members.</summary>

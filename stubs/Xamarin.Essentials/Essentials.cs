@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Essentials device features: Preferences and SecureStorage in files under the device's data folder
-// (BRARAFEN_DATA_DIR, else ./.device-data); Launcher/Share/Email print what they would open;
+// (FileSystem.AppDataDirectory: BRARAFEN_DATA_DIR, else brarafen-device in the temp folder); Launcher/Share/Email print what they would open;
 // Geolocation reads BRARAFEN_POSITION ("lat,lon"; no location when unset; "denied": location permission denied).
 using System;
 using System.Collections.Generic;
@@ -11,29 +11,6 @@ using Newtonsoft.Json;
 
 namespace Xamarin.Essentials
 {
-    internal static class DataFolder
-    {
-        public static string Path
-        {
-            get
-            {
-                var folder = Environment.GetEnvironmentVariable("BRARAFEN_DATA_DIR");
-                if (string.IsNullOrEmpty(folder))
-                    folder = System.IO.Path.Combine(Directory.GetCurrentDirectory(), ".device-data");
-                Directory.CreateDirectory(folder);
-                return folder;
-            }
-        }
-
-        // A whole new file replaces the old one, so a stop halfway through a write leaves the old one.
-        public static void WriteWhole(string path, string text)
-        {
-            File.WriteAllText(path + ".new", text);
-            if (File.Exists(path)) File.Replace(path + ".new", path, null);
-            else File.Move(path + ".new", path);
-        }
-    }
-
     public class FeatureNotSupportedException : NotSupportedException
     {
     }
@@ -49,7 +26,7 @@ namespace Xamarin.Essentials
     public static class Preferences
     {
         private static readonly object Lock = new object();
-        private static string FilePath => Path.Combine(DataFolder.Path, "preferences.json");
+        private static string FilePath => Path.Combine(FileSystem.AppDataDirectory, "preferences.json");
 
         public static string Get(string key, string defaultValue) => Read(key, defaultValue, v => v);
         public static bool Get(string key, bool defaultValue) => Read(key, defaultValue, bool.Parse);
@@ -119,14 +96,14 @@ namespace Xamarin.Essentials
 
         private static void Save(Dictionary<string, string> values)
         {
-            DataFolder.WriteWhole(FilePath, JsonConvert.SerializeObject(values));
+            File.WriteAllText(FilePath, JsonConvert.SerializeObject(values));
         }
     }
 
     public static class SecureStorage
     {
         private static readonly object Lock = new object();
-        private static string FilePath => Path.Combine(DataFolder.Path, "securestorage.json");
+        private static string FilePath => Path.Combine(FileSystem.AppDataDirectory, "securestorage.json");
 
         public static Task<string> GetAsync(string key)
         {
@@ -140,7 +117,7 @@ namespace Xamarin.Essentials
             {
                 var values = Read();
                 values[key] = value;
-                DataFolder.WriteWhole(FilePath, JsonConvert.SerializeObject(values));
+                File.WriteAllText(FilePath, JsonConvert.SerializeObject(values));
             }
 
             return Task.CompletedTask;
@@ -156,7 +133,11 @@ namespace Xamarin.Essentials
 
     public static class FileSystem
     {
-        public static string CacheDirectory => Directory.CreateDirectory(Path.Combine(DataFolder.Path, "cache")).FullName;
+        /// <summary>The device's data folder: BRARAFEN_DATA_DIR, else brarafen-device in the temp folder.</summary>
+        public static string AppDataDirectory => Directory.CreateDirectory(Environment.GetEnvironmentVariable("BRARAFEN_DATA_DIR") is { Length: > 0 } folder
+            ? folder : Path.Combine(Path.GetTempPath(), "brarafen-device")).FullName;
+
+        public static string CacheDirectory => Directory.CreateDirectory(Path.Combine(AppDataDirectory, "cache")).FullName;
     }
 
     public static class Launcher
