@@ -1,4 +1,5 @@
 using System;
+using GALRANIA.Core.Extentions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -15,25 +16,7 @@ namespace BraraFen.Standard
 
         public object ProvideValue(IServiceProvider serviceProvider)
         {
-            return GALRANIA.Core.Extentions.TranslateExt.Translate(Text);
-        }
-    }
-}
-
-namespace GALRANIA.Core.Extentions
-{
-    using BraraFen.Standard;
-
-    public static class TranslateExt
-    {
-        public static string Translate(this string key)
-        {
-            if (string.IsNullOrEmpty(key))
-            {
-                return string.Empty;
-            }
-
-            return AppResource.ResourceManager.GetString(key, AppResource.Culture) ?? key;
+            return Text.Translate();
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using GALRANIA.Core.Common.Interfaces;
 using GALRANIA.Core.Common.Keys.Enums;
 using Xamarin.Forms;
@@ -8,11 +9,11 @@ namespace GALRANIA.Core.Common.HelperClasses
     {
         /// <summary>
         /// Shows a toast through the platform's IToast on the main thread; callers may be on any
-        /// thread and do not wait for it.
+        /// thread and need not wait for the task, which ends with the toast's call.
         /// </summary>
-        public static void ShowTemporayMessage(ToastType type, string message, uint timeMSec = 2000)
+        public static Task<int> ShowTemporayMessage(ToastType type, string message, uint timeMSec = 2000)
         {
-            Device.BeginInvokeOnMainThread(() => DependencyService.Get<IToast>()?.ShowToast(type, message, timeMSec));
+            return Device.InvokeOnMainThreadAsync(() => DependencyService.Get<IToast>()?.ShowToast(type, message, timeMSec) ?? Task.FromResult(0));
         }
     }
 }

@@ -183,7 +183,7 @@ namespace BraraFen.Standard.ViewModels
 					}
 					else
 					{
-						ToastUtils.ShowTemporayMessage(ToastType.Info, "Cancellation request has been aborted");
+						_ = ToastUtils.ShowTemporayMessage(ToastType.Info, "Cancellation request has been aborted");
 					}
 				}
 				catch (Exception ex)

@@ -1,3 +1,4 @@
+using Autofac;
 using GALRANIA.Core.Common.Keys;
 using Enums = GALRANIA.Core.Common.Keys.Enums;
 using GALRANIA.Core.Common.Setting;
@@ -31,8 +32,7 @@ namespace BraraFen.Standard.Views
         public FilterMasterPage()
         {
             InitializeComponent();
-            Title = AppResource.filter_settings;
-            viewModel = Autofac.ResolutionExtensions.Resolve<FilterPageViewModel>(StartUp._containerAutoFac);
+            viewModel = StartUp._containerAutoFac.Resolve<FilterPageViewModel>();
             _dalServices = viewModel.Dalservices;
             filterDbSettingsRepository = viewModel.filterDbSettingsRepository;
             viewModel.donePressed += ri;
