@@ -1,10 +1,12 @@
 // Device stand-in (the Android head can't be built here): the start. Options: --server URL, --tablet, --data DIR,
-// --dark, --offline. Then it reads commands from standard input: show | tap X | type X text | enter X | pick X item | back |
+// --dark, --offline. Then it reads commands from standard input: show | tap X | tapin X row-text | type X text | enter X |
+// pick X item | pick X yyyy-MM-dd (a date picker) | maptap X lat lon | zoom X level | pull X | back |
 // wait X [seconds] | answer A (for the next dialog) | push message | offline | online | dark | light | sleep |
 // resume | quit.
-// X is an x:Name or a text on screen; quote it ("Log in") when a command takes more after it.
+// X is an x:Name, a text on screen or an image's file name; quote it ("Log in") when a command takes more after it.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Phone
 {
@@ -39,9 +41,16 @@ namespace Phone
                     {
                         case "show": host.Show(); break;
                         case "tap": host.Tap(Unquote(rest)); break;
+                        case "tapin": host.Tap(x, Unquote(more)); break;
                         case "type": host.Type(x, more); break;
                         case "enter": host.Enter(Unquote(rest)); break;
                         case "pick": host.Pick(x, more); break;
+                        case "maptap":
+                            var (lat, lon) = Split(more);
+                            host.MapTap(x, double.Parse(lat, CultureInfo.InvariantCulture), double.Parse(lon, CultureInfo.InvariantCulture));
+                            break;
+                        case "zoom": host.Zoom(x, double.Parse(more, CultureInfo.InvariantCulture)); break;
+                        case "pull": host.Pull(Unquote(rest)); break;
                         case "back": host.Back(); break;
                         case "wait":
                             var seconds = 10;

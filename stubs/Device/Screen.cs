@@ -1,11 +1,15 @@
 // Device stand-in (the Android head can't be built here): the screen driver. It prints what the phone shows and
-// acts as a finger: tap, type, pick, go back, wait for something to appear. Everything runs on the UI thread.
+// acts as a finger: tap, type, pick, pull a list, tap or pinch a map, go back, wait for something to appear.
+// Everything runs on the UI thread.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using Naxam.Controls.Forms;
+using Naxam.Mapbox;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -104,7 +108,7 @@ namespace Phone
                 Visit(page, 0);
                 for (Element e = page; e != null; e = e.Parent)
                     if (e is Page p) foreach (var t in p.ToolbarItems.Where(t => !found.Contains(t))) { found.Add(t); depth[t] = 1; }
-                result.Add((page, found.Select(e => (e, depth[e], names.TryGetValue(e, out var n) ? n : e.StyleId, TextOf(e))).ToList()));
+                result.Add((page, found.Select(e => (e, depth[e], names.TryGetValue(e, out var n) ? n : e.StyleId ?? ImageOf(e), TextOf(e))).ToList()));
             }
             return result;
         }
@@ -122,11 +126,17 @@ namespace Phone
                 case Picker p: return p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "(" + p.Title + ")";
                 case Switch s: return s.IsToggled ? "on" : "off";
                 case ActivityIndicator a: return a.IsRunning ? "busy" : null;
+                case ListView lv: return lv.IsRefreshing ? "refreshing" : null;
                 case MenuItem m: return m.Text;
+                case DatePicker d: return d.Date.ToString("yyyy-MM-dd");
             }
             // Stand-in controls (e.g. Telerik) carry a Text property of their own.
             return e.GetType().Assembly != typeof(Element).Assembly ? e.GetType().GetProperty("Text", typeof(string))?.GetValue(e) as string : null;
         }
+
+        // An element showing no text goes by its image's file name (an Image's or ImageButton's source, a toolbar item's icon).
+        static string ImageOf(Element e) => TextOf(e) == null
+            && ((e as Image)?.Source ?? (e as ImageButton)?.Source ?? (e as MenuItem)?.IconImageSource) is FileImageSource f ? System.IO.Path.GetFileName(f.File) : null;
 
         static bool Tappable(Element e) => e is IButtonController || e is MenuItem || e is Switch || e is Cell
             || (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
@@ -142,30 +152,40 @@ namespace Phone
                 sb.AppendLine($"PAGE: {page.Title} ({page.GetType().Name}){where}");
                 foreach (var (e, depth, name, text) in items.Skip(1).Where(i => i.Text != null || i.Name != null))
                     sb.AppendLine($"{new string(' ', 2 * depth)}{(e is ToolbarItem ? "TOOLBAR " : "")}{e.GetType().Name}{(name != null ? " " + name : "")}"
-                        + $"{(text != null ? ": \"" + text + "\"" : "")}{(Tappable(e) ? " *" : "")}{(e is VisualElement ve && !ve.IsEnabled ? " (disabled)" : "")}");
+                        + $"{(text != null ? ": \"" + text + "\"" : "")}{(e is MapView m ? FormattableString.Invariant($" (centre {m.Center.Lat:0.####}, {m.Center.Long:0.####}; zoom {m.ZoomLevel:0.##})") : "")}{(Tappable(e) ? " *" : "")}{(e is VisualElement ve && !ve.IsEnabled ? " (disabled)" : "")}");
             }
             var shown = sb.ToString().TrimEnd();
             Print(shown);
             return shown;
         });
 
-        /// <summary>Finds a visible element by x:Name, else by exact text, else by a text containing the target.</summary>
-        public Element Find(string target) => _ui.Invoke(() =>
+        /// <summary>Finds a visible element by x:Name (or image file name), else by exact text, else by a text containing the target;
+        /// with a row text: the one nearest to the element showing that text (e.g. the download icon of a list row).</summary>
+        public Element Find(string target, string row = null) => _ui.Invoke(() =>
         {
-            var items = Scan().SelectMany(s => s.Items.Skip(1)).ToList();
-            var hit = items.FirstOrDefault(i => i.Name == target);
-            if (hit.El == null) hit = items.FirstOrDefault(i => i.Text?.Trim() == target);
-            if (hit.El == null) hit = items.FirstOrDefault(i => i.Text != null && i.Text.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0);
-            return hit.El;
+            var all = Scan().SelectMany(s => s.Items.Skip(1)).ToList();
+            Element Hit(List<(Element El, int Depth, string Name, string Text)> items)
+            {
+                var hit = items.FirstOrDefault(i => i.Name == target);
+                if (hit.El == null) hit = items.FirstOrDefault(i => i.Text?.Trim() == target);
+                if (hit.El == null) hit = items.FirstOrDefault(i => i.Text != null && i.Text.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0);
+                return hit.El;
+            }
+            if (row == null) return Hit(all);
+            for (var box = Find(row); box != null; box = box.Parent)
+                if (Hit(all.Where(i => Inside(i.El, box)).ToList()) is Element e) return e;
+            return null;
         });
 
-        Element Need(string target) => Find(target) ?? throw new InvalidOperationException("not on screen: " + target);
+        static bool Inside(Element e, Element box) => e != null && (e == box || Inside(e.Parent, box));
+
+        Element Need(string target, string row = null) => Find(target, row) ?? throw new InvalidOperationException("not on screen: " + target);
 
         /// <summary>Taps an element (by x:Name or text): the innermost tappable thing at or around it gets the tap
-        /// (tap gestures also carry the Ext* controls' and TouchEffect's commands).</summary>
-        public void Tap(string target) => Act(() =>
+        /// (tap gestures also carry the Ext* controls' and TouchEffect's commands); with a row text: the one in that row.</summary>
+        public void Tap(string target, string row = null) => Act(() =>
         {
-            for (var e = Need(target); e != null && !(e is Page); e = e.Parent)
+            for (var e = Need(target, row); e != null && !(e is Page); e = e.Parent)
             {
                 if (e is VisualElement ve && !ve.IsEnabled) throw new InvalidOperationException("disabled: " + target);
                 if (!Tappable(e)) continue;
@@ -203,7 +223,7 @@ namespace Phone
             else throw new InvalidOperationException("no return key at: " + target);
         }
 
-        /// <summary>Picks an item of a picker by its text.</summary>
+        /// <summary>Picks an item of a picker by its text, or a date picker's date (yyyy-MM-dd).</summary>
         public void Pick(string target, string item) => Act(() =>
         {
             var e = Need(target);
@@ -214,7 +234,35 @@ namespace Phone
                 if (i < 0) i = p.Items.ToList().FindIndex(x => x != null && x.IndexOf(item, StringComparison.OrdinalIgnoreCase) >= 0);
                 p.SelectedIndex = i >= 0 ? i : throw new InvalidOperationException($"{target} has no {item}: {string.Join(", ", p.Items)}");
             }
+            else if (e is DatePicker d) d.Date = DateTime.ParseExact(item, "yyyy-MM-dd", CultureInfo.InvariantCulture);
             else throw new InvalidOperationException("not a picker: " + target);
+        });
+
+        /// <summary>Taps a map where it shows a latitude/longitude (the map's own tap at that point of the view).</summary>
+        public void MapTap(string target, double lat, double lon) => Act(() =>
+        {
+            var map = Need(target) as MapView ?? throw new InvalidOperationException("not a map: " + target);
+            var at = map.ScreenPointOf(new LatLng(lat, lon));
+            Print(FormattableString.Invariant($"MAPTAP: {target} at {lat}, {lon} ({at.X:0}, {at.Y:0})"));
+            map.SimulateTap(at);
+        });
+
+        /// <summary>Sets a map's zoom level, as a pinch does.</summary>
+        public void Zoom(string target, double level) => Act(() =>
+        {
+            var map = Need(target) as MapView ?? throw new InvalidOperationException("not a map: " + target);
+            Print(FormattableString.Invariant($"ZOOM: {target} <- {level}"));
+            map.ZoomLevel = level;
+        });
+
+        /// <summary>Pulls a list (the list at or around the element) to refresh, as the platform does (ListView.SendRefreshing).</summary>
+        public void Pull(string target) => Act(() =>
+        {
+            var e = Need(target);
+            while (e != null && !(e is ListView)) e = e.Parent;
+            if (!(e is ListView lv) || !lv.IsPullToRefreshEnabled) throw new InvalidOperationException("cannot pull: " + target);
+            Print($"PULL: {target}");
+            lv.SendRefreshing();
         });
 
         /// <summary>The back button: closes a modal page or the open side menu, else the pages handle it (navigation pop).</summary>
