@@ -84,7 +84,7 @@ namespace BraraFen.Tests.Jobs
             var phone = OpenAirports();
             var map = Map(phone);
 
-            phone.Run(() => { map.SimulateTap(map.ScreenPointOf(KastrupAt)); return 0; });
+            phone.MapTap("currentMap", KastrupAt.Lat, KastrupAt.Long);
             Assert.NotNull(phone.Find("WX"));
             Assert.Equal(Kastrup, phone.Run(() => ((Telerik.XamarinForms.Input.RadAutoCompleteView)phone.Find("airpotsSearch")).Text));
             Assert.Equal(new[] { Kastrup }, FeaturesAt(phone, KastrupAt, "airports.selected.layer"));
@@ -96,8 +96,8 @@ namespace BraraFen.Tests.Jobs
             Assert.Equal(new[] { Kastrup }, FeaturesAt(phone, KastrupAt, "airports.layer"));
 
             // Zoomed out, Kastrup and Malmo make one cluster: a tap zooms in one level (+0.3) on the spot.
-            phone.Run(() => map.ZoomLevel = 5);
-            phone.Run(() => { map.SimulateTap(map.ScreenPointOf(KastrupAt)); return 0; });
+            phone.Zoom("currentMap", 5);
+            phone.MapTap("currentMap", KastrupAt.Lat, KastrupAt.Long);
             Assert.Equal(6.3, phone.Run(() => map.ZoomLevel), 6);
             AssertAt(KastrupAt, phone.Run(() => map.Center));
             Assert.Null(phone.Find("WX"));

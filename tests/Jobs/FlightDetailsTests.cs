@@ -68,12 +68,7 @@ namespace BraraFen.Tests.Jobs
         static void Download(DeviceHost phone, string title)
         {
             Assert.True(Until(() => Row(phone, title) is Grid), title + "\n" + phone.Show());
-            phone.Run(() =>
-            {
-                var icon = ((Grid)Row(phone, title)).Children.OfType<Grid>().SelectMany(g => g.Children.OfType<Image>()).Single();
-                foreach (var t in icon.GestureRecognizers.OfType<TapGestureRecognizer>()) t.SendTapped(icon);
-                return true;
-            });
+            phone.Tap("icon_download.png", title);
         }
 
         /// <summary>The download-age text and its colour under a row's title.</summary>
@@ -189,7 +184,7 @@ namespace BraraFen.Tests.Jobs
             Assert.True(Until(() => phone.TopPage is DisplayPdfPage), phone.Show());
             var path = phone.Run(() => phone.TopPage.FindByName<Telerik.XamarinForms.PdfViewer.RadPdfViewer>("pdfViewer").Source?.ToString());
             Assert.True(File.Exists(path), path);
-            phone.Run(() => { ((IMenuItemController)phone.TopPage.ToolbarItems.First()).Activate(); return true; });
+            phone.Tap("tablet_share_popover_icon.png");
             Assert.True(phone.WaitForPrinted("SHARE: ", 5000));
             Assert.Contains(phone.Printed, l => l.StartsWith("SHARE: ") && l.EndsWith(path));
             phone.Stop();
@@ -297,7 +292,7 @@ namespace BraraFen.Tests.Jobs
                 Assert.True(Until(() => phone.Run(() => (phone.Find("hourPicker") as Picker)?.ItemsSource?.Count > 0)), phone.Show());
                 var vm = phone.Run(() => (BraraFen.Standard.ViewModels.DelayTimePickerViewModel)phone.TopPage.BindingContext);
                 var max = vm.MaximumDateTime;
-                phone.Run(() => { ((DatePicker)phone.Find("datePicker")).Date = max.Date; return true; });
+                phone.Pick("datePicker", max.ToString("yyyy-MM-dd"));
                 phone.Pick("hourPicker", max.Hour.ToString("00"));
                 // The last allowed minute is offered in the last allowed hour.
                 phone.Pick("minutePicker", max.Minute.ToString("00"));

@@ -111,7 +111,7 @@ namespace BraraFen.Tests.Jobs
                 changed.Dest = "LFPG";
                 changed.LastEdit = DateTime.UtcNow.AddMinutes(10);
                 var list = (ListView)phone.Find("listViewFlights");
-                phone.Run(() => { ((IListViewController)list).SendRefreshing(); return 0; });
+                phone.Pull("listViewFlights");
                 Assert.True(Until(() => phone.Find("EKCH-LFPG") != null && !Busy(phone) && !phone.Run(() => list.IsRefreshing)), phone.Show());
             }
             finally
