@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Naxam.Controls.Forms;
 using Naxam.Mapbox;
@@ -129,6 +130,9 @@ namespace Phone
                 case ListView lv: return lv.IsRefreshing ? "refreshing" : null;
                 case MenuItem m: return m.Text;
                 case DatePicker d: return d.Date.ToString("yyyy-MM-dd");
+                // A web page's text as the browser shows it (its head left out).
+                case WebView w when w.Source is HtmlWebViewSource h:
+                    return Regex.Replace(Regex.Replace(h.Html ?? "", "<head>.*</head>|<[^>]+>", " ", RegexOptions.Singleline), @"\s+", " ").Trim();
             }
             // Stand-in controls (e.g. Telerik) carry a Text property of their own.
             return e.GetType().Assembly != typeof(Element).Assembly ? e.GetType().GetProperty("Text", typeof(string))?.GetValue(e) as string : null;

@@ -177,10 +177,9 @@ namespace BraraFen.Tests.Jobs
 
             OpenMenu(phone, "About");
             Assert.True(phone.WaitFor("webView"), phone.Show());
-            var html = phone.Run(() => ((HtmlWebViewSource)((WebView)phone.Find("webView")).Source).Html);
-            Assert.Contains("Version: 1.0.0 (1)", html);
-            Assert.Single(System.Text.RegularExpressions.Regex.Matches(html, "Version"));
-            Assert.Contains("Copyright(c) " + DateTime.Now.Year, html);
+            var about = phone.Run(() => DeviceHost.TextOf(phone.Find("webView")));
+            Assert.Contains("Version: 1.0.0 (1) Copyright(c) " + DateTime.Now.Year, about);
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(about, "Version"));
             phone.Back();
 
             OpenMenu(phone, "Help");
