@@ -39,7 +39,8 @@ namespace Phone
         }
 
         // What the platform does: Appearing/Disappearing as pages come and go, renderers for what is shown
-        // (pages then run their pending alerts, layouts measure), the screen's size for the top page.
+        // (pages then run their pending alerts, layouts measure), the screen's size for the top page and, when a
+        // page comes that has no size yet, for every page it is shown in (a side menu's detail fills the screen).
         void Sync()
         {
             var top = Top();
@@ -49,6 +50,7 @@ namespace Phone
             _shown = now;
             foreach (var page in now) Enable(page);
             if (top != null && top.Bounds.Size != _size) top.Layout(new Rectangle(Point.Zero, _size));
+            foreach (var page in now.Where(p => p.Bounds.Width < 0 && !(p is IPageContainer<Page>) && !(p is FlyoutPage))) page.Layout(new Rectangle(Point.Zero, _size));
         }
 
         static void Enable(Element e)

@@ -17,5 +17,24 @@ namespace BraraFen.Tests.Common
             Assert.Equal(std, result.UtcDateTime);
             Assert.Equal(DateTimeOffset.MinValue, DateTime.MinValue.ToDateTimeOffset());
         }
+
+        [Fact]
+        public void A_local_time_outside_utc_keeps_its_instant()
+        {
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Europe/Berlin");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                var local = new DateTime(2024, 3, 5, 15, 30, 0, DateTimeKind.Local);
+
+                Assert.Equal(new DateTime(2024, 3, 5, 14, 30, 0), local.ToDateTimeOffset().UtcDateTime);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
@@ -42,10 +43,12 @@ namespace GALRANIA.Core.Common.Base
             // the orientation, raises OrientationChanged again.
             if (Math.Abs(_oldWidth - width) <= 0 && Math.Abs(_oldHeight - height) <= 0)
                 return;
-            // A square size counts as Portrait.
-            OrientationChanged(width > height ? OrientationValue.Landscape : OrientationValue.Portrait);
+            // The size is kept first: a page that changes its grid in OrientationChanged is laid
+            // out again at once, and that repeat is then ignored.
             _oldWidth = width;
             _oldHeight = height;
+            // A square size counts as Portrait.
+            OrientationChanged(width > height ? OrientationValue.Landscape : OrientationValue.Portrait);
         }
 
         protected override void OnAppearing()
@@ -64,7 +67,7 @@ namespace GALRANIA.Core.Common.Base
             if (Device.RuntimePlatform == Device.iOS)
             {
                 var eff = new StatusBarEffect {IsDarkText = false};
-                if (!Effects.Contains(eff))
+                if (!Effects.OfType<StatusBarEffect>().Any())
                     Effects.Add(eff);
             }
         }

@@ -6,11 +6,11 @@ namespace GALRANIA.Core.Common.Extensions
     {
         /// <summary>
         /// Returns MinValue for any date at or before the minimum; otherwise it uses a zero offset,
-        /// which throws for a Local-kind DateTime.
+        /// a Local-kind DateTime being converted to UTC first.
         /// </summary>
         public static DateTimeOffset ToDateTimeOffset(this DateTime dateTime)
         {
-            return dateTime.ToUniversalTime() <= DateTimeOffset.MinValue.UtcDateTime ? DateTimeOffset.MinValue : new DateTimeOffset(dateTime, new TimeSpan());
+            return dateTime.ToUniversalTime() <= DateTimeOffset.MinValue.UtcDateTime ? DateTimeOffset.MinValue : new DateTimeOffset(dateTime.Kind == DateTimeKind.Local ? dateTime.ToUniversalTime() : dateTime, new TimeSpan());
         }
     }
 }
