@@ -62,11 +62,10 @@ namespace GALRANIA.Core.Entities
             // updated by the setter, so code must read through the property.
             get { return IsManaged ? (string)GetValue(nameof(AtcId)) : _atcid; }
             set {
-                // The comparison is ordinal and checks the private field, not the stored value.
-                // When managed, the field can differ from the database, so this early return may
-                // skip or allow a write depending on a stale field. The same pattern is used in
-                // every setter below.
-                if (string.Equals(_atcid, value, StringComparison.Ordinal))
+                // The ordinal comparison checks the private field, so it is made only while the
+                // object is unmanaged; a managed object always writes, since its field can differ
+                // from the database. The same pattern is used in every setter below.
+                if (!IsManaged && string.Equals(_atcid, value, StringComparison.Ordinal))
                     return;
                 // Unmanaged objects raise PropertyChanged here themselves. For managed objects,
                 // change notification is left to SetValue and Realm.
@@ -86,7 +85,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(Atctoa)) : _atctoa; }
             set {
-                if (string.Equals(_atctoa, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atctoa, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -104,7 +103,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcRule)) : _atcrule; }
             set {
-                if (string.Equals(_atcrule, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcrule, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -122,7 +121,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcType)) : _atctype; }
             set {
-                if (string.Equals(_atctype, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atctype, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -140,7 +139,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcNum)) : _atcnum; }
             set {
-                if (string.Equals(_atcnum, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcnum, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -158,7 +157,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcWake)) : _atcwake; }
             set {
-                if (string.Equals(_atcwake, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcwake, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -176,7 +175,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcEqui)) : _atcequi; }
             set {
-                if (string.Equals(_atcequi, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcequi, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -194,7 +193,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcSsr)) : _atcssr; }
             set {
-                if (string.Equals(_atcssr, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcssr, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -212,7 +211,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcDep)) : _atcdep; }
             set {
-                if (string.Equals(_atcdep, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcdep, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -230,7 +229,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcTime)) : _atctime; }
             set {
-                if (string.Equals(_atctime, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atctime, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -248,7 +247,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcSpeed)) : _atcspeed; }
             set {
-                if (string.Equals(_atcspeed, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcspeed, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -266,7 +265,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcFl)) : _atcfl; }
             set {
-                if (string.Equals(_atcfl, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcfl, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -284,7 +283,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcRoute)) : _atcroute; }
             set {
-                if (string.Equals(_atcroute, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcroute, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -302,7 +301,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcDest)) : _atcdest; }
             set {
-                if (string.Equals(_atcdest, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcdest, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -320,7 +319,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcEet)) : _atceet; }
             set {
-                if (string.Equals(_atceet, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atceet, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -338,7 +337,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcAlt1)) : _atcalt1; }
             set {
-                if (string.Equals(_atcalt1, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcalt1, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -356,7 +355,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcAlt2)) : _atcalt2; }
             set {
-                if (string.Equals(_atcalt2, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcalt2, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -374,7 +373,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcInfo)) : _atcinfo; }
             set {
-                if (string.Equals(_atcinfo, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcinfo, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -392,7 +391,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcEndu)) : _atcendu; }
             set {
-                if (string.Equals(_atcendu, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcendu, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -410,7 +409,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcPers)) : _atcpers; }
             set {
-                if (string.Equals(_atcpers, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcpers, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -428,7 +427,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcRadi)) : _atcradi; }
             set {
-                if (string.Equals(_atcradi, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcradi, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -446,7 +445,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcSurv)) : _atcsurv; }
             set {
-                if (string.Equals(_atcsurv, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcsurv, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -464,7 +463,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcJack)) : _atcjack; }
             set {
-                if (string.Equals(_atcjack, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcjack, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -482,7 +481,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcDing)) : _atcding; }
             set {
-                if (string.Equals(_atcding, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcding, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -500,7 +499,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcCap)) : _atccap; }
             set {
-                if (string.Equals(_atccap, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atccap, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -518,7 +517,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcCover)) : _atccover; }
             set {
-                if (string.Equals(_atccover, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atccover, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -536,7 +535,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcColo)) : _atccolo; }
             set {
-                if (string.Equals(_atccolo, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atccolo, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -554,7 +553,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcAcco)) : _atcacco; }
             set {
-                if (string.Equals(_atcacco, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcacco, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -572,7 +571,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcRem)) : _atcrem; }
             set {
-                if (string.Equals(_atcrem, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcrem, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -590,7 +589,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(Atcpic)) : _atcpic; }
             set {
-                if (string.Equals(_atcpic, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcpic, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -608,7 +607,7 @@ namespace GALRANIA.Core.Entities
         {
             get { return IsManaged ? (string)GetValue(nameof(AtcCtot)) : _atcctot; }
             set {
-                if (string.Equals(_atcctot, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcctot, value, StringComparison.Ordinal))
                     return;
                 if (!IsManaged)
                 {
@@ -630,7 +629,7 @@ namespace GALRANIA.Core.Entities
             set {
                 // An unmanaged object starts at 0, so setting FlightId to 0 before adding raises
                 // no change and writes nothing. See the skipDefaults rule in CopyToRealm.
-                if (_flightid == value)
+                if (!IsManaged && _flightid == value)
                     return;
                 if (!IsManaged)
                 {
@@ -648,12 +647,12 @@ namespace GALRANIA.Core.Entities
         {
             // The value is stored as a DateTimeOffset. DateTimeOffset.Equals compares the UTC
             // instant, so two values with the same instant and different offsets count as equal,
-            // and the setter returns early for them.
+            // and an unmanaged object's setter returns early for them.
             get { return IsManaged ? (DateTimeOffset)GetValue(nameof(CreatedDate)) : _createddate; }
             set {
                 // An unset CreatedDate equals default(DateTimeOffset). Setting that default on a
                 // new object is therefore a no-op.
-                if (DateTimeOffset.Equals(_createddate, value))
+                if (!IsManaged && DateTimeOffset.Equals(_createddate, value))
                     return;
                 if (!IsManaged)
                 {

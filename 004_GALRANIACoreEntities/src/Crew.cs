@@ -23,7 +23,7 @@ namespace GALRANIA.Core.Entities
             {
                 // Reference equality on the unmanaged copy, so assigning the same instance raises
                 // no change notification.
-                if (Equals(_flightListItem, value))
+                if (!IsManaged && Equals(_flightListItem, value))
                 {
                     return;
                 }
@@ -53,7 +53,7 @@ namespace GALRANIA.Core.Entities
             {
                 // Ordinal comparison, so values that differ only in case or culture still count as
                 // changes and raise a notification.
-                if (String.Equals(_Id, value, StringComparison.Ordinal))
+                if (!IsManaged && String.Equals(_Id, value, StringComparison.Ordinal))
                 {
                     return;
                 }
@@ -77,7 +77,7 @@ namespace GALRANIA.Core.Entities
             get { return IsManaged ? (string)this.GetValue(nameof(CrewType)) : _CrewType; }
             set
             {
-                if (String.Equals(_CrewType, value, StringComparison.Ordinal))
+                if (!IsManaged && String.Equals(_CrewType, value, StringComparison.Ordinal))
                 {
                     return;
                 }
@@ -101,7 +101,7 @@ namespace GALRANIA.Core.Entities
             get { return IsManaged ? (string)this.GetValue(nameof(CrewName)) : _CrewName; }
             set
             {
-                if (String.Equals(_CrewName, value, StringComparison.Ordinal))
+                if (!IsManaged && String.Equals(_CrewName, value, StringComparison.Ordinal))
                 {
                     return;
                 }
@@ -125,7 +125,7 @@ namespace GALRANIA.Core.Entities
             get { return IsManaged ? (string)this.GetValue(nameof(Initials)) : _Initials; }
             set
             {
-                if (String.Equals(_Initials, value, StringComparison.Ordinal))
+                if (!IsManaged && String.Equals(_Initials, value, StringComparison.Ordinal))
                 {
                     return;
                 }
@@ -149,7 +149,7 @@ namespace GALRANIA.Core.Entities
             get { return IsManaged ? (string)this.GetValue(nameof(Gsm)) : _Gsm; }
             set
             {
-                if (String.Equals(_Gsm, value, StringComparison.Ordinal))
+                if (!IsManaged && String.Equals(_Gsm, value, StringComparison.Ordinal))
                 {
                     return;
                 }
@@ -179,7 +179,7 @@ namespace GALRANIA.Core.Entities
             {
                 // A value-type default of 0 equals an unset field, so assigning 0 to a fresh
                 // object raises no notification.
-                if (_FlightId == value)
+                if (!IsManaged && _FlightId == value)
                 {
                     return;
                 }
@@ -205,7 +205,7 @@ namespace GALRANIA.Core.Entities
             {
                 // DateTimeOffset.Equals compares the UTC instant, so the same moment given with a
                 // different offset is treated as unchanged.
-                if (DateTimeOffset.Equals(_createdDate, value))
+                if (!IsManaged && DateTimeOffset.Equals(_createdDate, value))
                 {
                     return;
                 }

@@ -42,7 +42,7 @@ namespace GALRANIA.Core.Entities
             get { return IsManaged ? (int)this.GetValue(nameof(FlightId)) : _FlightId; }
             set
             {
-                if (_FlightId == value)
+                if (!IsManaged && _FlightId == value)
                 {
                     return;
                 }
@@ -70,7 +70,7 @@ namespace GALRANIA.Core.Entities
             get { return IsManaged ? (int)this.GetValue(nameof(DocType)) : _DocType; }
             set
             {
-                if (_DocType == value)
+                if (!IsManaged && _DocType == value)
                 {
                     return;
                 }
@@ -97,7 +97,7 @@ namespace GALRANIA.Core.Entities
 			get { return IsManaged ? (string)this.GetValue(nameof(FileName)) : _FileName; }
 			set
 			{
-				if (String.Equals(_FileName, value, StringComparison.Ordinal))
+				if (!IsManaged && String.Equals(_FileName, value, StringComparison.Ordinal))
 				{
 					return;
 				}
@@ -121,7 +121,7 @@ namespace GALRANIA.Core.Entities
 			get { return IsManaged ? (DateTimeOffset)this.GetValue(nameof(DownloadTime)) : _DownloadTime; }
 			set
 			{
-				if (DateTimeOffset.Equals(_DownloadTime, value))
+				if (!IsManaged && DateTimeOffset.Equals(_DownloadTime, value))
 				{
 					return;
 				}
@@ -175,7 +175,7 @@ namespace GALRANIA.Core.Entities
 			get { return IsManaged ? (DateTimeOffset)this.GetValue(nameof(CreatedDate)) : _createdDate; }
 			set
 			{
-				if (DateTimeOffset.Equals(_createdDate, value))
+				if (!IsManaged && DateTimeOffset.Equals(_createdDate, value))
 				{
 					return;
 				}

@@ -45,7 +45,7 @@ namespace GALRANIA.Core.Entities
             set
             {
                 // Ordinal comparison. A change from null to empty still counts as a change.
-                if (String.Equals(_Value, value, StringComparison.Ordinal))
+                if (!IsManaged && String.Equals(_Value, value, StringComparison.Ordinal))
                 {
                     return;
                 }
@@ -69,7 +69,7 @@ namespace GALRANIA.Core.Entities
             get { return IsManaged ? (DateTimeOffset)this.GetValue(nameof(CreatedDate)) : _createdDate; }
             set
             {
-                if (DateTimeOffset.Equals(_createdDate, value))
+                if (!IsManaged && DateTimeOffset.Equals(_createdDate, value))
                 {
                     return;
                 }

@@ -17,7 +17,7 @@ namespace GALRANIA.Core.Entities
             get { return IsManaged ? (int)this.GetValue(nameof(Id)) : _Id; }
             set
             {
-                if (_Id == value)
+                if (!IsManaged && _Id == value)
                 {
                     return;
                 }
@@ -72,7 +72,7 @@ namespace GALRANIA.Core.Entities
 			set
 			{
 				// Ordinal comparison, so user names differing only in case are distinct values.
-				if (String.Equals(_UserName, value, StringComparison.Ordinal))
+				if (!IsManaged && String.Equals(_UserName, value, StringComparison.Ordinal))
 				{
 					return;
 				}
@@ -96,7 +96,7 @@ namespace GALRANIA.Core.Entities
             get { return IsManaged ? (string)this.GetValue(nameof(Value)) : _Value; }
             set
             {
-                if (String.Equals(_Value, value, StringComparison.Ordinal))
+                if (!IsManaged && String.Equals(_Value, value, StringComparison.Ordinal))
                 {
                     return;
                 }
@@ -120,7 +120,7 @@ namespace GALRANIA.Core.Entities
             get { return IsManaged ? (DateTimeOffset)this.GetValue(nameof(CreatedDate)) : _createdDate; }
             set
             {
-                if (DateTimeOffset.Equals(_createdDate, value))
+                if (!IsManaged && DateTimeOffset.Equals(_createdDate, value))
                 {
                     return;
                 }

@@ -10,12 +10,12 @@ namespace GALRANIA.Core.Entities
     public class FirOverflightCost : RealmObject, Interfaces.IEntity
     {
         /// <summary>
-        /// Fir, Distance and Cost are public fields rather than properties. Assigning them raises
-        /// no PropertyChanged, unlike CreatedDate.
+        /// Fir, Distance and Cost are plain properties, so the object store keeps them. Assigning
+        /// them raises no PropertyChanged, unlike CreatedDate.
         /// </summary>
-        public string Fir;
-        public int Distance;
-        public int Cost;
+        public string Fir { get; set; }
+        public int Distance { get; set; }
+        public int Cost { get; set; }
 
         private DateTimeOffset _createdDate;
         [Preserve]
@@ -25,7 +25,7 @@ namespace GALRANIA.Core.Entities
             set
             {
                 // An unchanged instant returns early without a notification.
-                if (DateTimeOffset.Equals(_createdDate, value))
+                if (!IsManaged && DateTimeOffset.Equals(_createdDate, value))
                 {
                     return;
                 }

@@ -432,9 +432,11 @@ namespace GALRANIA.Core.Entities
         {
             var flight = (Flight)MemberwiseClone();
 
-            flight.AtcData = AtcData.DeepCopy();
-            flight.RoutePoints = new List<RoutePoint>(RoutePoints.Select(rp => rp.DeepCopy()));
-            flight.Crews = new List<Crew>(Crews.Select(crew => crew.DeepCopy()));
+            // ATC data, route points and crews are kept in their own tables, so a flight read back
+            // from the database may lack them.
+            flight.AtcData = AtcData?.DeepCopy();
+            flight.RoutePoints = RoutePoints == null ? null : new List<RoutePoint>(RoutePoints.Select(rp => rp.DeepCopy()));
+            flight.Crews = Crews == null ? null : new List<Crew>(Crews.Select(crew => crew.DeepCopy()));
 
             return flight;
         }

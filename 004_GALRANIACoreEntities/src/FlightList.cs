@@ -38,7 +38,7 @@ namespace GALRANIA.Core.Entities
             get { if (IsManaged) { return (string)GetValue(nameof(Alt1)); } return _alt1; }
             set
             {
-                if (string.Equals(_alt1, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_alt1, value, StringComparison.Ordinal))
                 {
                     return;
                 }
@@ -120,7 +120,7 @@ namespace GALRANIA.Core.Entities
             get { if (IsManaged) { return (int)GetValue(nameof(FplId)); } return _fplId; }
             set
             {
-                if (_fplId == value)
+                if (!IsManaged && _fplId == value)
                 {
                     return;
                 }
@@ -147,7 +147,7 @@ namespace GALRANIA.Core.Entities
             get { if (IsManaged) { return (string)GetValue(nameof(FlightlogId)); } return _flightlogId; }
             set
             {
-                if (string.Equals(_flightlogId, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_flightlogId, value, StringComparison.Ordinal))
                 {
                     return;
                 }
@@ -177,7 +177,7 @@ namespace GALRANIA.Core.Entities
             get { if (IsManaged) { return (string)GetValue(nameof(Dep)); } return _dep; }
             set
             {
-                if (string.Equals(_dep, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_dep, value, StringComparison.Ordinal))
                 {
                     return;
                 }
@@ -206,7 +206,7 @@ namespace GALRANIA.Core.Entities
             get { if (IsManaged) { return (string)GetValue(nameof(Dest)); } return _dest; }
             set
             {
-                if (string.Equals(_dest, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_dest, value, StringComparison.Ordinal))
                 {
                     return;
                 }
@@ -233,7 +233,7 @@ namespace GALRANIA.Core.Entities
             get { if (IsManaged) { return (DateTimeOffset)GetValue(nameof(Std)); } return _std; }
             set
             {
-                if (DateTimeOffset.Equals(_std, value))
+                if (!IsManaged && DateTimeOffset.Equals(_std, value))
                 {
                     return;
                 }
@@ -257,7 +257,7 @@ namespace GALRANIA.Core.Entities
             get { if (IsManaged) { return (DateTimeOffset)GetValue(nameof(Sta)); } return _sta; }
             set
             {
-                if (DateTimeOffset.Equals(_sta, value))
+                if (!IsManaged && DateTimeOffset.Equals(_sta, value))
                 {
                     return;
                 }
@@ -281,7 +281,7 @@ namespace GALRANIA.Core.Entities
             get { if (IsManaged) { return (string)GetValue(nameof(AcfTail)); } return _acfTail; }
             set
             {
-                if (string.Equals(_acfTail, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_acfTail, value, StringComparison.Ordinal))
                 {
                     return;
                 }
@@ -305,7 +305,7 @@ namespace GALRANIA.Core.Entities
             get { if (IsManaged) { return (string)GetValue(nameof(AtcCtot)); } return _atcCtot; }
             set
             {
-                if (string.Equals(_atcCtot, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcCtot, value, StringComparison.Ordinal))
                 {
                     return;
                 }
@@ -329,7 +329,7 @@ namespace GALRANIA.Core.Entities
             get { if (IsManaged) { return (string)GetValue(nameof(Toa)); } return _toa; }
             set
             {
-                if (string.Equals(_toa, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_toa, value, StringComparison.Ordinal))
                 {
                     return;
                 }
@@ -352,7 +352,7 @@ namespace GALRANIA.Core.Entities
             get { if (IsManaged) { return (string)GetValue(nameof(AtcId)); } return _atcId; }
             set
             {
-                if (string.Equals(_atcId, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_atcId, value, StringComparison.Ordinal))
                 {
                     return;
                 }
@@ -377,7 +377,7 @@ namespace GALRANIA.Core.Entities
             get { if (IsManaged) { return (DateTimeOffset)GetValue(nameof(LastEdit)); } return _lastEdit; }
             set
             {
-                if (DateTimeOffset.Equals(_lastEdit, value))
+                if (!IsManaged && DateTimeOffset.Equals(_lastEdit, value))
                 {
                     return;
                 }
@@ -517,7 +517,7 @@ namespace GALRANIA.Core.Entities
             get { if (IsManaged) { return (string)GetValue(nameof(DestAirportFull)); } return _destAirportFull; }
             set
             {
-                if (string.Equals(_destAirportFull, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_destAirportFull, value, StringComparison.Ordinal))
                 {
                     return;
                 }
@@ -541,7 +541,7 @@ namespace GALRANIA.Core.Entities
             get { if (IsManaged) { return (string)GetValue(nameof(DepAirportFull)); } return _depAirportFull; }
             set
             {
-                if (string.Equals(_depAirportFull, value, StringComparison.Ordinal))
+                if (!IsManaged && string.Equals(_depAirportFull, value, StringComparison.Ordinal))
                 {
                     return;
                 }
@@ -586,7 +586,7 @@ namespace GALRANIA.Core.Entities
             get { if (IsManaged) { return (DateTimeOffset)GetValue(nameof(CreatedDate)); } return _createdDate; }
             set
             {
-                if (DateTimeOffset.Equals(_createdDate, value))
+                if (!IsManaged && DateTimeOffset.Equals(_createdDate, value))
                 {
                     return;
                 }
