@@ -85,9 +85,9 @@ namespace GALRANIA.Core.Models.ResponseModels
     }
 
     /// <summary>
-    /// This root element name is what the deserializer expects for the notice reply.
+    /// This root element name is the one the service gives the notice reply.
     /// </summary>
-    [XmlRoot(ElementName = "GetFlightResponse", Namespace = "http://brarafen.com/")]
+    [XmlRoot(ElementName = "GetAirportNotamsResponse", Namespace = "http://brarafen.com/")]
     public class GetAirportNotamsResponse
     {
         [XmlElement(ElementName = "GetAirportNotamsResult", Namespace = "http://brarafen.com/")]
