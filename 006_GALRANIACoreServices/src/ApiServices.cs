@@ -185,8 +185,10 @@ namespace GALRANIA.Core.Services
                     loginResult.Code = WebApiErrorCode.Success;
                     AppSetting.Instance.AddOrUpdateValue(CommonConstants.CurrentSessionKey, currentSession);
                     // The timestamp is stored in UTC. The session-expiry check in the data layer
-                    // is expected to compare against it.
-                    AppSetting.Instance.AddOrUpdateValue(CommonConstants.SessionReceivedKey, DateTime.UtcNow);
+                    // is expected to compare against it. A stored session reused offline (no
+                    // reply body) keeps the time the server gave it.
+                    if (loginResult.Body != null)
+                        AppSetting.Instance.AddOrUpdateValue(CommonConstants.SessionReceivedKey, DateTime.UtcNow);
                 }
                 else
                 {

@@ -51,8 +51,7 @@ namespace GALRANIA.Core.Services
 
         public static async Task<BaseResponseModel> GetDataFromWebService(string requestXmltData)
         {
-            // Not disposed, so a new client and its connection stay alive after each call.
-            var client = new HttpClient { Timeout = CommonConstants.RequestTimeout };
+            using var client = new HttpClient { Timeout = CommonConstants.RequestTimeout };
             var request = new HttpRequestMessage(HttpMethod.Post, ServiceConstants.SoapUrl)
             {
                 Content = new StringContent(requestXmltData, Encoding.UTF8, "text/xml")

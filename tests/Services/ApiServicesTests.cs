@@ -34,6 +34,7 @@ namespace BraraFen.Tests.Services
             var api = await backEnd.StartApiAsync();
             await api.Login(backEnd.Pilot.User, backEnd.Pilot.Password);
             var session = Session;
+            AppSetting.Instance.AddOrUpdateValue(CommonConstants.SessionReceivedKey, DateTime.UtcNow.AddMinutes(-31));
             try
             {
                 CrossConnectivity.Current.IsConnected = false;
@@ -42,6 +43,8 @@ namespace BraraFen.Tests.Services
                 Assert.Equal(WebApiErrorCode.Success, result.Code);
                 Assert.Null(result.Body);
                 Assert.Equal(session, Session);
+                // The stored session stays as old as it was, so it is still refreshed once online.
+                Assert.True(DateTime.UtcNow - AppSetting.Instance.GetValueOrDefault(CommonConstants.SessionReceivedKey, DateTime.UtcNow) > TimeSpan.FromMinutes(30));
             }
             finally
             {
