@@ -238,7 +238,7 @@ namespace Server
         {
             if (a == null) return null;
             var taf = store.Taf(a, DateTime.UtcNow);
-            return E("GetAirportResult", AirportFields(a), taf.text == null ? null : E("TAF", E("Type", taf.type), E("Text", taf.text)));
+            return E("GetAirportResult", AirportFields(a), taf.type == null ? null : E("TAF", E("Type", taf.type), taf.text == null ? null : E("Text", taf.text)));
         }
 
         XElement AirportList(User user, string[] icaos) =>

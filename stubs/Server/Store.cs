@@ -157,10 +157,11 @@ namespace Server
         }
 
         // The TAF in force now: issued at the last 00/06/12/18 UTC, valid from the next hour for 24 or 9 hours;
-        // change groups are written as "TEMPO 3 7 text", hours counted from the start of validity.
+        // change groups are written as "TEMPO 3 7 text", hours counted from the start of validity;
+        // a TAF type without change groups has no text.
         public (string type, string text) Taf(Airport a, DateTime now)
         {
-            if (a.Wx?.TafType == null) return (null, null);
+            if (a.Wx?.TafType == null || a.Wx.Taf == null) return (a.Wx?.TafType, null);
             var issued = new DateTime(now.Year, now.Month, now.Day, now.Hour / 6 * 6, 0, 0, DateTimeKind.Utc).AddMinutes(-20);
             var from = Hour(issued.AddMinutes(80));
             var to = from.AddHours(a.Wx.TafType == "FC" ? 9 : 24);

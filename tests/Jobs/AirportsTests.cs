@@ -1,8 +1,11 @@
 using System;
 using System.Linq;
+using BraraFen.Standard.Controls;
+using GALRANIA.Core.Common.Keys.Enums;
 using Naxam.Controls.Forms;
 using Naxam.Mapbox;
 using Phone;
+using Xamarin.Forms;
 using Xunit;
 
 namespace BraraFen.Tests.Jobs
@@ -190,6 +193,20 @@ namespace BraraFen.Tests.Jobs
             Assert.DoesNotContain("\"FT\"", phone.Show());
             phone.Back();
 
+            // A TAF that has a type but no text shows its type.
+            var oslo = _jobs.Server.Store.Airport("ENGM").Wx;
+            oslo.TafType = "FC";
+            try
+            {
+                phone.Tap("WX");
+                Assert.True(phone.WaitFor("FC"), phone.Show());
+                phone.Back();
+            }
+            finally
+            {
+                oslo.TafType = null;
+            }
+
             phone.Online(false);
             phone.Tap("WX");
             Assert.True(phone.WaitForPrinted("ALERT: Offline mode | You are offline. You can't get WXs."), phone.Show());
@@ -205,6 +222,9 @@ namespace BraraFen.Tests.Jobs
             phone.Tap("FlightWatch");
             Assert.True(phone.WaitFor("map"), phone.Show());
             AssertAt(new LatLng(55.68, 12.57), phone.Run(() => Map(phone, "map").Center));
+            // The page sizes its tab bar for portrait, icons included.
+            Assert.Equal(new[] { 56.0 }, phone.Run(() => ((StackLayout)phone.Find("mainContainerHorizontal")).Children.OfType<BottomTabMenuCell>()
+                .Where(c => c.Type != BottomTabMenuType.Hamburger).Select(c => c.ImageWidth).Distinct().ToArray()));
             Assert.DoesNotContain(phone.Printed, l => l.StartsWith("UNHANDLED"));
         }
     }

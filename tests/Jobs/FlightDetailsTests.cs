@@ -210,6 +210,32 @@ namespace BraraFen.Tests.Jobs
         }
 
         [Fact]
+        public void Job17_RouteMap_ARouteOfOnePoint_ShowsTheMapWithoutDrawingIt()
+        {
+            var flights = _jobs.Server.Store.FlightsOf(_jobs.Pilot).ToList();
+            var routes = flights.Select(f => f.Points).ToList();
+            flights.ForEach(f => f.Points = f.Points.Take(1).ToList());
+            try
+            {
+                var phone = Open("101");
+                phone.Tap("Route map");
+                Assert.True(Until(() => phone.TopPage is FlightMapPage), phone.Show());
+                var map = phone.Run(() => phone.TopPage.FindByName<StackLayout>("mapContainer").Children.OfType<MapView>().Single());
+                Assert.Empty(phone.Run(() => map.Functions.GetLayers().ToList()));
+                Assert.DoesNotContain(phone.Printed, l => l.StartsWith("UNHANDLED"));
+
+                var tablet = _jobs.LogIn(tablet: true);
+                Assert.True(Until(() => tablet.Run(() => tablet.Find("mapViewContainer") is StackLayout s && s.Children.OfType<MapView>().Any())), tablet.Show());
+                Assert.Empty(tablet.Run(() => ((StackLayout)tablet.Find("mapViewContainer")).Children.OfType<MapView>().Single().Functions.GetLayers().ToList()));
+                tablet.Stop();
+            }
+            finally
+            {
+                for (var i = 0; i < flights.Count; i++) flights[i].Points = routes[i];
+            }
+        }
+
+        [Fact]
         public void Job17_18_Tablet_MapPanelThenSummaryPanel()
         {
             var tablet = _jobs.LogIn(tablet: true);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -200,9 +201,14 @@ namespace BraraFen.Tests.Jobs
             phone.Type("_txtTailFilterAndroid", "OY-KBE", enter: true);
             Assert.True(Until(() => phone.Find("panelFilterActive") != null && Ids(phone).SequenceEqual(new[] { "407" })), phone.Show());
 
-            // Another user on the same phone has no filter; the first one finds his again.
+            // Another user on the same phone has no filter and none of the last one's cached files;
+            // the first one finds his filter again.
+            var cached = Path.Combine(dataDir, "cache", "briefing.tmp");
+            Directory.CreateDirectory(Path.GetDirectoryName(cached));
+            File.WriteAllText(cached, "OY-KBE");
             phone = _jobs.LogIn(_jobs.FirstOfficer, dataDir: dataDir);
             Loaded(phone);
+            Assert.False(File.Exists(cached));
             Assert.Null(phone.Find("panelFilterActive"));
             Assert.Equal(_jobs.Server.Store.FlightsOf(_jobs.FirstOfficer).Count(), Ids(phone).Count);
             phone = _jobs.LogIn(dataDir: dataDir);

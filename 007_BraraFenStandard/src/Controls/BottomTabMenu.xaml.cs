@@ -123,6 +123,7 @@ namespace BraraFen.Standard.Controls
 
 			// This sets the size of each cell, while FillContainer sets the image size. Only the
 			// visible container is changed.
+			menu.FillContainer(menu.ImageSize);
 			foreach (View child in (menu.IsHorizontal ? menu.mainContainerHorizontal.Children : menu.mainContainerVertical.Children))
 			{
 				if (((BottomTabMenuCell)child).Type != BottomTabMenuType.Hamburger)

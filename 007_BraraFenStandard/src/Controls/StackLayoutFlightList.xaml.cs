@@ -394,13 +394,18 @@ namespace BraraFen.Standard.Controls
                 Task.Run(async () => { await this._flightListViewModel.UpdateListAsync(true); }).ContinueWith(
                     task =>
                     {
+                        if (task.Exception != null)
+                        {
+                            Utils.TrackErrorWithAdditionalParam(task.Exception);
+                        }
+
                         if (this.CustomNavBar != null) this.CustomNavBar.IsFilterActive = true;
 
                         // set IsFilterActive here and not in UpdateList method, because SortActive and Sort info are displayed incorrectly in filter panel sometimes
                         this._flightListViewModel.FilterPanelVisibilty = this._flightListViewModel._filterSettings.IsFilterNotEmpty();
 
-                        // There is no fault check here, so the spinner and busy flags are cleared
-                        // even when the update throws.
+                        // A failed update is logged above; the spinner and busy flags are cleared
+                        // either way.
                         this.IsBusy = this._flightListViewModel.IsBusyUpdateList = listViewFlights.IsRefreshing = false;
 
                     },

@@ -366,10 +366,10 @@ namespace BraraFen.Standard.ViewModels
                 {
                     // Puts each TAF change group (BECMG, PROB, TEMPO) on its own line, e.g. "...
                     // BECMG 1012/1014 ..." becomes "...\nBECMG 1012/1014 ...". A TAF with a type
-                    // but null text throws here.
-                    taf.Text = taf.Text.Replace("BECMG", "\nBECMG");
-                    taf.Text = taf.Text.Replace("PROB", "\nPROB");
-                    taf.Text = taf.Text.Replace("TEMPO", "\nTEMPO");
+                    // but null text keeps its null text.
+                    taf.Text = taf.Text?.Replace("BECMG", "\nBECMG");
+                    taf.Text = taf.Text?.Replace("PROB", "\nPROB");
+                    taf.Text = taf.Text?.Replace("TEMPO", "\nTEMPO");
                     wxList.Add(new WXModel() { Metar = metar, Taf = new TAFModel() { Type = taf.Type, Text = taf.Text } });
                 }
                 else

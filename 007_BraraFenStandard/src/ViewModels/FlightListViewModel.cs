@@ -96,9 +96,9 @@ namespace BraraFen.Standard.ViewModels
 
                 _searchString = value;
                 RaisePropertyChanged();
-                // The search runs on a worker thread so typing is not blocked; its result may
-                // arrive after later keystrokes and is dropped if a search is still running.
-                Task.Run(async () => { await SearchFlightsAsync(value); });
+                // The search changes the bound list and busy flag, so it runs on the main thread
+                // after this keystroke; it is dropped if a search is still running.
+                Device.BeginInvokeOnMainThread(async () => { await SearchFlightsAsync(value); });
             }
         }
 

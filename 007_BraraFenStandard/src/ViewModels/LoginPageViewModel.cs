@@ -204,9 +204,9 @@ namespace BraraFen.Standard.ViewModels
                             {
                                 await _dalservices.DeleteAllDateBase();
                                 string folderPath = FileSystem.CacheDirectory;
-                                if (File.Exists(folderPath))
+                                if (Directory.Exists(folderPath))
                                 {
-                                    File.Delete(folderPath);
+                                    Directory.Delete(folderPath, true);
                                 }
                                 DependencyService.Get<ISaveAndLoad>().RemoveAllFilesInLocalStorage(string.Empty);
                                 AppSetting.Instance.Remove(CommonConstants.FlightListRetrievedKey);

@@ -123,8 +123,8 @@ namespace BraraFen.Standard.Views
                 // When the route spans more longitude than latitude, the distance is widened so
                 // the zoom leaves room for the wide extent. For example, with a 2° latitude span
                 // and a 10° longitude span, the ratio is 10 / 2 / 10 = 0.5, so the distance grows
-                // by 50%.
-                if(Math.Abs(minlat - maxlat) < Math.Abs(minlon - maxlon))
+                // by 50%. A route along one parallel has no latitude span to divide by.
+                if(Math.Abs(minlat - maxlat) < Math.Abs(minlon - maxlon) && minlat != maxlat)
                     distancePast += distancePast * (Math.Abs(minlon - maxlon) / Math.Abs(minlat - maxlat) / 10);
 
                 map.ZoomLevel = MapboxHelper.CalculateZoomLevel(center.Latitude, distancePast);
@@ -168,9 +168,9 @@ namespace BraraFen.Standard.Views
 
         private void MapStyleLoaded(MapStyle obj)
         {
-            // This runs on each style load, and the drawing needs at least one route point because
-            // the first and last points are indexed directly.
-            if (_flightDetails.RoutePoints?.Count > 0)
+            // This runs on each style load, and the drawing needs at least two route points: a
+            // line needs two positions, and the first and last points are taken off the waypoints.
+            if (_flightDetails.RoutePoints?.Count > 1)
             {
                 SetLinePath();
                 SetPointPath();

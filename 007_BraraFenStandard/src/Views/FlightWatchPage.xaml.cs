@@ -15,6 +15,7 @@ namespace BraraFen.Standard.Views
         bool _isPortrait;
         double _screenHeight;
         private bool _isGridResizing;
+        readonly Timer DateTimer = new Timer();
 
         public FlightWatchPage()
         {            
@@ -25,9 +26,8 @@ namespace BraraFen.Standard.Views
             map.MapStyle = Naxam.Controls.Forms.MapStyle.STREETS;
             map.RotateEnabled = false;
             map.ShowUserLocation = true;            
-            // The timer is held only by this local and is never stopped, so it keeps ticking every
-            // 1000 ms for as long as it stays alive, whether or not the page is visible.
-            Timer DateTimer = new Timer();
+            // The timer ticks every 1000 ms while the page is shown; it stops when the page
+            // disappears and starts again when it appears.
             DateTimer.Interval = 1000;
             DateTimer.Elapsed += new ElapsedEventHandler(UpdatePlanesSourceEvent);
             DateTimer.Start();
@@ -101,10 +101,17 @@ namespace BraraFen.Standard.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            DateTimer.Start();
             if(Device.RuntimePlatform == "iOS")
             {
                 BackgroundColor = Color.FromHex("#445C74");
             }
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            DateTimer.Stop();
         }
     }
 }

@@ -38,9 +38,9 @@ namespace BraraFen.Standard.Views
                 // value leaves the toggle off.
                 bool.TryParse(Task.Run(async () => { return (await SecureStorage.GetAsync("IsIcaoFullName")); }).Result, out isIcaoFullName);
 
-                // Runs without being awaited, so app switches may turn on after the page is shown;
-                // exceptions from it are not caught by the surrounding try.
-                _ = Task.Run(async () => { await InitialAppSwitchesAsync(); });
+                // Runs on this (main) thread without being awaited, so app switches may turn on
+                // after the page is shown; a failure in it is logged when it ends.
+                _ = InitialAppSwitchesAsync().ContinueWith(task => Utils.TrackErrorWithAdditionalParam(task.Exception), TaskContinuationOptions.OnlyOnFaulted);
                 // Setting this may raise the Toggled handler, which compares against storage and
                 // does nothing when the value is unchanged.
                 IsIcaoFullNameToggle.IsToggled = isIcaoFullName;

@@ -256,7 +256,8 @@ namespace BraraFen.Standard.Views
                     var distance = Xamarin.Forms.Maps.Distance.BetweenPositions(new Xamarin.Forms.Maps.Position(lat, lon), new Xamarin.Forms.Maps.Position(maxLat, maxLon));
 
                     var distContour = distance.Meters;
-                    if (Math.Abs(lat - maxLat) < Math.Abs(lon - maxLon))
+                    // A route along one parallel has no latitude span to divide by.
+                    if (Math.Abs(lat - maxLat) < Math.Abs(lon - maxLon) && lat != maxLat)
                     {
                         // Widens the zoom distance when the route spans more longitude than
                         // latitude, by one tenth of the lon/lat span ratio. For a latitude span of
@@ -342,7 +343,9 @@ namespace BraraFen.Standard.Views
             if (flightDetail != null)
             {
                 var points = flightDetail.RoutePoints;
-                if (points.Any())
+                // A line needs two positions, and the first and last points are taken off the
+                // waypoints, so a route of one point is not drawn.
+                if (points.Count > 1)
                 {
                     SetLinePath(_mapView, flightDetail);
                     SetPointPath(_mapView, flightDetail);
@@ -373,6 +376,11 @@ namespace BraraFen.Standard.Views
                         // switching back to the main thread.
                         await jtf.SwitchToMainThreadAsync();
                         flightDetailsViewModel.Title = lgid;
+                    }
+                    catch (Exception ex)
+                    {
+                        // The task is not awaited, so a failed load is reported here.
+                        Utils.TrackErrorWithAdditionalParam(ex);
                     }
                     finally
                     {
@@ -436,6 +444,9 @@ namespace BraraFen.Standard.Views
             // This toggles between the flight list and the details panel. The middle map column is
             // wider when details are shown.
             _isFlightList = !_isFlightList;
+            // A side switch always leaves the map collapsed. Collapsing shows both panels, so it
+            // comes before the one panel of this side is chosen.
+            ExpandOrShrink(false);
             flightListContainer.IsVisible = _isFlightList;
             panelFlightDetails.IsVisible = !_isFlightList;
             expandMap.IsVisible = true;
@@ -473,9 +484,6 @@ namespace BraraFen.Standard.Views
                     Width = new GridLength(43, GridUnitType.Star)
                 };
             }
-            // A side switch always leaves the map collapsed, which matches the expand and shrink
-            // icon states set above.
-            ExpandOrShrink(false);
         }
 
         protected override void OrientationChanged(OrientationValue orientation)
