@@ -194,18 +194,10 @@ namespace BraraFen.Tests.Jobs
             phone.Back();
 
             // A TAF that has a type but no text shows its type.
-            var oslo = _jobs.Server.Store.Airport("ENGM").Wx;
-            oslo.TafType = "FC";
-            try
-            {
-                phone.Tap("WX");
-                Assert.True(phone.WaitFor("FC"), phone.Show());
-                phone.Back();
-            }
-            finally
-            {
-                oslo.TafType = null;
-            }
+            Choose(phone, "EKBI", "EKBI/BLL-Billund");
+            phone.Tap("WX");
+            Assert.True(phone.WaitFor("FC"), phone.Show());
+            phone.Back();
 
             phone.Online(false);
             phone.Tap("WX");
