@@ -39,8 +39,8 @@ namespace Phone
         }
 
         // What the platform does: Appearing/Disappearing as pages come and go, renderers for what is shown
-        // (pages then run their pending alerts, layouts measure), the screen's size for the top page and, when a
-        // page comes that has no size yet, for every page it is shown in (a side menu's detail fills the screen).
+        // (pages then run their pending alerts, layouts measure), the screen's size for the top page and for a page
+        // shown inside it that has none yet (such as a side menu's new detail page).
         void Sync()
         {
             var top = Top();
