@@ -21,7 +21,10 @@ namespace Phone
         List<Page> _shown = new List<Page>();
 
         /// <summary>The page on top: the last modal page, else the application's main page.</summary>
-        public Page TopPage => _ui.Invoke(() => Chain(Top(), false).LastOrDefault(p => !(p is IPageContainer<Page>) && !(p is FlyoutPage)));
+        public Page TopPage => _ui.Invoke(() => Chain(Top(), false).LastOrDefault(IsContent));
+
+        // A page that shows content itself, not a navigation, tabbed or side-menu page around others.
+        static bool IsContent(Page p) => !(p is IPageContainer<Page>) && !(p is FlyoutPage);
 
         static Page Top()
         {
@@ -50,7 +53,7 @@ namespace Phone
             _shown = now;
             foreach (var page in now) Enable(page);
             if (top != null && top.Bounds.Size != _size) top.Layout(new Rectangle(Point.Zero, _size));
-            foreach (var page in now.Where(p => p.Bounds.Width < 0 && !(p is IPageContainer<Page>) && !(p is FlyoutPage))) page.Layout(new Rectangle(Point.Zero, _size));
+            foreach (var page in now.Where(p => p.Bounds.Width < 0 && IsContent(p))) page.Layout(new Rectangle(Point.Zero, _size));
         }
 
         static void Enable(Element e)
@@ -96,7 +99,7 @@ namespace Phone
         {
             var names = new Dictionary<object, string>();
             var result = new List<(Page, List<(Element, int, string, string)>)>();
-            foreach (var page in Chain(Top(), false).Where(p => !(p is IPageContainer<Page>) && !(p is FlyoutPage)))
+            foreach (var page in Chain(Top(), false).Where(IsContent))
             {
                 var found = new List<Element>();
                 var depth = new Dictionary<Element, int>();
