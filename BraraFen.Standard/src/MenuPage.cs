@@ -17,7 +17,6 @@ using Xamarin.Essentials;
 namespace BraraFen.Standard
 {
     using Autofac;
-    using GALRANIA.Core.Common.CustomControls;
     using GALRANIA.Core.Common.Interfaces;
     using GALRANIA.Core.CustomControls.NavigationService;
     using GALRANIA.Core.Entities;

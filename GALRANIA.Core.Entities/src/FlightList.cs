@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using GALRANIA.Core.Common.EntityClasses;
 using GALRANIA.Core.Common.HelperClasses;
-using GALRANIA.Core.Common.Statics;
 using Realms;
 
 namespace GALRANIA.Core.Entities

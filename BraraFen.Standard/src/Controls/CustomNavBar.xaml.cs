@@ -4,7 +4,6 @@ using Autofac;
 using GALRANIA.Core.Common.Base;
 using GALRANIA.Core.Common.Extensions;
 using GALRANIA.Core.Common.Keys.Enums;
-using GALRANIA.Core.Common.Keys.Keys;
 using GALRANIA.Core.CustomControls.NavigationService;
 using GALRANIA.Core.Models.Models;
 using BraraFen.Standard.Views;

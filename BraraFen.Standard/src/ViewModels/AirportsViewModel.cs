@@ -5,8 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Autofac;
-using GALRANIA.Core.Common.Dependency;
-using GALRANIA.Core.Common.Dependency.Interfaces;
 using GALRANIA.Core.Common.HelperClasses;
 using GALRANIA.Core.Common.Keys;
 using GALRANIA.Core.Common.Keys.Enums;

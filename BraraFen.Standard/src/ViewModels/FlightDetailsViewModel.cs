@@ -3,7 +3,6 @@ using AutoMapper;
 using GALRANIA.Core.Common;
 using GALRANIA.Core.Common.Base;
 using GALRANIA.Core.Common.Keys.Enums;
-using GALRANIA.Core.Common.Exceptions;
 using GALRANIA.Core.Common.Extensions;
 using GALRANIA.Core.Common.HelperClasses;
 using GALRANIA.Core.Common.Interfaces;

@@ -7,8 +7,6 @@ using GALRANIA.Core.Common.Base;
 using GALRANIA.Core.Common.HelperClasses;
 using GALRANIA.Core.Common.Keys;
 using GALRANIA.Core.Common.Keys.Enums;
-using GALRANIA.Core.Common.MvvmCross.Pcl.UI;
-using GALRANIA.Core.Common.MvvmCross.Pcl.ViewModels.Dtos;
 using GALRANIA.Core.Models;
 using GALRANIA.Core.Services.Interfaces;
 using BraraFen.Standard.Controls;
