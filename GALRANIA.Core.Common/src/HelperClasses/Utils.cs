@@ -66,7 +66,7 @@ namespace GALRANIA.Core.Common.HelperClasses
             Dictionary<string,string> parameters = null;
             // Trimmed before the length test, so a value like "  ab " has length 2 and is sent
             // without parameters.
-            var companyCode = AppSetting.Instance.GetValueOrDefault($"{Keys.CommonConstants.UserNameKey}", string.Empty).Trim();
+            var companyCode = AppSetting.Instance.GetValueOrDefault(Keys.CommonConstants.UserNameKey, string.Empty).Trim();
             if (!string.IsNullOrEmpty(companyCode) && companyCode.Length >= 3)
             {
                 parameters = new Dictionary<string,string> { { "Company ID", companyCode.Substring(0, 3) } };
