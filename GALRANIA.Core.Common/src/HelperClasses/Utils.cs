@@ -131,9 +131,9 @@ namespace GALRANIA.Core.Common.HelperClasses
             AbsoluteLayout.SetLayoutBounds(stackLayTitle, new Rectangle(0.5, 0, percentsOfWidth, 1));
             AbsoluteLayout.SetLayoutFlags(stackLayTitle, AbsoluteLayoutFlags.All);
 
-            var mAppFolder = ImageFolder;
+            var imageFolder = ImageFolder;
             // Tablets scale the filter icon to 80% of the medium height.
-            var k = Device.Idiom == TargetIdiom.Tablet
+            var filterIconScale = Device.Idiom == TargetIdiom.Tablet
                 ? 0.8
                 : 1;
 
@@ -143,10 +143,10 @@ namespace GALRANIA.Core.Common.HelperClasses
             {
                 var search = new Image
                 {
-                    Source = ImageSource.FromFile(mAppFolder + "menu_2_icon.png"),
+                    Source = ImageSource.FromFile(imageFolder + "menu_2_icon.png"),
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalOptions = LayoutOptions.EndAndExpand,
-                    HeightRequest = CommonStatic.Instance.GetMediumHeight * k,
+                    HeightRequest = CommonStatic.Instance.GetMediumHeight * filterIconScale,
                     Aspect = Aspect.AspectFit,
                     AutomationId= "FilterImageId"
                 };
@@ -192,7 +192,7 @@ namespace GALRANIA.Core.Common.HelperClasses
                     };
                     var refresh = new Image
                     {
-                        Source = ImageSource.FromFile(mAppFolder + "btn_refresh.png"),
+                        Source = ImageSource.FromFile(imageFolder + "btn_refresh.png"),
                         VerticalOptions = LayoutOptions.Center,
                         HorizontalOptions = LayoutOptions.End,
                         HeightRequest = CommonStatic.Instance.GetMediumHeight,
@@ -225,7 +225,7 @@ namespace GALRANIA.Core.Common.HelperClasses
                 };
                 var menu = new Image
                 {
-                    Source = ImageSource.FromFile(mAppFolder + "menu.png"),
+                    Source = ImageSource.FromFile(imageFolder + "menu.png"),
                     VerticalOptions = LayoutOptions.FillAndExpand,
                     HorizontalOptions = LayoutOptions.StartAndExpand,
                     Aspect = Aspect.AspectFit,
@@ -234,7 +234,7 @@ namespace GALRANIA.Core.Common.HelperClasses
 
                 if (Device.Idiom == TargetIdiom.Tablet)
                 {
-                    menu.Source = ImageSource.FromFile(mAppFolder + "menu_tablet.png");
+                    menu.Source = ImageSource.FromFile(imageFolder + "menu_tablet.png");
                     menu.HeightRequest = CommonStatic.Instance.GetMediumHeight;
                     stackLay.Padding = new Thickness(CommonStatic.Instance.GetMediumHeight * 0.4,0);
 
