@@ -297,12 +297,12 @@ namespace GALRANIA.Core.Common.HelperClasses
             var deltaLong = long2InRadian - long1InRadian;
 
             // Haversine Formula
-            var result1 = Math.Pow(Math.Sin((lat2InRadian - lat1InRadian) / 2.0), 2.0) +
+            var haversine = Math.Pow(Math.Sin((lat2InRadian - lat1InRadian) / 2.0), 2.0) +
                 Math.Cos(lat1InRadian) * Math.Cos(lat2InRadian) *
                    Math.Pow(Math.Sin(deltaLong / 2.0), 2.0);
 
             // Result Haversine Formula
-            var resultOfHaversineFormula = 2.0 * Math.Asin(Math.Sqrt(result1));
+            var resultOfHaversineFormula = 2.0 * Math.Asin(Math.Sqrt(haversine));
 
             // The result scales linearly with this radius, so changing it changes every distance
             // by the same proportion.
