@@ -6,7 +6,6 @@ using GALRANIA.Core.Common.Extensions;
 using GALRANIA.Core.Common.Keys.Enums;
 using GALRANIA.Core.Common.Keys.Keys;
 using GALRANIA.Core.CustomControls.NavigationService;
-using GALRANIA.Core.Models.Models;
 using BraraFen.Standard.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
