@@ -15,7 +15,6 @@ using System.Reflection;
 using System.Linq;
 using CommonServiceLocator;
 using Xamarin.Forms;
-using GALRANIA.Core.Services.Models;
 using BraraFen.Standard.Controls;
 
 namespace BraraFen.Standard
