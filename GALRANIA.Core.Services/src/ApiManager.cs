@@ -50,8 +50,8 @@ namespace GALRANIA.Core.Services
                 }
                 // A request can be sent only once, so each retry sends a new one.
                 var response = cancellationToken != null
-                    ? await QueryCurrencyServiceWithRetryPolicyAsync(async () => await client.SendAsync(NewRequest(), cancellationToken.Value))
-                    : await QueryCurrencyServiceWithRetryPolicyAsync(async () => await client.SendAsync(NewRequest()));
+                    ? await SendWithRetryPolicyAsync(async () => await client.SendAsync(NewRequest(), cancellationToken.Value))
+                    : await SendWithRetryPolicyAsync(async () => await client.SendAsync(NewRequest()));
 
                 if (!response.IsSuccessStatusCode)
                 {
@@ -92,7 +92,7 @@ namespace GALRANIA.Core.Services
         /// seconds, so up to 45 seconds pass before the last of the 6 attempts. Each attempt also
         /// has its own timeout.
         /// </summary>
-        private static async Task<HttpResponseMessage> QueryCurrencyServiceWithRetryPolicyAsync(
+        private static async Task<HttpResponseMessage> SendWithRetryPolicyAsync(
             Func<Task<HttpResponseMessage>> action)
         {
             return await Policy
@@ -135,8 +135,8 @@ namespace GALRANIA.Core.Services
             {
                 // A request can be sent only once, so each retry sends a new one.
                 var response = cancellationToken != null
-                    ? await QueryCurrencyServiceWithRetryPolicyAsync(async () => await client.SendAsync(NewRequest(), cancellationToken.Value))
-                    : await QueryCurrencyServiceWithRetryPolicyAsync(async () => await client.SendAsync(NewRequest()));
+                    ? await SendWithRetryPolicyAsync(async () => await client.SendAsync(NewRequest(), cancellationToken.Value))
+                    : await SendWithRetryPolicyAsync(async () => await client.SendAsync(NewRequest()));
 
                 // An HTTP error status comes back as default, not as a SOAP fault model, so the
                 // fault text is lost here.
