@@ -23,13 +23,13 @@ namespace GALRANIA.Core.Services.BrarafenFiling.SoapRequests
             XmlNode envelope = doc.CreateNode(XmlNodeType.Element, "Envelope", bodyNamespace);
 
             var headerNode = envelope.AppendChild(doc.CreateNode(XmlNodeType.Element, "Header", bodyNamespace));
-            var asNode = headerNode.AppendChild(doc.CreateNode(XmlNodeType.Element, "SelnoTixCredentials", NS.SECURITY));
+            var credentialsNode = headerNode.AppendChild(doc.CreateNode(XmlNodeType.Element, "SelnoTixCredentials", NS.SECURITY));
             // The "F" format writes the enum name, e.g. "User" or "Partner", not the number.
-            asNode.AppendChild(doc.CreateElement("Type", NS.SECURITY)).InnerText = selnoTixCredentials.Type.ToString("F");
-            asNode.AppendChild(doc.CreateElement("Username", NS.SECURITY)).InnerText = selnoTixCredentials.Username;
-            asNode.AppendChild(doc.CreateElement("Password", NS.SECURITY)).InnerText = selnoTixCredentials.Password;
+            credentialsNode.AppendChild(doc.CreateElement("Type", NS.SECURITY)).InnerText = selnoTixCredentials.Type.ToString("F");
+            credentialsNode.AppendChild(doc.CreateElement("Username", NS.SECURITY)).InnerText = selnoTixCredentials.Username;
+            credentialsNode.AppendChild(doc.CreateElement("Password", NS.SECURITY)).InnerText = selnoTixCredentials.Password;
             // Account is always sent empty, whatever the credentials object holds.
-            asNode.AppendChild(doc.CreateElement("Account", NS.SECURITY)).InnerText = "";
+            credentialsNode.AppendChild(doc.CreateElement("Account", NS.SECURITY)).InnerText = "";
 
             XmlNode body = doc.CreateNode(XmlNodeType.Element, "Body", bodyNamespace);
             // InnerXml parses the action XML again here, so it must be well-formed.
