@@ -29,8 +29,7 @@ namespace GALRANIA.Core.Models
     }
 
     /// <summary>
-    /// The type name Responce is used as it stands. Its element name comes from each property that
-    /// uses it.
+    /// A call's status. Its element name comes from each property that uses it.
     /// </summary>
     [XmlType(AnonymousType = true, Namespace = "http://brarafen.com/")]
     public class Responce
