@@ -66,16 +66,16 @@ namespace GALRANIA.Core.DAL
         /// </summary>
         /// <param name="id"></param>
         /// <returns>The FlightDto.</returns>
-        public async Task<FlightDto1> GetFilghtDb(int id)
+        public async Task<StoredFlightDto> GetFilghtDb(int id)
         {
             // The result comes through a TaskCompletionSource filled by the callback in
             // AsyncRunner.
-            var tcs = new TaskCompletionSource<FlightDto1>();
+            var tcs = new TaskCompletionSource<StoredFlightDto>();
 
          
             #region Flights with childs
 
-            var flightDto = System.Linq.Enumerable.FirstOrDefault(await this.GetWithPredicateMap<Flight, FlightDto1>(_mapper, flight => flight.Id == id));
+            var flightDto = System.Linq.Enumerable.FirstOrDefault(await this.GetWithPredicateMap<Flight, StoredFlightDto>(_mapper, flight => flight.Id == id));
 
             if(flightDto != null)
             {
@@ -102,10 +102,10 @@ namespace GALRANIA.Core.DAL
 
             return await tcs.Task;
 
-            void AsyncRunner(FlightDto1 fdt, System.Action<FlightDto1, Exception> callback)
+            void AsyncRunner(StoredFlightDto fdt, System.Action<StoredFlightDto, Exception> callback)
             {
                 #region Func
-                Func<System.Threading.Tasks.Task<FlightDto1>> asyncFunc = async () =>
+                Func<System.Threading.Tasks.Task<StoredFlightDto>> asyncFunc = async () =>
                 {
                     // Children are loaded by FlightId, which matches the id stamped on them when
                     // the flight was saved.

@@ -72,7 +72,7 @@ namespace BraraFen.Tests.DAL
             // A mapper without the crew map: loading the crew fails.
             var mapper = new MapperConfiguration(cfg =>
             {
-                cfg.CreateMap<Flight, GALRANIA.Core.Dtos.FlightDto1>().ForMember(d => d.Crews, o => o.Ignore());
+                cfg.CreateMap<Flight, GALRANIA.Core.Dtos.StoredFlightDto>().ForMember(d => d.Crews, o => o.Ignore());
                 cfg.CreateMap<RoutePoint, GALRANIA.Core.Dtos.RoutePointDto>();
                 cfg.CreateMap<Atc, GALRANIA.Core.Dtos.AtcDto>();
             }).CreateMapper();

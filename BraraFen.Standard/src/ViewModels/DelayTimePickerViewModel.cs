@@ -214,7 +214,7 @@ namespace BraraFen.Standard.ViewModels
                 cfg.CreateMap<AtcDto, Atc>();
                 cfg.CreateMap<RoutePointDto, RoutePoint>();
                 cfg.CreateMap<CrewDto, Crew>();
-                cfg.CreateMap<FlightDto1, Flight>();
+                cfg.CreateMap<StoredFlightDto, Flight>();
             });
         }
 
@@ -272,7 +272,7 @@ namespace BraraFen.Standard.ViewModels
         {
             await using (var scope = StartUp._containerAutoFac.BeginLifetimeScope())
             {
-                var flightEntityDto1 = await scope.Resolve<IFlightRepository>().GetFilghtDb(FlightID);
+                var storedFlightDto = await scope.Resolve<IFlightRepository>().GetFilghtDb(FlightID);
                 var mapper = _configuration.CreateMapper();
                 using (var realm = RealmProvider.Create())
                 {
@@ -280,7 +280,7 @@ namespace BraraFen.Standard.ViewModels
                     {
                         // The mapping and the status change happen inside the Realm write
                         // transaction.
-                        var flight = mapper.Map<FlightDto1, Flight>(flightEntityDto1);
+                        var flight = mapper.Map<StoredFlightDto, Flight>(storedFlightDto);
                         flight.Id = flight.Id;
                         // The "F" format stores the enum member's name.
                         flight.FilingStatus = FilingStatusEnum.Delayed.ToString("F");
@@ -334,11 +334,11 @@ namespace BraraFen.Standard.ViewModels
         {
             await using (var scope = StartUp._containerAutoFac.BeginLifetimeScope())
             {
-                FlightDto1 flightDto1 = await scope.Resolve<IFlightRepository>().GetFilghtDb(FlightID);
+                StoredFlightDto storedFlightDto = await scope.Resolve<IFlightRepository>().GetFilghtDb(FlightID);
                 // Guid.Parse throws on a null or malformed Gufi. Nothing catches it here, so the
                 // exception leaves SetItem before the window is fetched and IsBusy stays true.
-                gufi = Guid.Parse(flightDto1?.Gufi);
-                AtcString = flightDto1?.FlightLogId ?? string.Empty;
+                gufi = Guid.Parse(storedFlightDto?.Gufi);
+                AtcString = storedFlightDto?.FlightLogId ?? string.Empty;
             }
         }
 

@@ -25,7 +25,7 @@ namespace BraraFen.Standard.ViewModels
 		private bool isBusy; // for tapping prevention status area
 		private int flightID;
 		private string atcString;
-		private FlightDto1 flightEntity;
+		private StoredFlightDto flightEntity;
 		private bool awaitingAction;
 		private readonly IBrarafenFiling cBFilingService;
 		private readonly object _lockObj = new();
@@ -92,7 +92,7 @@ namespace BraraFen.Standard.ViewModels
 				cfg.CreateMap<AtcDto, GALRANIA.Core.Entities.Atc>();
 				cfg.CreateMap<RoutePointDto, GALRANIA.Core.Entities.RoutePoint>();
 				cfg.CreateMap<CrewDto, GALRANIA.Core.Entities.Crew>();
-				cfg.CreateMap<FlightDto1, GALRANIA.Core.Entities.Flight>();
+				cfg.CreateMap<StoredFlightDto, GALRANIA.Core.Entities.Flight>();
 			});
 		}
 

@@ -271,7 +271,7 @@ namespace BraraFen.Standard.ViewModels
                 cfg.CreateMap<AtcDto, Atc>();
                 cfg.CreateMap<RoutePointDto, RoutePoint>();
                 cfg.CreateMap<CrewDto, Crew>();
-                cfg.CreateMap<FlightDto1, Flight>();
+                cfg.CreateMap<StoredFlightDto, Flight>();
             });
 
         }
@@ -280,7 +280,7 @@ namespace BraraFen.Standard.ViewModels
         {
             try
             {
-                FlightDto1 flightEntity = null;
+                StoredFlightDto flightEntity = null;
                 // Create a child lifetime scope
                 await using (var scope = StartUp._containerAutoFac.BeginLifetimeScope())
                 {
@@ -338,7 +338,7 @@ namespace BraraFen.Standard.ViewModels
                                 // A fresh mapper is created from the shared configuration. It maps
                                 // the cached DTO back to a Realm entity so it can be written
                                 // inside this transaction.
-                                var newEntity = _configuration.CreateMapper().Map<FlightDto1, Flight>(flightEntity);
+                                var newEntity = _configuration.CreateMapper().Map<StoredFlightDto, Flight>(flightEntity);
                                 newEntity.Gufi = filInfo.Gufi.ToString();
                                 newEntity.CancelDelayAccess = HasCancelDelayAccess ? 1 : 0;
                                 newEntity.FilingStatus = filingStatus;
@@ -380,7 +380,7 @@ namespace BraraFen.Standard.ViewModels
                 // catch below then logs the error.
                 string depTemp = FlightDetial.Airports4ShowDep;
                 string dstTemp = FlightDetial.Airports4ShowDst;
-                FlightDetial = await ConvertorHelper.FlightDtoConvertorAsync(_configuration.CreateMapper().Map<FlightDto1, Flight>(flightEntity));
+                FlightDetial = await ConvertorHelper.FlightDtoConvertorAsync(_configuration.CreateMapper().Map<StoredFlightDto, Flight>(flightEntity));
                 FlightDetial.Airports4ShowDep = depTemp;
                 FlightDetial.Airports4ShowDst = dstTemp;
             }
@@ -785,11 +785,11 @@ namespace BraraFen.Standard.ViewModels
                         // and the page navigates back. The flag then stops the airport lookup
                         // below.
                         await (await (flightDto != null ?
-                                Prelude<FlightDto1>.Some(flightDto) :
-                                Prelude<FlightDto1>.None())
-                            .SomeAsync(async fdto1 =>
+                                Prelude<StoredFlightDto>.Some(flightDto) :
+                                Prelude<StoredFlightDto>.None())
+                            .SomeAsync(async storedFlightDto =>
                             {
-                                FlightDetial = await ConvertorHelper.FlightDtoConvertorAsync(_configuration.CreateMapper().Map<FlightDto1, Flight>(fdto1));
+                                FlightDetial = await ConvertorHelper.FlightDtoConvertorAsync(_configuration.CreateMapper().Map<StoredFlightDto, Flight>(storedFlightDto));
                             }))
                             .NoneAsync(async _ =>
                             {

@@ -8,6 +8,6 @@ namespace GALRANIA.Core.DAL.Interfaces
     {
         Task InsertOrUpdateFlight(Flight flight);
 
-        Task<FlightDto1> GetFilghtDb(int id);
+        Task<StoredFlightDto> GetFilghtDb(int id);
     }
 }

@@ -15,7 +15,7 @@ namespace GALRANIA.Core.DAL.Profiles
             CreateMap<DbPdf, DbPdfDto>();
             CreateMap<DbPdf, DbPdf>();
             CreateMap<FilterDbSettings, FilterDbSettingDto>();
-            CreateMap<Flight, FlightDto1>();
+            CreateMap<Flight, StoredFlightDto>();
             CreateMap<RoutePoint, RoutePointDto>();
             CreateMap<Crew, CrewDto>();
             CreateMap<Atc, AtcDto>();

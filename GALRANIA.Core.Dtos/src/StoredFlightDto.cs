@@ -10,7 +10,7 @@ namespace GALRANIA.Core.Dtos
     /// because callers map it back to a Flight and save that over the stored row. Route points,
     /// crew and ATC data come as DTOs; the other nested values keep their entity types.
     /// </summary>
-    public class FlightDto1
+    public class StoredFlightDto
     {
         public int Id { get; set; }
         public string FilingStatus { get; set; }
