@@ -136,26 +136,25 @@ namespace GALRANIA.Core.Dtos
             if(String.IsNullOrEmpty(flightlogId))
                 return string.Empty;
             
-            var per = string.Empty;
-            var tmpS = flightlogId;
+            var acftType = string.Empty;
             // Only the first "-" part is kept; the rest is ignored.
-            var tmp2 = tmpS.IndexOf("-", StringComparison.Ordinal) != -1 ? tmpS.Split('-') : new[] { tmpS };
+            var parts = flightlogId.IndexOf("-", StringComparison.Ordinal) != -1 ? flightlogId.Split('-') : new[] { flightlogId };
             
-            var tmp = tmp2[0];
+            var label = parts[0];
 
-            if (tmp.IndexOf("(", StringComparison.Ordinal) != -1)
+            if (label.IndexOf("(", StringComparison.Ordinal) != -1)
             {
-                var tmp3 = tmp.Split('(');
-                tmp = tmp3[0];
+                var innerParts = label.Split('(');
+                label = innerParts[0];
                 // Text after the first "(" with a trailing ")" trimmed; e.g. "ABC123(X)" gives
                 // "ABC123" and "X".
-                per = tmp3[1].TrimEnd(')');
+                acftType = innerParts[1].TrimEnd(')');
             }
 
-            var ft = tmp;
-            if (!String.IsNullOrEmpty(ft) && !string.IsNullOrEmpty(per))
-                ft += "\n";
-            ft += per;
+            var flightIdToShow = label;
+            if (!String.IsNullOrEmpty(flightIdToShow) && !string.IsNullOrEmpty(acftType))
+                flightIdToShow += "\n";
+            flightIdToShow += acftType;
 
             var isIcaoFullSetting = false;
             // Blocks on secure storage for each call; a missing or unparsable value reads as
@@ -163,10 +162,10 @@ namespace GALRANIA.Core.Dtos
             bool.TryParse(Task.Run(async () => await SecureStorage.GetAsync("IsIcaoFullName")).Result, out isIcaoFullSetting);
             
             // Values shorter than four characters are kept whole.
-            if (ft.Length >= 4 && !isIcaoFullSetting)
-                ft = ft.Remove(0, 3);
+            if (flightIdToShow.Length >= 4 && !isIcaoFullSetting)
+                flightIdToShow = flightIdToShow.Remove(0, 3);
             
-            return ft;
+            return flightIdToShow;
         }
         
         public string Dep_Dest => this.DEP + "-" + this.DEST;
