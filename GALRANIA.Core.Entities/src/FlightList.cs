@@ -438,15 +438,15 @@ namespace GALRANIA.Core.Entities
 
             }
 
-            var aaa = result;
+            var flightIdToShow = result;
             // The newline is added only when both label and type are non-empty. "(A320)" gives
             // just "A320", with no leading line break.
-            if (!(string.IsNullOrEmpty(aaa) || string.IsNullOrEmpty(acftType)))
+            if (!(string.IsNullOrEmpty(flightIdToShow) || string.IsNullOrEmpty(acftType)))
             {
-                aaa += "\n";
+                flightIdToShow += "\n";
             }
-            aaa += acftType;
-            return aaa;
+            flightIdToShow += acftType;
+            return flightIdToShow;
         }
 
 
