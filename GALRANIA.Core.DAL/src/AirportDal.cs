@@ -49,7 +49,7 @@ namespace GALRANIA.Core.DAL
 
                 // The comparison ignores case using the current culture, so "eddf" matches a
                 // stored "EDDF".
-                var airports = await this.GetWithPredicateMap<Airport, AirportDto>(_mapper, i => i.Icao.Equals(icao, StringComparison.CurrentCultureIgnoreCase));
+                var airports = await this.GetWithPredicateMap<Airport, AirportDto>(_mapper, airport => airport.Icao.Equals(icao, StringComparison.CurrentCultureIgnoreCase));
                 return airports.FirstOrDefault();
             }
             catch (Exception ex)

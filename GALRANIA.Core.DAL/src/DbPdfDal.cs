@@ -36,8 +36,8 @@ namespace GALRANIA.Core.DAL
         public async Task<bool> DeletePdf(int flightId, PdfDocType docType)
         {
             // This maps DbPdf to DbPdf, and the match is deep-copied before Remove is called.
-            var u = await this.GetWithPredicateMap<DbPdf, DbPdf>(_mapper, pdf => pdf.FlightId == flightId && pdf.DocType == (int)docType);
-            var item = System.Linq.Enumerable.FirstOrDefault(u);
+            var dbPdfs = await this.GetWithPredicateMap<DbPdf, DbPdf>(_mapper, pdf => pdf.FlightId == flightId && pdf.DocType == (int)docType);
+            var item = System.Linq.Enumerable.FirstOrDefault(dbPdfs);
             // The && stops early, so Remove runs only when a match exists; the result is false
             // when nothing was found.
             return item != null && await Remove(item.DeepCopy());
@@ -46,12 +46,12 @@ namespace GALRANIA.Core.DAL
         public async Task<PdfDocTypeWithDate> GetStoredPdf(int flightId, PdfDocType docType)
         {
             var dbPdf = await this.GetWithPredicateMap<DbPdf, Dtos.DbPdfDto>(_mapper, pdf => pdf.FlightId == flightId && pdf.DocType == (int)docType);
-            var d = System.Linq.Enumerable.FirstOrDefault(dbPdf);
-            if (d != null)
+            var dbPdfDto = System.Linq.Enumerable.FirstOrDefault(dbPdf);
+            if (dbPdfDto != null)
             {
                 // The stored int is turned back into the enum through its string form, so a value
                 // not defined in PdfDocType still parses as a number.
-                return new PdfDocTypeWithDate { DocType = (PdfDocType)System.Enum.Parse(typeof(PdfDocType), d.DocType.ToString()), LocalDate = d.DownloadTime };
+                return new PdfDocTypeWithDate { DocType = (PdfDocType)System.Enum.Parse(typeof(PdfDocType), dbPdfDto.DocType.ToString()), LocalDate = dbPdfDto.DownloadTime };
             }
 
             return null;

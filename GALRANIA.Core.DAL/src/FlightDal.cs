@@ -102,19 +102,19 @@ namespace GALRANIA.Core.DAL
 
             return await tcs.Task;
 
-            void AsyncRunner(StoredFlightDto fdt, System.Action<StoredFlightDto, Exception> callback)
+            void AsyncRunner(StoredFlightDto storedFlight, System.Action<StoredFlightDto, Exception> callback)
             {
                 #region Func
                 Func<System.Threading.Tasks.Task<StoredFlightDto>> asyncFunc = async () =>
                 {
                     // Children are loaded by FlightId, which matches the id stamped on them when
                     // the flight was saved.
-                    fdt.RoutePoints = await this.GetWithPredicateMap<RoutePoint, RoutePointDto>(_mapper, routePoint => routePoint.FlightId == id).ConfigureAwait(false);
-                    fdt.Crews = await this.GetWithPredicateMap<Crew, CrewDto>(_mapper, crew => crew.FlightId == id).ConfigureAwait(false);
+                    storedFlight.RoutePoints = await this.GetWithPredicateMap<RoutePoint, RoutePointDto>(_mapper, routePoint => routePoint.FlightId == id).ConfigureAwait(false);
+                    storedFlight.Crews = await this.GetWithPredicateMap<Crew, CrewDto>(_mapper, crew => crew.FlightId == id).ConfigureAwait(false);
                     var data = await this.GetWithPredicateMap<Atc, AtcDto>(_mapper, atc => atc.FlightId == id).ConfigureAwait(false);
                     // Only the first ATC record for the flight is kept.
-                    fdt.AtcData = data.FirstOrDefault();
-                    return fdt;
+                    storedFlight.AtcData = data.FirstOrDefault();
+                    return storedFlight;
                 };
                 #endregion
 
