@@ -46,7 +46,7 @@ namespace BraraFen.Standard.ViewModels
         private string _searchString;
         private Thickness _safeAreaInsets;
         private CustomNavBarPhone _customNavBar;
-        private bool _handleBackEnabled;
+        private bool _isBusyUpdateList;
         private readonly object _synchro;
         private long _searchLock;
 
@@ -143,19 +143,19 @@ namespace BraraFen.Standard.ViewModels
             {
                 lock (_synchro)
                 {
-                    return _handleBackEnabled;
+                    return _isBusyUpdateList;
                 }
             }
             set
             {
-                if (_handleBackEnabled == value)
+                if (_isBusyUpdateList == value)
                 {
                     return;
                 }
 
                 lock (_synchro)
                 {
-                    _handleBackEnabled = value;
+                    _isBusyUpdateList = value;
                     RaisePropertyChanged(nameof(BackToDefault));
                     RaisePropertyChanged();
                 }
@@ -402,12 +402,12 @@ namespace BraraFen.Standard.ViewModels
                     if (cdApiReply?.Body?.GetFlightListSearchResponse?.GetFlightListSearchResult?.Items is
                         { } itemsList && cdApiReply.Body.GetFlightListSearchResponse.GetFlightListSearchResult.Response?.Succeed == true)
                     {
-                        IEnumerable<FlightListItem> flightEntity =
+                        IEnumerable<FlightListItem> flightEntities =
                             ConvertorHelper.FlightListItemModelConvertor(itemsList);
                         // Filing status must be applied to the entities before they are saved, or
                         // EOBT, cancelled and delayed flags would not be stored.
-                        await AddETDsAsync(flightEntity);
-                        await flightListItemRepository.UpdateFlights(flightEntity, true);
+                        await AddETDsAsync(flightEntities);
+                        await flightListItemRepository.UpdateFlights(flightEntities, true);
                         AppSetting.Instance.AddOrUpdateValue(CommonConstants.FlightListRetrievedKey, retrievedTime);
 
                         // The displayed list is rebuilt from the repository through the filter,
