@@ -31,17 +31,17 @@ namespace BraraFen.Standard.ViewModels
             }
         }
 
-        DateTime _ls;
+        DateTime _lastEditDate;
         public DateTime LastEditDate
         {
-            get => _ls;
+            get => _lastEditDate;
             set
             {
-                if (DateTime.Equals(_ls, value))
+                if (DateTime.Equals(_lastEditDate, value))
                 {
                     return;
                 }
-                _ls = value;
+                _lastEditDate = value;
                 RaisePropertyChanged("UploadeDate4Show");
                 RaisePropertyChanged("LastEditDate");
             }
