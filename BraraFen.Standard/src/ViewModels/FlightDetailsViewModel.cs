@@ -363,7 +363,7 @@ namespace BraraFen.Standard.ViewModels
                 }
                 else
                 {
-                    HasCancelDelayAccess = flightEntity.CancelDelayAccess == 1 ? true : false;
+                    HasCancelDelayAccess = flightEntity.CancelDelayAccess == 1;
                 }
 
 
@@ -475,7 +475,7 @@ namespace BraraFen.Standard.ViewModels
                     {
 
                         var choice = await Xamarin.Forms.Application.Current.MainPage.DisplayActionSheet("Choose provider", "Cancel", null, thirdpartyApps.ToArray());
-                        var tpup = new ThirdPartyUriProvider();
+                        var uriProvider = new ThirdPartyUriProvider();
                         var uri = string.Empty;
                         // The list holds display names, so each case must match exactly the text
                         // returned by ConnectedAppsHelper. Cancel, a dismissed sheet or an unknown
@@ -483,34 +483,34 @@ namespace BraraFen.Standard.ViewModels
                         switch (choice)
                         {
                             case "Garmin Pilot™":
-                                uri = tpup.GetGarminPilotUri(FlightDetial);
+                                uri = uriProvider.GetGarminPilotUri(FlightDetial);
                                 break;
                             case "Lido mPilot™":
-                                uri = tpup.GetLidoMPilottUri(FlightDetial);
+                                uri = uriProvider.GetLidoMPilottUri(FlightDetial);
                                 break;
                             case "TailLog®":
-                                uri = tpup.GetTailLogUri(FlightDetial);
+                                uri = uriProvider.GetTailLogUri(FlightDetial);
                                 break;
                             case "ASAP STAR":
-                                uri = tpup.GetAddStarURi();
+                                uri = uriProvider.GetAddStarURi();
                                 break;
                             case "Guru2 fpi":
-                                uri = tpup.GetGuru2URi(FlightDetial, "guru2-fpi");
+                                uri = uriProvider.GetGuru2URi(FlightDetial, "guru2-fpi");
                                 break;
                             case "Guru2 Business":
-                                uri = tpup.GetGuru2URi(FlightDetial, "guru2-business");
+                                uri = uriProvider.GetGuru2URi(FlightDetial, "guru2-business");
                                 break;
                             case "Guru2 Regional":
-                                uri = tpup.GetGuru2URi(FlightDetial, "guru2-regional");
+                                uri = uriProvider.GetGuru2URi(FlightDetial, "guru2-regional");
                                 break;
                             case "Guru2 A3xx":
-                                uri = tpup.GetGuru2URi(FlightDetial, "guru2-a3xx");
+                                uri = uriProvider.GetGuru2URi(FlightDetial, "guru2-a3xx");
                                 break;
                             case "Guru2 PC-X":
-                                uri = tpup.GetGuru2URi(FlightDetial, "guru2-pc-x");
+                                uri = uriProvider.GetGuru2URi(FlightDetial, "guru2-pc-x");
                                 break;
                             case "Guru2 B7x7-MD":
-                                uri = tpup.GetGuru2URi(FlightDetial, "guru2-b7x7-md");
+                                uri = uriProvider.GetGuru2URi(FlightDetial, "guru2-b7x7-md");
                                 break;
                         }
 
@@ -589,7 +589,7 @@ namespace BraraFen.Standard.ViewModels
             if (Xamarin.Forms.Application.Current.MainPage is NavigationPage currentNavPage && currentNavPage.CurrentPage is MasterDetialMainPage master)
             {
                 // Default tablets views
-                (master).IsPresented = false;
+                master.IsPresented = false;
                 if (master.Detail is NavigationPage detailNavPage && detailNavPage.CurrentPage is TabletMainPage tabletPage)
                 { 
                     // The panel update is posted to the main thread because this can be reached
@@ -626,8 +626,8 @@ namespace BraraFen.Standard.ViewModels
                     if (Xamarin.Forms.Application.Current.MainPage is NavigationPage currentNavPage && currentNavPage.CurrentPage is MasterDetialMainPage master)
                     {
                         // Default tablets views
-                        (master).IsPresented = false;
-                        if ((master).Detail is NavigationPage detailNavPage && detailNavPage.CurrentPage is TabletMainPage tabletPage)
+                        master.IsPresented = false;
+                        if (master.Detail is NavigationPage detailNavPage && detailNavPage.CurrentPage is TabletMainPage tabletPage)
                         {
                            tabletPage.ShowMapOrSummary(FlightDetial, false);
                         }
@@ -694,8 +694,8 @@ namespace BraraFen.Standard.ViewModels
             // CreateFlightRequestAsync returns null when the session cannot be refreshed. The
             // null-conditional chain below then turns a missing envelope into None.
             FlightResponseEnvelope flightResponseEnvelope = await _apiServices.GetFlight(await CreateFlightRequestAsync(flightId));
-            var gfr = flightResponseEnvelope?.Body?.GetFlightResponse?.GetFlightResult;
-            var getFlightResultOption = gfr == null ? Prelude<GetFlightResult>.None() : Prelude<GetFlightResult>.Some(gfr);
+            var getFlightResult = flightResponseEnvelope?.Body?.GetFlightResponse?.GetFlightResult;
+            var getFlightResultOption = getFlightResult == null ? Prelude<GetFlightResult>.None() : Prelude<GetFlightResult>.Some(getFlightResult);
 
             getFlightResultOption.IfSome(gfrSucces =>
             {
@@ -777,7 +777,7 @@ namespace BraraFen.Standard.ViewModels
                     else
                     {
 
-                        bool checkIfExists = false;
+                        bool flightMissing = false;
 
                         var flightDto = await _flightRepository.GetFilghtDb(flightId);
 
@@ -795,9 +795,9 @@ namespace BraraFen.Standard.ViewModels
                             {
                                 ToastUtils.ShowTemporayMessage(ToastType.Error, "Cant load flight");
                                 await App.NavigationService.GoBack();
-                                checkIfExists = true;
+                                flightMissing = true;
                             });
-                        if (checkIfExists)
+                        if (flightMissing)
                         {
                             return;
                         }
@@ -933,9 +933,9 @@ namespace BraraFen.Standard.ViewModels
                                         ICAO = icao
                                     };
                                     var airportResponseEnvelope = await _apiServices.GetAirport<AirportDetialResponseEnvelope>(airportRequest);
-                                    var gar = airportResponseEnvelope?.Body?.GetAirportResponse?.GetAirportResult;
+                                    var getAirportResult = airportResponseEnvelope?.Body?.GetAirportResponse?.GetAirportResult;
 
-                                    (await (gar != null ? Prelude<GetAirportResult>.Some(gar) : Prelude<GetAirportResult>.None())
+                                    (await (getAirportResult != null ? Prelude<GetAirportResult>.Some(getAirportResult) : Prelude<GetAirportResult>.None())
                                                  .SomeAsync(wsResult))
                                                     .None(_ =>
                                                     {
