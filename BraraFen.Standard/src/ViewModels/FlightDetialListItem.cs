@@ -336,35 +336,35 @@ namespace BraraFen.Standard.ViewModels {
                 }
                 // DownloadDate is compared with UtcNow, so it must hold a UTC time.
                 // CheckDocExistsAsync stores LocalDate.UtcDateTime for this reason.
-                var tsString = DateTime.UtcNow - DownloadDate.Value;
-                if (tsString.Days != 0)
+                var elapsed = DateTime.UtcNow - DownloadDate.Value;
+                if (elapsed.Days != 0)
                 {
-                    if (tsString.Days >= 7)
+                    if (elapsed.Days >= 7)
                     {
-                        downloadedText += (tsString.Days / 7) + "w ";
-                        if (tsString.Days % 7 != 0)
+                        downloadedText += (elapsed.Days / 7) + "w ";
+                        if (elapsed.Days % 7 != 0)
                         {
-                            downloadedText += (tsString.Days % 7) + "d ";
+                            downloadedText += (elapsed.Days % 7) + "d ";
                         }
                     }
                     else
                     {
-                        downloadedText += tsString.Days + "d ";
+                        downloadedText += elapsed.Days + "d ";
                     }
                 }
 
-                if (tsString.Hours != 0)
+                if (elapsed.Hours != 0)
                 {
-                    downloadedText += tsString.Hours + "h ";
+                    downloadedText += elapsed.Hours + "h ";
                 }
 
-				if (string.IsNullOrEmpty(downloadedText) && tsString.Minutes == 0)
+				if (string.IsNullOrEmpty(downloadedText) && elapsed.Minutes == 0)
 				{
 					downloadedText = "Now";
 				}
 				else
 				{
-					downloadedText += tsString.Minutes + "min";
+					downloadedText += elapsed.Minutes + "min";
 				}
 
                 return downloadedText;
