@@ -294,8 +294,8 @@ namespace BraraFen.Standard.ViewModels
 
             // An exception thrown here escapes an async void method and leaves IsNotamsRunning
             // true.
-            var returnedValue_getAirportNOTAMS = await _apiServices.GetAirportNOTAMS<AirportNotamsEnvelopeResponse>(request);
-            GetAirportNotamsResult result = returnedValue_getAirportNOTAMS?.Body?.GetAirportNotamsResponse?.GetAirportNotamsResult;
+            var notamsEnvelope = await _apiServices.GetAirportNOTAMS<AirportNotamsEnvelopeResponse>(request);
+            GetAirportNotamsResult result = notamsEnvelope?.Body?.GetAirportNotamsResponse?.GetAirportNotamsResult;
 
             // A missing response and an empty NOTAM list are both reported as "no NOTAMs".
             if (result == null || (result.Notams?.Notam?.Count ?? 0) == 0)
@@ -304,21 +304,21 @@ namespace BraraFen.Standard.ViewModels
             }
             else
             {
-                List<NotamModel> _notams = new List<NotamModel>();
-                foreach (var _notam in result.Notams.Notam)
+                List<NotamModel> notams = new List<NotamModel>();
+                foreach (var notam in result.Notams.Notam)
                 {
-                    _notams.Add(new NotamModel()
+                    notams.Add(new NotamModel()
                     {
-                        Number = _notam.Number,
-                        Text = _notam.Text,
-                        FromLevel = _notam.FromLevel,
-                        ToLevel = _notam.ToLevel
+                        Number = notam.Number,
+                        Text = notam.Text,
+                        FromLevel = notam.FromLevel,
+                        ToLevel = notam.ToLevel
                     });
                 }
 
                 var notamsPageViewModel = new NotamsPageViewModel()
                 {
-                    Notams = _notams,
+                    Notams = notams,
                     AirportName = SelectedAirport.FullName
                 };
                 await App.NavigationService.NavigateAsync(nameof(NotamsPage), notamsPageViewModel, true);
@@ -346,12 +346,12 @@ namespace BraraFen.Standard.ViewModels
                 return;
             }
 
-            GetAirportRequest _request = new GetAirportRequest() {
+            GetAirportRequest request = new GetAirportRequest() {
                 SessionID = AppSetting.Instance.GetValueOrDefault(CommonConstants.CurrentSessionKey, string.Empty), ICAO = SelectedAirport.Icao
             };
-            var returnedValue_getAirport = await _apiServices.GetAirport<AirportDetialResponseEnvelope>(_request);
-            var metar = returnedValue_getAirport?.Body?.GetAirportResponse?.GetAirportResult?.Metar;
-            var taf = returnedValue_getAirport?.Body?.GetAirportResponse?.GetAirportResult?.TAF;
+            var airportEnvelope = await _apiServices.GetAirport<AirportDetialResponseEnvelope>(request);
+            var metar = airportEnvelope?.Body?.GetAirportResponse?.GetAirportResult?.Metar;
+            var taf = airportEnvelope?.Body?.GetAirportResponse?.GetAirportResult?.TAF;
 
             // Weather counts as absent only when the METAR is blank and the TAF is missing or has
             // both a blank text and a blank type.
