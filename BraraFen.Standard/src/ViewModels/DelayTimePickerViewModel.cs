@@ -272,7 +272,7 @@ namespace BraraFen.Standard.ViewModels
         {
             await using (var scope = StartUp._containerAutoFac.BeginLifetimeScope())
             {
-                var flightEntityDto1 = await scope.Resolve<IFlightRepository>().GetFilghtDb(FlightID);
+                var storedFlight = await scope.Resolve<IFlightRepository>().GetFilghtDb(FlightID);
                 var mapper = _configuration.CreateMapper();
                 using (var realm = RealmProvider.Create())
                 {
@@ -280,8 +280,7 @@ namespace BraraFen.Standard.ViewModels
                     {
                         // The mapping and the status change happen inside the Realm write
                         // transaction.
-                        var flight = mapper.Map<FlightDto1, Flight>(flightEntityDto1);
-                        flight.Id = flight.Id;
+                        var flight = mapper.Map<FlightDto1, Flight>(storedFlight);
                         // The "F" format stores the enum member's name.
                         flight.FilingStatus = FilingStatusEnum.Delayed.ToString("F");
                         // With update set to true, Realm replaces the stored object that has the
@@ -334,11 +333,11 @@ namespace BraraFen.Standard.ViewModels
         {
             await using (var scope = StartUp._containerAutoFac.BeginLifetimeScope())
             {
-                FlightDto1 flightDto1 = await scope.Resolve<IFlightRepository>().GetFilghtDb(FlightID);
+                FlightDto1 storedFlight = await scope.Resolve<IFlightRepository>().GetFilghtDb(FlightID);
                 // Guid.Parse throws on a null or malformed Gufi. Nothing catches it here, so the
                 // exception leaves SetItem before the window is fetched and IsBusy stays true.
-                gufi = Guid.Parse(flightDto1?.Gufi);
-                AtcString = flightDto1?.FlightLogId ?? string.Empty;
+                gufi = Guid.Parse(storedFlight?.Gufi);
+                AtcString = storedFlight?.FlightLogId ?? string.Empty;
             }
         }
 
