@@ -263,7 +263,7 @@ namespace BraraFen.Standard.Convertors
                     AccDist = item.ACCDIST,
                     LegName = item.LegName,
                     DistRemaining = item.DistRemaining,
-                    AccTime = int.TryParse(item.ACCTIME ?? null, out int time) ? time : 0
+                    AccTime = int.TryParse(item.ACCTIME, out int time) ? time : 0
                 }).ToList();
         }
 
