@@ -254,9 +254,9 @@ namespace BraraFen.Standard
             _txtDepFilter.Text = string.Empty;
             _txtDestFilter.Text = string.Empty;
             _txtFlightNoFilter.Text = string.Empty;
-            _stdStart.SelectedIndex = 2;
-            _sortField.SelectedIndex = 2;
-            _sortType.SelectedIndex = 0;
+            _stdStart.SelectedIndex = FilterSettings.DefaultStd;
+            _sortField.SelectedIndex = FilterSettings.DefaultSortField;
+            _sortType.SelectedIndex = FilterSettings.DefaultSortType;
             // ClearFilter runs fire-and-forget on the thread pool, so its exceptions are never
             // observed and it may finish after the next save.
             Task.Run(async () =>
@@ -373,7 +373,7 @@ namespace BraraFen.Standard
             }
             catch
             {
-                _stdStart.SelectedIndex = 2;
+                _stdStart.SelectedIndex = FilterSettings.DefaultStd;
             }
             try
             {
@@ -381,7 +381,7 @@ namespace BraraFen.Standard
             }
             catch
             {
-                _sortField.SelectedIndex = 2;
+                _sortField.SelectedIndex = FilterSettings.DefaultSortField;
             }
             try
             {
@@ -389,7 +389,7 @@ namespace BraraFen.Standard
             }
             catch
             {
-                _sortType.SelectedIndex = 0;
+                _sortType.SelectedIndex = FilterSettings.DefaultSortType;
             }
         }
 
