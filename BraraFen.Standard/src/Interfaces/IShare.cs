@@ -13,7 +13,7 @@ namespace BraraFen.Standard.Interfaces
         double GetBottomSafeAreaInsets();
 
         /// <summary>
-        /// Orientation resolves through CB.Core.Common.Keys, because this file does not import
+        /// Orientation resolves through GALRANIA.Core.Common.Keys, because this file does not import
         /// Xamarin.Forms.
         /// </summary>
         Orientation GetDeviceOrientation();
