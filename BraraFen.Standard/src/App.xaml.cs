@@ -123,7 +123,7 @@ namespace BraraFen.Standard
                                 AppSetting.Instance.Remove(CommonConstants.IsLoginedInKey);
                                 AppSetting.Instance.Remove(CommonConstants.FlightListRetrievedKey);
                             }
-                            else if ((int)result.Code == -1)
+                            else if (result.Code == GALRANIA.Core.Common.Keys.Enums.WebApiErrorCode.Success)
                             {
                                 BrarafenRawSoap.GetInstance().Login(username, password);
                                 pageName = "MasterDetialMainPage";
