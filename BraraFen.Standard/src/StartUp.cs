@@ -88,7 +88,7 @@ namespace BraraFen.Standard
 
                 // Resolving IApiServices here makes registration errors in its dependency chain
                 // show up during startup, where they are logged and rethrown.
-                IApiServices apiServices = _containerAutoFac.Resolve<IApiServices>();
+                _containerAutoFac.Resolve<IApiServices>();
             }
             catch (Exception ex)
             {
