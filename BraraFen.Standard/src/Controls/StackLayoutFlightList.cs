@@ -109,7 +109,7 @@ namespace BraraFen.Standard.Controls
             listViewFlights.IsPullToRefreshEnabled = true;
             listViewFlights.Refreshing += this.ListViewFlights_Refreshing;
             listViewFlights.VerticalOptions = LayoutOptions.FillAndExpand;
-            listViewFlights.ItemTemplate = new DataTemplate(() => new ie(this).LoadDataTemplate());
+            listViewFlights.ItemTemplate = new DataTemplate(() => new FlightRowTemplate(this).LoadDataTemplate());
             listGrid.Children.Add(listViewFlights);
             listFilter.Children.Add(listGrid);
             rootLayout.Children.Add(listFilter);

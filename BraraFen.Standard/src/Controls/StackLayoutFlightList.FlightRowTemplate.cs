@@ -7,10 +7,10 @@ namespace BraraFen.Standard.Controls {
 
     public partial class StackLayoutFlightList : StackLayout {
 
-        private sealed partial class ie {
+        private sealed partial class FlightRowTemplate {
             private readonly object[] parentValues;
 
-            internal ie(params object[] parentValues) {
+            internal FlightRowTemplate(params object[] parentValues) {
                 this.parentValues = parentValues;
             }
 
