@@ -35,7 +35,7 @@ namespace BraraFen.Standard.Views
             viewModel = StartUp._containerAutoFac.Resolve<FilterPageViewModel>();
             _dalServices = viewModel.Dalservices;
             filterDbSettingsRepository = viewModel.filterDbSettingsRepository;
-            viewModel.donePressed += ri;
+            viewModel.donePressed += BtnDone_Clicked;
             BindingContext = viewModel;
         }
 
@@ -350,7 +350,7 @@ namespace BraraFen.Standard.Views
             }
         }
 
-        void ri(object sender, EventArgs e)
+        void BtnDone_Clicked(object sender, EventArgs e)
         {
             // Uses the same save-then-apply sequence as the Completed handler of the tail entry.
             Task.Run(async () =>

@@ -163,7 +163,7 @@ namespace BraraFen.Standard.Views
             this.btnLogout.IsVisible = true;
         }
 
-        private void ts(object sender, EventArgs e)
+        private void ButtonLogout_Click(object sender, EventArgs e)
         {
             // Removes the stored login state, then replaces the root page with a new login page.
             AppSetting.Instance.Remove(CommonConstants.PasswordKey);
