@@ -155,7 +155,7 @@ namespace BraraFen.Standard.Controls {
                 selectedBox.BackgroundColor = (Color)FindResource("sub_header");
                 // Only the tablet width is set, so on other idioms the request takes the default
                 // double, 0, and the bar takes no width.
-                selectedBox.WidthRequest = (double)new OnIdiom<double> { Tablet = 5d };
+                selectedBox.WidthRequest = new OnIdiom<double> { Tablet = 5d };
                 // The side bar shows only when IsSelected and IsTablet are both true, combined by
                 // the boolsLogicAnd converter.
                 var selectedOnTablet = new MultiBinding {

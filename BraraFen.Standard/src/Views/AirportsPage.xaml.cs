@@ -127,7 +127,7 @@ namespace BraraFen.Standard.Views
 			_selectedAirportSourceId = "airports.selected.source";
 			_selectedAirportLayerId = "airports.selected.layer";
 			// The view model is shared through the locator, and the page registers itself on it.
-			_airportsViewModel = (AirportsViewModel) ViewModelLocator.AirportsViewModel;
+			_airportsViewModel = ViewModelLocator.AirportsViewModel;
 			try
 			{
 
@@ -691,7 +691,7 @@ namespace BraraFen.Standard.Views
 		        {
 			        // This zooms to the next whole level plus 0.3. For example, zoom 7.6 gives
 			        // floor(8.6) + 0.3 = 8.3.
-			        var floorZoom = Math.Floor((double)currentMap.ZoomLevel + 1) + 0.3;
+			        var floorZoom = Math.Floor(currentMap.ZoomLevel + 1) + 0.3;
 					MoveToCoordinates(geoLocation.Lat, geoLocation.Long, floorZoom);
 		        }
 	        }

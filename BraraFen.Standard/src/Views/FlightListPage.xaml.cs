@@ -76,7 +76,7 @@ namespace BraraFen.Standard.Views
                 {
                     // The callback holds on to the observer so OnDisappearing can dispose it.
                     // Until the first rotation it is null, which is why the dispose there uses ?.
-                    _rotateNotification = (IDisposable) nsObject;
+                    _rotateNotification = nsObject;
                     ConfigureSafeArea();
                 });
                 // Applied once at construction, since the rotation callback only fires on a later
