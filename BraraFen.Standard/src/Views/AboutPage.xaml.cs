@@ -21,8 +21,7 @@ namespace BraraFen.Standard.Views
 				Analytics.TrackEvent("About Page Visited");
 				InitializeComponent();
 
-				string titlePage = AppResource.about;
-				Title = titlePage;
+				Title = AppResource.about;
 				CustomNavigationPage.SetTitlePosition(this, CustomNavigationPage.TitleAlignment.Center);
 				CustomNavigationPage.SetTitleColor(this, Color.White);
 				CustomNavigationPage.SetBarBackground(this, Color.FromHex("#445C74"));

@@ -26,8 +26,7 @@ namespace BraraFen.Standard.Views
             var secMax = Sec(maxLatitude);
             // Scales the radius by sec(current)/sec(max), i.e. cos(max)/cos(current); e.g. radius
             // 100 at 0° with max 60° gives 100 × 1 / 2 = 50.
-            var min = ((currentRadius * secMin) / secMax);
-            return min;
+            return ((currentRadius * secMin) / secMax);
         }
     }
 }

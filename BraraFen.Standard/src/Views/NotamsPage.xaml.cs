@@ -53,8 +53,7 @@ namespace BraraFen.Standard.Views
         /// </summary>
         public void FillMainItems()
         {
-            var NotamNames = "NOTAMS" + " - " + ((NotamsPageViewModel)BindingContext).AirportName;
-            Title = NotamNames;
+            Title = "NOTAMS" + " - " + ((NotamsPageViewModel)BindingContext).AirportName;
             
             CustomNavigationPage.SetTitlePosition(this, CustomNavigationPage.TitleAlignment.Center);
             CustomNavigationPage.SetTitleColor(this, Color.White);

@@ -27,8 +27,7 @@ namespace BraraFen.Standard.Views
                 Analytics.TrackEvent("Setting page visited");
                 InitializeComponent();
 
-                var settings = AppResource.settings;
-                Title = settings;
+                Title = AppResource.settings;
                 CustomNavigationPage.SetTitlePosition(this, CustomNavigationPage.TitleAlignment.Center);
                 CustomNavigationPage.SetTitleColor(this, Color.White);
                 CustomNavigationPage.SetBarBackground(this, (Color)Xamarin.Forms.Application.Current.Resources["nav_bar_color"]);

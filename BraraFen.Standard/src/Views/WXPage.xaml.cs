@@ -41,8 +41,7 @@ namespace BraraFen.Standard.Views
             On<iOS>().SetUseSafeArea(true);
             // The title is built once from the current AirportName. Later changes to AirportName
             // leave the title unchanged until this method runs again.
-            string title = "WX - " +(BindingContext as WXPageViewModel).AirportName;
-            this.Title = title;
+            this.Title = "WX - " +(BindingContext as WXPageViewModel).AirportName;
             GALRANIA.Core.CustomControls.NavigationService.CustomNavigationPage.SetTitlePosition(this, GALRANIA.Core.CustomControls.NavigationService.CustomNavigationPage.TitleAlignment.Center);
             GALRANIA.Core.CustomControls.NavigationService.CustomNavigationPage.SetTitleColor(this, Color.White);
             GALRANIA.Core.CustomControls.NavigationService.CustomNavigationPage.SetBarBackground(this, Xamarin.Forms.Color.FromHex("#445C74"));

@@ -86,8 +86,7 @@ namespace BraraFen.Standard.Views.FlightDetials
             NavigationService.CustomNavigationPage.SetTitleColor(this, Color.White);
             DependencyService.Get<IShare>().RecoverTintColor();
 
-            var xx = panelFlightDetails.BindingContext;
-            var fligthDetial = xx as FlightDetailsViewModel;
+            var fligthDetial = panelFlightDetails.BindingContext as FlightDetailsViewModel;
             if (fligthDetial != null)
             {
                 fligthDetial.Title = Title;
