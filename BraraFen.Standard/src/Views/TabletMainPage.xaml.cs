@@ -271,7 +271,7 @@ namespace BraraFen.Standard.Views
                     // Route layers can only be added once the style has loaded, so drawing is
                     // deferred to this command. The handler reads _flightDetails rather than a
                     // captured value, so it draws whichever flight was set most recently.
-                    mapView.DidFinishLoadingStyleCommand = new Command(SetMap);
+                    mapView.DidFinishLoadingStyleCommand = new Command(MapStyleLoaded);
                 }
             }
 
@@ -336,7 +336,7 @@ namespace BraraFen.Standard.Views
         /// Runs after the style has loaded. Path layers are added first and the start/end markers
         /// last, so the markers are stacked above the lines.
         /// </summary>
-        private void SetMap(object obj)
+        private void MapStyleLoaded(object obj)
         {
             var flightDetail = _flightDetails;
 
@@ -635,12 +635,12 @@ namespace BraraFen.Standard.Views
             // path.
             features.Add(new GeoJSON.Net.Feature.Feature(new GeoJSON.Net.Geometry.LineString(new List<GeoJSON.Net.Geometry.Position> { startPoint, lastPoint})));
 
-            var features1 = new GeoJSON.Net.Feature.FeatureCollection(features);
-            var geoJsonCollection = new GeoJsonSource("straight-path-line.source", features1);
+            var featureCollection = new GeoJSON.Net.Feature.FeatureCollection(features);
+            var geoJsonCollection = new GeoJsonSource("straight-path-line.source", featureCollection);
 
             if (map.Functions.GetLayers().Any(x => x.Id == geoJsonCollection.Id + ".linelayer"))
             {
-                map.Functions.UpdateSource(geoJsonCollection.Id, features1);
+                map.Functions.UpdateSource(geoJsonCollection.Id, featureCollection);
             }
             else
             {
