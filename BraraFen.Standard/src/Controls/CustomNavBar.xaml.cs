@@ -274,7 +274,7 @@ namespace BraraFen.Standard.Controls
                 return;
             }
 
-            if (!(np.CurrentPage is MasterDetialMainPage _this))
+            if (!(np.CurrentPage is MasterDetialMainPage masterDetailPage))
             {
                 return;
             }
@@ -297,7 +297,7 @@ namespace BraraFen.Standard.Controls
                         ((BaseContentPage)page)?.BaseCancellationTokenSource.Cancel();
                         // Phones get the flight list, other idioms the tablet main page; both
                         // names count as already being on this tab.
-                        _this.Detail = Device.Idiom == TargetIdiom.Phone ? new CustomNavigationPage(new FlightListPage()) : new CustomNavigationPage(new TabletMainPage());
+                        masterDetailPage.Detail = Device.Idiom == TargetIdiom.Phone ? new CustomNavigationPage(new FlightListPage()) : new CustomNavigationPage(new TabletMainPage());
                     }
 
                     break;
@@ -305,7 +305,7 @@ namespace BraraFen.Standard.Controls
                     if (!string.IsNullOrEmpty(current) && current != nameof(AirportsPage))
                     {
                         ((BaseContentPage)page)?.BaseCancellationTokenSource.Cancel();
-                        _this.Detail = new CustomNavigationPage(new AirportsPage());
+                        masterDetailPage.Detail = new CustomNavigationPage(new AirportsPage());
                     }
 
                     break;
@@ -313,7 +313,7 @@ namespace BraraFen.Standard.Controls
                     if (!string.IsNullOrEmpty(current) && current != nameof(RoutesPage))
                     {
                         ((BaseContentPage)page)?.BaseCancellationTokenSource.Cancel();
-                        _this.Detail = new CustomNavigationPage(new RoutesPage());
+                        masterDetailPage.Detail = new CustomNavigationPage(new RoutesPage());
                     }
 
                     break;
@@ -321,15 +321,15 @@ namespace BraraFen.Standard.Controls
                     if (!string.IsNullOrEmpty(current) && current != nameof(FlightWatchPage))
                     {
                         ((BaseContentPage)page)?.BaseCancellationTokenSource.Cancel();
-                        _this.Detail = new CustomNavigationPage(new FlightWatchPage());
+                        masterDetailPage.Detail = new CustomNavigationPage(new FlightWatchPage());
                     }
 
                     break;
                 case BottomTabMenuType.Menu:
                     // Resetting to false first makes sure setting true is an actual change, so the
                     // side menu opens even when the flag was already true.
-                    _this.IsPresented = false;
-                    _this.IsPresented = true;
+                    masterDetailPage.IsPresented = false;
+                    masterDetailPage.IsPresented = true;
                     break;
             }
         }

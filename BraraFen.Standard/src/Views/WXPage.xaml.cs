@@ -25,10 +25,10 @@ namespace BraraFen.Standard.Views
             FillMainItems();
         }
 
-        public WXPage(List<GALRANIA.Core.Models.WXModel> notams)
+        public WXPage(List<GALRANIA.Core.Models.WXModel> wxs)
         {
             InitializeComponent();
-            BindingContext = new WXPageViewModel() { WXs = notams };
+            BindingContext = new WXPageViewModel() { WXs = wxs };
             FillMainItems();
         }
 
