@@ -198,7 +198,7 @@ namespace BraraFen.Standard.Views
                     // 2 is the fallback when the stored value is missing or not an integer.
                     // int.Parse throws on those values, and the empty catch keeps the default.
                     // These fallbacks (2, 2, 0) match the values the clear button sets.
-                    int stdIndex = 2;
+                    int stdIndex = FilterSettings.DefaultStd;
                     try
                     {
                         string stdVal = await filterDbSettingsRepository.GetFilterSettingAsync(Enums.SettingType.StdStart, currentUserName);
@@ -206,7 +206,7 @@ namespace BraraFen.Standard.Views
                     }
                     catch { }
 
-                    int sortIndex = 2;
+                    int sortIndex = FilterSettings.DefaultSortField;
                     try
                     {
                         var sortStr = await filterDbSettingsRepository.GetFilterSettingAsync(Enums.SettingType.SortField, currentUserName);
@@ -214,7 +214,7 @@ namespace BraraFen.Standard.Views
                     }
                     catch { }
 
-                    int sortTypeIndex = 0;
+                    int sortTypeIndex = FilterSettings.DefaultSortType;
                     try
                     {
                         var sortType = await filterDbSettingsRepository.GetFilterSettingAsync(Enums.SettingType.SortType, currentUserName);
@@ -334,9 +334,9 @@ namespace BraraFen.Standard.Views
                 }
 
                 // These match the fallbacks used in LoadFilterSettings when nothing is stored.
-                _stdStart.SelectedIndex = 2;
-                _sortField.SelectedIndex = 2;
-                _sortType.SelectedIndex = 0;
+                _stdStart.SelectedIndex = FilterSettings.DefaultStd;
+                _sortField.SelectedIndex = FilterSettings.DefaultSortField;
+                _sortType.SelectedIndex = FilterSettings.DefaultSortType;
                 // Runs in the background without being awaited, so this handler returns before the
                 // stored filter is cleared.
                 Task.Run(async () =>
