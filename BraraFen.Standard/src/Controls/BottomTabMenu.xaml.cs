@@ -200,9 +200,9 @@ namespace BraraFen.Standard.Controls
 				var view = children?.FirstOrDefault(c => ((BottomTabMenuCell)c).Type == type);
 				if (view != null)
 				{
-					var currentPage = view as BottomTabMenuCell;
-					if (currentPage != null)
-						currentPage.SelectedLine = true;
+					var currentPageCell = view as BottomTabMenuCell;
+					if (currentPageCell != null)
+						currentPageCell.SelectedLine = true;
 				}
 			}
 		}

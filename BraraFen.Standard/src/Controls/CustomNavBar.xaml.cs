@@ -244,12 +244,12 @@ namespace BraraFen.Standard.Controls
         {
             if (newValue != null)
             {
-                if (bindable is CustomNavBar bind)
+                if (bindable is CustomNavBar navBar)
                 {
                     // Only the matching cell is marked selected; other cells' selection is not
                     // cleared here.
-                    if (bind.tabContainer.Children.FirstOrDefault(
-                            c => bind.CurrentPageType != null && ((CustomNavBarCell)c).Type == bind.CurrentPageType) is CustomNavBarCell cell)
+                    if (navBar.tabContainer.Children.FirstOrDefault(
+                            c => navBar.CurrentPageType != null && ((CustomNavBarCell)c).Type == navBar.CurrentPageType) is CustomNavBarCell cell)
                     {
                         cell.IsSelected = true;
                     }
