@@ -242,12 +242,12 @@ namespace BraraFen.Standard.Controls
         {
             if (newValue != null)
             {
-                if (bindable is CustomNavBar bind)
+                if (bindable is CustomNavBar navBar)
                 {
                     // Only the matching cell is marked selected; other cells' selection is not
                     // cleared here.
-                    if (bind.tabContainer.Children.FirstOrDefault(
-                            c => bind.CurrentPageType != null && ((CustomNavBarCell)c).Type == bind.CurrentPageType) is CustomNavBarCell cell)
+                    if (navBar.tabContainer.Children.FirstOrDefault(
+                            c => navBar.CurrentPageType != null && ((CustomNavBarCell)c).Type == navBar.CurrentPageType) is CustomNavBarCell cell)
                     {
                         cell.IsSelected = true;
                     }
@@ -272,7 +272,7 @@ namespace BraraFen.Standard.Controls
                 return;
             }
 
-            if (!(np.CurrentPage is MasterDetialMainPage _this))
+            if (!(np.CurrentPage is MasterDetialMainPage masterDetailPage))
             {
                 return;
             }
@@ -295,7 +295,7 @@ namespace BraraFen.Standard.Controls
                         ((BaseContentPage)page)?.BaseCancellationTokenSource.Cancel();
                         // Phones get the flight list, other idioms the tablet main page; both
                         // names count as already being on this tab.
-                        _this.Detail = Device.Idiom == TargetIdiom.Phone ? new CustomNavigationPage(new FlightListPage()) : new CustomNavigationPage(new TabletMainPage());
+                        masterDetailPage.Detail = Device.Idiom == TargetIdiom.Phone ? new CustomNavigationPage(new FlightListPage()) : new CustomNavigationPage(new TabletMainPage());
                     }
 
                     break;
@@ -303,7 +303,7 @@ namespace BraraFen.Standard.Controls
                     if (!string.IsNullOrEmpty(current) && current != nameof(AirportsPage))
                     {
                         ((BaseContentPage)page)?.BaseCancellationTokenSource.Cancel();
-                        _this.Detail = new CustomNavigationPage(new AirportsPage());
+                        masterDetailPage.Detail = new CustomNavigationPage(new AirportsPage());
                     }
 
                     break;
@@ -311,7 +311,7 @@ namespace BraraFen.Standard.Controls
                     if (!string.IsNullOrEmpty(current) && current != nameof(RoutesPage))
                     {
                         ((BaseContentPage)page)?.BaseCancellationTokenSource.Cancel();
-                        _this.Detail = new CustomNavigationPage(new RoutesPage());
+                        masterDetailPage.Detail = new CustomNavigationPage(new RoutesPage());
                     }
 
                     break;
@@ -319,15 +319,15 @@ namespace BraraFen.Standard.Controls
                     if (!string.IsNullOrEmpty(current) && current != nameof(FlightWatchPage))
                     {
                         ((BaseContentPage)page)?.BaseCancellationTokenSource.Cancel();
-                        _this.Detail = new CustomNavigationPage(new FlightWatchPage());
+                        masterDetailPage.Detail = new CustomNavigationPage(new FlightWatchPage());
                     }
 
                     break;
                 case BottomTabMenuType.Menu:
                     // Resetting to false first makes sure setting true is an actual change, so the
                     // side menu opens even when the flag was already true.
-                    _this.IsPresented = false;
-                    _this.IsPresented = true;
+                    masterDetailPage.IsPresented = false;
+                    masterDetailPage.IsPresented = true;
                     break;
             }
         }
