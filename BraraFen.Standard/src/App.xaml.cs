@@ -8,6 +8,7 @@ using GALRANIA.Core.Common;
 using GALRANIA.Core.Common.HelperClasses;
 using GALRANIA.Core.Common.Interfaces;
 using GALRANIA.Core.Common.Keys;
+using GALRANIA.Core.Common.Keys.Enums;
 using GALRANIA.Core.Common.Setting;
 using GALRANIA.Core.CustomControls.NavigationService;
 using GALRANIA.Core.Services;
@@ -123,7 +124,7 @@ namespace BraraFen.Standard
                                 AppSetting.Instance.Remove(CommonConstants.IsLoginedInKey);
                                 AppSetting.Instance.Remove(CommonConstants.FlightListRetrievedKey);
                             }
-                            else if (result.Code == GALRANIA.Core.Common.Keys.Enums.WebApiErrorCode.Success)
+                            else if (result.Code == WebApiErrorCode.Success)
                             {
                                 BrarafenRawSoap.GetInstance().Login(username, password);
                                 pageName = "MasterDetialMainPage";

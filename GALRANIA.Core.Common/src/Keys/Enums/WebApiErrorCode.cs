@@ -1,7 +1,7 @@
 namespace GALRANIA.Core.Common.Keys.Enums
 {
     /// <summary>
-    /// Result code of a service call. Success is -1; callers also test the raw value.
+    /// Result code of a service call. Success is -1.
     /// </summary>
     public enum WebApiErrorCode
     {
