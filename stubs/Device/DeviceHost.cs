@@ -138,12 +138,13 @@ namespace Phone
         public void Stop()
         {
             if (_current != this) return;
+            // Cleared on the UI thread first, so a queued screen sync no longer sees this phone once its app is gone.
             _ui.Invoke(() =>
             {
+                _current = null;
                 if (App != null) Messaging("Unsubscribe", App, "PushNotification");
                 Application.Current = null;
             });
-            _current = null;
         }
     }
 }

@@ -256,12 +256,18 @@ namespace BraraFen.Tests.Jobs
             phone.Tap("Menu");
             Assert.True(Until(() => phone.Show().Contains("(MasterPage) [side menu]")), phone.Show());
 
+            // Tabs are tapped once the list has loaded: a new list page finds the shared list still busy and loads nothing.
             var tablet = _jobs.LogIn(tablet: true);
+            Loaded(tablet);
             foreach (var (tab, page) in new[] { ("Route", "RoutesPage"), ("FlightWatch", "FlightWatchPage"), ("Flight List", "TabletMainPage") })
             {
                 tablet.Tap(tab);
                 Assert.True(Until(() => tablet.Show().Contains("(" + page + ")")), tab + "\n" + tablet.Show());
             }
+            // Once loaded, the new page selects a flight by itself, which closes the side menu: the tap waits for that.
+            Loaded(tablet);
+            var details = (FlightDetailsViewModel)tablet.Run(() => tablet.Find("panelFlightDetails").BindingContext);
+            Assert.True(Until(() => details.FlightId != 0), tablet.Show());
             tablet.Tap("menuCell");
             Assert.True(Until(() => tablet.Show().Contains("(MasterPage) [side menu]")), tablet.Show());
             Assert.DoesNotContain(phone.Printed.Concat(tablet.Printed), l => l.StartsWith("UNHANDLED"));
