@@ -35,9 +35,8 @@ namespace BraraFen.Tests.Jobs
         public DeviceHost Start(bool tablet = false, string dataDir = null, bool offline = false, BackEnd server = null)
         {
             // What the last phone's app still has under way (a list update and its toast) would
-            // land on the new phone, so it is let finish first, also when the test stopped that phone.
-            if (_phone != null) Until(() => !BraraFen.Standard.ViewModelLocator.FlightListViewModel.IsBusyUpdateList
-                && (Xamarin.Forms.Application.Current != _phone.App || !_phone.Show().Contains("\"busy\"")));
+            // land on the new phone, so it is let finish first.
+            if (_phone != null && Xamarin.Forms.Application.Current == _phone.App) Until(() => !_phone.Show().Contains("\"busy\""));
             return _phone = DeviceHost.Start(new DeviceOptions
             {
                 Server = (server ?? Server).BaseUrl,

@@ -34,6 +34,8 @@ namespace BraraFen.Tests.Jobs
             phone.Tap("btnLogin");
             Assert.True(phone.WaitFor("listViewFlights", 20000), phone.Show());
             Assert.NotNull(own.Store.SessionUser(Setting<string>(phone, CommonConstants.CurrentSessionKey)));
+            // The list load (airport names last) ends before this back end goes; calls to it once gone would retry for 45 s.
+            Assert.True(Until(() => !ViewModelLocator.FlightListViewModel.IsBusyUpdateList, 20000), phone.Show());
             phone.Stop();
         }
 
