@@ -35,7 +35,7 @@ namespace BraraFen.Tests.Jobs
             Assert.True(phone.WaitFor("listViewFlights", 20000), phone.Show());
             Assert.NotNull(own.Store.SessionUser(Setting<string>(phone, CommonConstants.CurrentSessionKey)));
             // The list load (airport names last) ends before this back end goes; calls to it once gone would retry for 45 s.
-            Assert.True(Until(() => !ViewModelLocator.FlightListViewModel.IsBusyUpdateList, 20000), phone.Show());
+            Assert.True(Until(() => !phone.Show().Contains("\"busy\""), 20000), phone.Show());
             phone.Stop();
         }
 
